@@ -1,0 +1,25 @@
+using UnityEngine;
+
+public class EnemyBoss : MonoBehaviour {
+	[SerializeField] SiphonophoreBlueprintAsset[] blueprintAssets;
+	[SerializeField] public bool reduceNutritionDrop;
+	
+	void Awake() {
+		SiphonophoreBlueprintAsset blueprintAsset = blueprintAssets[UnityEngine.Random.Range(0, blueprintAssets.Length)];
+		GetComponent<Siphonophore>().onZooidAdded += ReduceFoodDrop;
+		GetComponent<Growth>().Blueprint = blueprintAsset.blueprint.Clone();
+	}
+
+	void ReduceFoodDrop(Zooid z) {
+		if (z.zooidType == ZooidType.Head) {
+			z.reducedFoodDrop = true;
+		}
+	}
+
+	void OnDisable() {
+		var siphonophore = GetComponent<Siphonophore>();
+		if (siphonophore != null) {
+			siphonophore.onZooidAdded -= ReduceFoodDrop;
+		}
+	}
+}

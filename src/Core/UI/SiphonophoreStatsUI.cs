@@ -1,0 +1,16 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class SiphonophoreStatsUI : MonoBehaviour {
+  [SerializeField] private Slider speedSlider;
+  private Siphonophore siphonophore;
+
+  private void Update() {
+    UpdateStats();
+  }
+
+  private void UpdateStats() {
+    siphonophore = MainSiphonophore.Instance;
+    speedSlider.value = siphonophore.MovementZooidCount / siphonophore.Mass;
+  }
+}

@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+using UnityEngine;
+    
+public class DestructibleHighlightSpot : TutorialSpot
+{
+    public GameObject highlight;
+    private List<GameObject> activeHighlights;
+    protected override void OnActivated()
+    {
+        base.OnActivated();
+        activeHighlights = new List<GameObject>();
+        DestructibleObstacle[] destructibleObstacles = FindObjectsOfType<DestructibleObstacle>();
+        
+        foreach (DestructibleObstacle obstacle in destructibleObstacles)
+        {
+            GameObject instantiatedObstacle = Instantiate(highlight, obstacle.transform.position, Quaternion.identity);
+            
+            activeHighlights.Add(instantiatedObstacle);
+        }
+    }
+    protected override void OnDeactivated()
+    {
+        base.OnDeactivated();
+        if(activeHighlights != null)
+        {
+            foreach(GameObject highlight in activeHighlights)
+            {
+                Destroy(highlight);
+            }
+        }
+    }
+}

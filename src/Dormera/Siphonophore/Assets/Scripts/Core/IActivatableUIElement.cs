@@ -1,0 +1,5 @@
+public interface IActivatableUIElement
+{
+    void BecomeActiveUIElement();
+    void DeactivateUIElement();
+}

@@ -1,0 +1,4 @@
+public interface ISinkable
+{
+    void Sink(float relativeDistanceFromSource = 0);
+}

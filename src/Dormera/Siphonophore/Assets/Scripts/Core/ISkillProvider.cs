@@ -1,0 +1,5 @@
+public interface ISkillProvider
+{
+    void ActivateSkill();
+    Skill GetSkill();
+}

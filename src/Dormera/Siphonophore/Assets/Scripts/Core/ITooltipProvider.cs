@@ -1,0 +1,6 @@
+using UnityEngine;
+public interface ITooltipProvider
+{
+    string GetTooltipText();
+    Vector2 GetTooltipPosition();
+}

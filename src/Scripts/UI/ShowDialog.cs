@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ShowDialog : MonoBehaviour {
+    public DialogUI.DialogInfo dialogInfo;
+
+    void Start() {
+        DialogUI.instance.ShowDialog(dialogInfo);
+    }
+}

@@ -1,0 +1,7 @@
+using System;
+using UnityEngine;
+
+[AttributeUsage(AttributeTargets.Method)]
+public class EditorButtonAttribute : PropertyAttribute
+{
+}

@@ -1,0 +1,8 @@
+public enum ZooidType
+{
+    Movement,
+    Utility,
+    Structure,
+    Combat,
+    Head
+}
