@@ -84,10 +84,10 @@ public class Growth : MonoBehaviour {
 
   private void GenerateZooidTypePreference() {
     zooidTypeWeights = new float[System.Enum.GetValues(typeof(ZooidType)).Length];
-    zooidTypeWeights[(int)ZooidType.Muscle] = Random.Range(0.5f, 1f);
+    zooidTypeWeights[(int)ZooidType.Movement] = Random.Range(0.5f, 1f);
     zooidTypeWeights[(int)ZooidType.Structure] = 7;
-    zooidTypeWeights[(int)ZooidType.Food] = Random.Range(0.5f, 3f);
-    zooidTypeWeights[(int)ZooidType.Defense] = Random.Range(0.5f, 1f);
+    zooidTypeWeights[(int)ZooidType.Utility] = Random.Range(0.5f, 3f);
+    zooidTypeWeights[(int)ZooidType.Combat] = Random.Range(0.5f, 1f);
 
     float sum = 0;
     for(int i = 0; i < zooidTypeWeights.Length; ++i)
@@ -167,7 +167,7 @@ public class Growth : MonoBehaviour {
     }
   }
 
-  public Zooid GrowPrefab(Zooid zooidPrefab, Vector2 position, float rotation, bool growingFromBlueprint) {
+  public Zooid GrowPrefab(Zooid zooidPrefab, Vector2 position, float rotation = 0, bool growingFromBlueprint = false) {
     if(!Sipho.HasNutrition(Sipho.GetZooidFullCost(zooidPrefab))) {
       return null;
     }

@@ -1,4 +1,3 @@
-using HyperNeat;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;

@@ -43,7 +43,7 @@ public class HeadSelectionEntry : MonoBehaviour
         // Add the selected zooid to the siphonophore.
         ZooidInfo.ZooidBreed type = headPrefab.info.Breed;
         siphonophore.zooidsDarkened = !LongtermProgress.IsUnlocked(type);
-        siphonophore.AddZooid(headPrefab, null, siphonophore.Position, angle: 0, translation: Vector2.zero);
+        siphonophore.AddZooid(headPrefab, null, siphonophore.Position, rotation: 0, targetLocalPosition: Vector2.zero);
 
         // Parameters.
         mainSiphonophore = siphonophore.GetComponent<MainSiphonophore>();

@@ -1,0 +1,4 @@
+public interface IDevelopmentMenuProvider
+{
+    void DevelopmentGUI();
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Named only by BossBone's RequireComponent; growth itself is done by Growth.
+/// </summary>
+public class GrowthManager : MonoBehaviour {
+}
