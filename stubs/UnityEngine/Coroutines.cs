@@ -68,6 +68,7 @@ namespace UnityEngine
         internal static void Step(Engine.CoroutineState state)
         {
             state.waitingOn = null;
+            state.frame = Time.frameCount;
             while (!state.done && state.stack.Count > 0)
             {
                 IEnumerator top = state.stack.Peek();

@@ -72,6 +72,29 @@ namespace UnityEngine
 
     public class RuntimeAnimatorController : Object { }
 
+    // A clip the start content ties to a trigger: its length and its animation events (time, method name).
+    internal sealed class AnimationClipData
+    {
+        public float length;
+        public List<(float time, string function)> events = new List<(float, string)>();
+    }
+
+    internal static class Animators
+    {
+        // Fires the animation events that are due on every playing Animator; the frame loop calls it after Update.
+        internal static void Advance()
+        {
+            foreach (GameObject go in Engine.SceneObjects())
+            {
+                if (!go.activeInHierarchy) continue;
+                foreach (Animator animator in go.GetComponents<Animator>())
+                {
+                    if (animator.enabled) animator.Advance();
+                }
+            }
+        }
+    }
+
     public sealed class Animator : Behaviour
     {
         private readonly Dictionary<int, float> floats = new Dictionary<int, float>();
@@ -91,8 +114,39 @@ namespace UnityEngine
             }
         }
 
+        internal readonly Dictionary<int, AnimationClipData> clips = new Dictionary<int, AnimationClipData>();
+        private AnimationClipData playing;
+        private float playTime;
+        private int nextEvent;
+
+        internal void AddClip(string trigger, AnimationClipData clip) => clips[StringToHash(trigger)] = clip;
+
         public void SetTrigger(string name) => SetTrigger(StringToHash(name));
-        public void SetTrigger(int id) => triggers.Add(id);
+
+        // A trigger tied to a clip starts it at once and is consumed; others stay set.
+        public void SetTrigger(int id)
+        {
+            if (!clips.TryGetValue(id, out AnimationClipData clip))
+            {
+                triggers.Add(id);
+                return;
+            }
+            playing = clip;
+            playTime = 0f;
+            nextEvent = 0;
+        }
+
+        internal void Advance()
+        {
+            if (playing == null) return;
+            playTime += Time.deltaTime * speed;
+            AnimationClipData clip = playing;
+            while (playing == clip && nextEvent < clip.events.Count && clip.events[nextEvent].time <= playTime)
+            {
+                Engine.SendMessageToGameObject(gameObject, clip.events[nextEvent++].function, null);
+            }
+            if (playing == clip && playTime >= clip.length && nextEvent >= clip.events.Count) playing = null;
+        }
         public void ResetTrigger(string name) => ResetTrigger(StringToHash(name));
         public void ResetTrigger(int id) => triggers.Remove(id);
         public void SetFloat(string name, float value) => floats[StringToHash(name)] = value;

@@ -94,29 +94,35 @@ namespace UnityEngine
             if (suspendLifecycle > 0 || !IsInScene(c.gameObject) || !c.gameObject.activeInHierarchy) return;
             Awake(c);
             if (c is Behaviour b && b.enabled && !c.destroyed) SendMessage(c, "OnEnable");
+            if (c is ParticleSystem ps && ps.playOnAwake) ps.Play();
         }
 
         internal static void ActiveChanged(GameObject go, bool active)
         {
             if (suspendLifecycle > 0 || !IsInScene(go)) return;
-            foreach (GameObject each in Hierarchy(go))
+            ActiveChangedBelow(go, go, active);
+        }
+
+        // Children that are inactive themselves keep their state, and so do theirs.
+        private static void ActiveChangedBelow(GameObject root, GameObject each, bool active)
+        {
+            if (each != root && !each.activeSelf) return;
+            foreach (Component c in each.components.ToList())
             {
-                if (each != go && !each.activeSelf) continue;
-                foreach (Component c in each.components.ToList())
+                if (c is ParticleSystem ps && active && ps.playOnAwake) ps.Play();
+                if (!(c is MonoBehaviour b) || c.destroyed) continue;
+                if (active)
                 {
-                    if (!(c is MonoBehaviour b) || c.destroyed) continue;
-                    if (active)
-                    {
-                        Awake(c);
-                        if (b.enabled) SendMessage(c, "OnEnable");
-                    }
-                    else
-                    {
-                        if (b.enabled && HasAwoken(c)) SendMessage(c, "OnDisable");
-                        StopAllCoroutines(b);
-                    }
+                    Awake(c);
+                    if (b.enabled && !c.destroyed && each.activeInHierarchy) SendMessage(c, "OnEnable");
+                }
+                else
+                {
+                    if (b.enabled && HasAwoken(c)) SendMessage(c, "OnDisable");
+                    StopAllCoroutines(b);
                 }
             }
+            foreach (Transform child in each.transform.children.ToList()) ActiveChangedBelow(root, child.gameObject, active);
         }
 
         internal static void EnabledChanged(Behaviour b, bool enabled)
@@ -215,6 +221,7 @@ namespace UnityEngine
             public IEnumerator root;
             public Coroutine handle;
             public object waitingOn;
+            public int frame;
             public bool done;
         }
 

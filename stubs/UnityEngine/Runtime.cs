@@ -50,30 +50,62 @@ namespace UnityEngine
         public static float fixedTime { get; internal set; }
     }
 
+    // Fed by the player: a key pressed or released between frames counts as down or up during the next frame.
     public static class Input
     {
         internal static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
         internal static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
         internal static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
+        internal static readonly Dictionary<KeyCode, bool> pending = new Dictionary<KeyCode, bool>();
+        internal static readonly HashSet<KeyCode> releaseAfterFrame = new HashSet<KeyCode>();
         internal static Vector3 mousePositionValue;
         internal static Vector2 mouseScrollDeltaValue;
+        private static Vector2 pendingScroll;
 
-        public static bool GetKey(KeyCode key) => held.Contains(key);
-        public static bool GetKeyDown(KeyCode key) => down.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => up.Contains(key);
+        internal static void Press(KeyCode key) => pending[key] = true;
+        internal static void Release(KeyCode key) => pending[key] = false;
+        internal static void Tap(KeyCode key) { pending[key] = true; releaseAfterFrame.Add(key); }
+        internal static void Scroll(float delta) => pendingScroll.y += delta;
+
+        internal static void BeginFrame()
+        {
+            foreach (KeyValuePair<KeyCode, bool> change in pending)
+            {
+                if (change.Value && held.Add(change.Key)) down.Add(change.Key);
+                if (!change.Value && held.Remove(change.Key)) up.Add(change.Key);
+            }
+            pending.Clear();
+            mouseScrollDeltaValue = pendingScroll;
+            pendingScroll = Vector2.zero;
+        }
+
+        internal static void EndFrame()
+        {
+            down.Clear();
+            up.Clear();
+            mouseScrollDeltaValue = Vector2.zero;
+            foreach (KeyCode key in releaseAfterFrame.Where(k => !pending.ContainsKey(k))) pending[key] = false;
+            releaseAfterFrame.Clear();
+        }
+
+        private static int resetFrame = -1;
+        private static bool Live => resetFrame != Time.frameCount;
+
+        public static bool GetKey(KeyCode key) => Live && held.Contains(key);
+        public static bool GetKeyDown(KeyCode key) => Live && down.Contains(key);
+        public static bool GetKeyUp(KeyCode key) => Live && up.Contains(key);
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
-        public static bool anyKey => held.Count > 0;
-        public static bool anyKeyDown => down.Count > 0;
+        public static bool anyKey => Live && held.Count > 0;
+        public static bool anyKeyDown => Live && down.Count > 0;
         public static Vector3 mousePosition => mousePositionValue;
         public static Vector2 mouseScrollDelta => mouseScrollDeltaValue;
 
+        // Every key and button reads as released for the rest of this frame.
         public static void ResetInputAxes()
         {
-            held.Clear();
-            down.Clear();
-            up.Clear();
+            resetFrame = Time.frameCount;
         }
     }
 

@@ -21,19 +21,22 @@ namespace UnityEngine
         private const BindingFlags AnyInstance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         private static readonly Dictionary<Type, FieldInfo[]> fieldCache = new Dictionary<Type, FieldInfo[]>();
 
-        // The fields Unity serializes: public or [SerializeField], not static, const, readonly or [NonSerialized], of a serializable type.
+        // The fields Unity serializes: public or [SerializeField], not static, const, readonly or [NonSerialized], of a
+        // serializable type. The engine's own types keep all their state (what Unity holds natively), bar [NonSerialized].
         internal static FieldInfo[] SerializedFields(Type type)
         {
             if (fieldCache.TryGetValue(type, out FieldInfo[] cached)) return cached;
-            List<Type> chain = new List<Type>();
-            for (Type t = type; t != null && t != typeof(object) && t != typeof(Object) && t.Assembly != typeof(Object).Assembly; t = t.BaseType) chain.Insert(0, t);
-            if (type.Assembly == typeof(Object).Assembly && !typeof(Object).IsAssignableFrom(type)) chain = new List<Type> { type };
-            FieldInfo[] fields = chain.SelectMany(t => t.GetFields(AnyInstance))
-                .Where(f => !f.IsInitOnly && !f.IsLiteral && !f.IsNotSerialized
-                    && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && IsSerializableType(f.FieldType))
-                .ToArray();
-            fieldCache[type] = fields;
-            return fields;
+            List<FieldInfo> fields = new List<FieldInfo>();
+            for (Type t = type; t != null && t != typeof(object) && t != typeof(Object) && t != typeof(Component)
+                && t != typeof(Behaviour) && t != typeof(MonoBehaviour) && t != typeof(Transform); t = t.BaseType)
+            {
+                bool engineType = t.Assembly == typeof(Object).Assembly;
+                fields.InsertRange(0, t.GetFields(AnyInstance).Where(f => !f.IsNotSerialized && (engineType
+                    || !f.IsInitOnly && !f.IsLiteral && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && IsSerializableType(f.FieldType))));
+            }
+            FieldInfo[] result = fields.ToArray();
+            fieldCache[type] = result;
+            return result;
         }
 
         internal static bool IsSerializableType(Type t)
@@ -73,13 +76,24 @@ namespace UnityEngine
                 for (int i = 0; i < array.Length; i++) result.SetValue(CopyValue(array.GetValue(i), element, map), i);
                 return result;
             }
-            if (value is IList list && type.IsGenericType)
+            if (value is IList list && value.GetType().IsGenericType)
             {
-                Type element = type.GetGenericArguments()[0];
-                IList result = (IList)Activator.CreateInstance(type);
+                Type element = value.GetType().GetGenericArguments()[0];
+                IList result = (IList)Activator.CreateInstance(value.GetType());
                 foreach (object item in list) result.Add(CopyValue(item, element, map));
                 return result;
             }
+            if (value is IDictionary dictionary)
+            {
+                IDictionary result = (IDictionary)Activator.CreateInstance(value.GetType());
+                foreach (DictionaryEntry entry in dictionary) result[entry.Key] = entry.Value;
+                return result;
+            }
+            if (value.GetType().IsGenericType && value.GetType().GetGenericTypeDefinition() == typeof(HashSet<>))
+            {
+                return Activator.CreateInstance(value.GetType(), value);
+            }
+            if (value is Delegate) return null;
             if (type.IsValueType && type.Assembly == typeof(Object).Assembly) return value;
             object made = Activator.CreateInstance(value.GetType(), true);
             CopyFields(value, made, map);

@@ -97,3 +97,120 @@ namespace UnityEngine.EventSystems
         }
     }
 }
+
+namespace UnityEngine
+{
+    // The EventSystem's pointer handling, driven by the player's mouse: enter/exit, down/up/click, drag, scroll.
+    internal static class Pointer
+    {
+        private static readonly List<GameObject> hovered = new List<GameObject>();
+        private static GameObject pressed;
+        private static GameObject dragging;
+        private static bool dragStarted;
+        private static Vector2 pressPosition;
+        private static Vector2 lastPosition;
+        private static readonly List<GameObject> queuedClicks = new List<GameObject>();
+
+        internal static void Reset()
+        {
+            hovered.Clear();
+            queuedClicks.Clear();
+            pressed = dragging = null;
+        }
+
+        // The player's "click TEXT": a left click on that element during the next frame.
+        internal static void QueueClick(GameObject target) => queuedClicks.Add(target);
+
+        private static T Handler<T>(GameObject go) where T : class
+        {
+            for (Transform t = go != null ? go.transform : null; t != null; t = t.parent)
+            {
+                T found = t.GetComponents<T>().FirstOrDefault(h => !(h is Behaviour b) || b.isActiveAndEnabled);
+                if (found != null) return found;
+            }
+            return null;
+        }
+
+        private static GameObject HandlerObject<T>(GameObject go) where T : class => (Handler<T>(go) as Component)?.gameObject;
+
+        internal static void Process()
+        {
+            EventSystems.EventSystem system = EventSystems.EventSystem.current;
+            if (system == null || !system.isActiveAndEnabled)
+            {
+                queuedClicks.Clear();
+                return;
+            }
+            Vector2 position = Input.mousePosition;
+            EventSystems.PointerEventData data = new EventSystems.PointerEventData(system) { position = position, delta = position - lastPosition };
+            lastPosition = position;
+
+            foreach (GameObject target in queuedClicks.ToList())
+            {
+                if (target && target.activeInHierarchy) Handler<EventSystems.IPointerClickHandler>(target)?.OnPointerClick(data);
+            }
+            queuedClicks.Clear();
+
+            List<EventSystems.RaycastResult> hits = new List<EventSystems.RaycastResult>();
+            system.RaycastAll(data, hits);
+            GameObject top = hits.Count > 0 ? hits[0].gameObject : null;
+            List<GameObject> nowHovered = new List<GameObject>();
+            for (Transform t = top != null ? top.transform : null; t != null; t = t.parent) nowHovered.Add(t.gameObject);
+            data.hovered = nowHovered;
+            foreach (GameObject left in hovered.Except(nowHovered).ToList())
+            {
+                if (left) foreach (EventSystems.IPointerExitHandler h in left.GetComponents<EventSystems.IPointerExitHandler>()) h.OnPointerExit(data);
+            }
+            foreach (GameObject entered in nowHovered.Except(hovered).ToList())
+            {
+                foreach (EventSystems.IPointerEnterHandler h in entered.GetComponents<EventSystems.IPointerEnterHandler>()) h.OnPointerEnter(data);
+            }
+            hovered.Clear();
+            hovered.AddRange(nowHovered);
+
+            for (int button = 0; button < 2; button++)
+            {
+                data.button = (EventSystems.PointerEventData.InputButton)button;
+                if (Input.GetMouseButtonDown(button))
+                {
+                    pressPosition = position;
+                    pressed = HandlerObject<EventSystems.IPointerClickHandler>(top);
+                    Handler<EventSystems.IPointerDownHandler>(top)?.OnPointerDown(data);
+                    if (button == 0)
+                    {
+                        dragging = HandlerObject<EventSystems.IDragHandler>(top) ?? HandlerObject<EventSystems.IBeginDragHandler>(top);
+                        dragStarted = false;
+                    }
+                }
+                if (button == 0 && dragging && Input.GetMouseButton(0) && (position - pressPosition).sqrMagnitude > 0f)
+                {
+                    data.pressPosition = pressPosition;
+                    data.dragging = true;
+                    if (!dragStarted)
+                    {
+                        Handler<EventSystems.IBeginDragHandler>(dragging)?.OnBeginDrag(data);
+                        dragStarted = true;
+                    }
+                    Handler<EventSystems.IDragHandler>(dragging)?.OnDrag(data);
+                }
+                if (Input.GetMouseButtonUp(button))
+                {
+                    Handler<EventSystems.IPointerUpHandler>(top)?.OnPointerUp(data);
+                    GameObject releasedOn = HandlerObject<EventSystems.IPointerClickHandler>(top);
+                    if (pressed && releasedOn == pressed) Handler<EventSystems.IPointerClickHandler>(pressed)?.OnPointerClick(data);
+                    pressed = null;
+                    if (button == 0 && dragging)
+                    {
+                        if (dragStarted) Handler<EventSystems.IEndDragHandler>(dragging)?.OnEndDrag(data);
+                        dragging = null;
+                    }
+                }
+            }
+            if (Input.mouseScrollDelta != Vector2.zero)
+            {
+                data.scrollDelta = Input.mouseScrollDelta;
+                Handler<EventSystems.IScrollHandler>(top)?.OnScroll(data);
+            }
+        }
+    }
+}

@@ -42,7 +42,7 @@ namespace UnityEngine.SceneManagement
             return request.operation;
         }
 
-        internal static bool HasPending => queue.Count > 0;
+        internal static void Clear() => queue.Clear();
 
         // Runs every queued load and unload, in the order they were asked for.
         internal static void ProcessQueue()

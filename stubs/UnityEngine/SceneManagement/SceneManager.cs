@@ -86,6 +86,8 @@ namespace UnityEngine.SceneManagement
             return scenes.FirstOrDefault(s => s.handle == handle);
         }
 
+        internal static void ResetActive() => activeHandle = 0;
+
         internal static void AddToBuild(string path, Action build) => buildList.Add(new BuildEntry { path = path, build = build });
 
         internal static SceneData CreateScene(string path, int buildIndex)

@@ -1,0 +1,167 @@
+// Stand-in for the Unity player: boots the game on the stand-in engine and plays the commands read from standard input.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace UnityPlayer
+{
+    public static class Player
+    {
+        public static int Main(string[] args)
+        {
+            Run(Console.In, Console.Out);
+            return 0;
+        }
+
+        public static void Run(TextReader commands, TextWriter output)
+        {
+            PlayerLoop.Boot(Assembly.Load("Assembly-CSharp"));
+            string line;
+            while (!Application.isQuitting && (line = commands.ReadLine()) != null)
+            {
+                line = line.Trim();
+                if (line.Length == 0 || line.StartsWith("#")) continue;
+                output.WriteLine("> " + line);
+                if (line == "quit") break;
+                Execute(line, output);
+            }
+            if (Application.isQuitting) output.WriteLine("Application.Quit: the player stops.");
+        }
+
+        private static void Frames(int count)
+        {
+            for (int i = 0; i < count && !Application.isQuitting; i++) PlayerLoop.RunFrame();
+        }
+
+        public static void Execute(string line, TextWriter output)
+        {
+            int space = line.IndexOf(' ');
+            string verb = space < 0 ? line : line.Substring(0, space);
+            string rest = space < 0 ? "" : line.Substring(space + 1).Trim();
+            try
+            {
+                switch (verb)
+                {
+                    case "frames": Frames(int.Parse(rest, CultureInfo.InvariantCulture)); break;
+                    case "hold": Input.Press(Key(rest)); break;
+                    case "release": Input.Release(Key(rest)); break;
+                    case "tap": Input.Tap(Key(rest)); break;
+                    case "mouse": Input.mousePositionValue = Point(rest); break;
+                    case "mouseworld":
+                        Camera camera = Camera.main;
+                        if (camera == null) output.WriteLine("no main camera");
+                        else Input.mousePositionValue = camera.WorldToScreenPoint(Point(rest));
+                        break;
+                    case "scroll": Input.Scroll(float.Parse(rest, CultureInfo.InvariantCulture)); break;
+                    case "click": Click(rest, output); break;
+                    case "look": output.Write(Look()); break;
+                    default: output.WriteLine("unknown command: " + verb); break;
+                }
+            }
+            catch (FormatException)
+            {
+                output.WriteLine("bad command: " + line);
+            }
+            catch (ArgumentException)
+            {
+                output.WriteLine("bad command: " + line);
+            }
+        }
+
+        private static KeyCode Key(string name) => (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+
+        private static Vector3 Point(string text)
+        {
+            string[] parts = text.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            return new Vector3(float.Parse(parts[0], CultureInfo.InvariantCulture), float.Parse(parts[1], CultureInfo.InvariantCulture), 0f);
+        }
+
+        // Clicks the active Button, Toggle or IMGUI control labelled text, during one frame.
+        private static void Click(string text, TextWriter output)
+        {
+            Selectable target = UnityEngine.Object.FindObjectsOfType<Selectable>()
+                .FirstOrDefault(s => (s is Button || s is Toggle) && Label(s.gameObject) == text);
+            if (target != null)
+            {
+                if (!target.interactable) output.WriteLine("not interactable: " + text);
+                else UnityEngine.Pointer.QueueClick(target.gameObject);
+            }
+            else if (IMGUIInput.shownLabels.Contains(text))
+            {
+                IMGUIInput.clickedLabel = text;
+            }
+            else
+            {
+                output.WriteLine("nothing to click: " + text);
+                return;
+            }
+            Frames(1);
+        }
+
+        private static string Label(GameObject go)
+        {
+            Text text = go.GetComponentInChildren<Text>();
+            return text != null ? text.text.Trim() : null;
+        }
+
+        // What the screen would show: scenes, active UI, siphonophores and other named objects.
+        public static string Look()
+        {
+            StringBuilder sb = new StringBuilder();
+            Scene active = SceneManager.GetActiveScene();
+            sb.AppendLine("scenes: " + string.Join(", ", SceneManager.scenes.Where(s => s.loaded).Select(s => s.name + (s.handle == active.handle ? " (active)" : ""))));
+            List<GameObject> roots = Engine.SceneObjects().Where(go => go.transform.parent == null && go.activeInHierarchy).ToList();
+            StringBuilder ui = new StringBuilder();
+            foreach (GameObject root in roots) DescribeUI(root, ui);
+            if (ui.Length > 0) sb.Append("ui:\n").Append(ui);
+            HashSet<GameObject> colonyParts = new HashSet<GameObject>();
+            foreach (Siphonophore sipho in UnityEngine.Object.FindObjectsOfType<Siphonophore>())
+            {
+                colonyParts.Add(sipho.gameObject);
+                string zooids = string.Join(", ", sipho.zooids.Where(z => z != null).GroupBy(z => z.zooidType)
+                    .Select(g => g.Key + " x" + g.Count() + " (hp " + string.Join("/", g.Select(z => z.Health + ":" + z.MaxHealth)) + ")"));
+                foreach (Zooid z in sipho.zooids) if (z != null) colonyParts.Add(z.gameObject);
+                sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "siphonophore {0} at {1} heading {2:F0}, nutrition {3}: {4}",
+                    sipho.name, Format(sipho.Position), sipho.Rotation, sipho.Nutrition, zooids.Length > 0 ? zooids : "no zooids"));
+            }
+            List<GameObject> others = roots.Where(go => !(go.transform is RectTransform) && go.GetComponent<Canvas>() == null && !colonyParts.Contains(go)
+                && go.GetComponent<Zooid>() == null && !string.IsNullOrEmpty(go.name)).ToList();
+            foreach (GameObject go in others.Take(40)) sb.AppendLine("object " + go.name + " at " + Format(go.transform.position));
+            if (others.Count > 40) sb.AppendLine("... and " + (others.Count - 40) + " more objects");
+            return sb.ToString();
+        }
+
+        private static string Format(Vector3 v) => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2})", v.x, v.y);
+
+        private static void DescribeUI(GameObject go, StringBuilder sb)
+        {
+            if (!go.activeInHierarchy) return;
+            CanvasGroup group = go.GetComponent<CanvasGroup>();
+            if (group != null && group.alpha <= 0f) return;
+            Selectable selectable = go.GetComponent<Selectable>();
+            if (selectable is Button || selectable is Toggle)
+            {
+                string state = selectable is Toggle toggle ? (toggle.isOn ? "[x] " : "[ ] ") : "";
+                sb.AppendLine("  " + state + "[" + Label(go) + "]" + (selectable.interactable ? "" : " (disabled)"));
+                return;
+            }
+            if (selectable is Slider slider)
+            {
+                sb.AppendLine("  " + string.Join(" ", go.GetComponentsInChildren<Text>().Select(t => t.text)) + " (slider " + slider.value.ToString("0.##", CultureInfo.InvariantCulture) + ")");
+                return;
+            }
+            Text text = go.GetComponent<Text>();
+            if (text != null && text.enabled && text.text.Trim().Length > 0) sb.AppendLine("  " + text.text.Trim().Replace("\n", " / "));
+            Image image = go.GetComponent<Image>();
+            if (image != null && image.type == Image.Type.Filled) sb.AppendLine("  " + go.name + ": " + image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture));
+            foreach (Transform child in go.transform.children.ToList()) DescribeUI(child.gameObject, sb);
+        }
+    }
+}
