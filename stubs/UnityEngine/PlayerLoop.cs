@@ -17,9 +17,6 @@ namespace UnityEngine
         private static float fixedAccumulator;
         private static readonly HashSet<Component> started = new HashSet<Component>();
 
-        // The physics stand-in's step, run after each FixedUpdate.
-        internal static Action physicsStep;
-
         // Starts the game as the player does: registration once, then the first scene and the start-up methods.
         internal static void Boot(params Assembly[] gameAssemblies)
         {
@@ -81,6 +78,7 @@ namespace UnityEngine
             Input.mouseScrollDeltaValue = Vector2.zero;
             EventSystem.current = null;
             Pointer.Reset();
+            Physics2D.Reset();
             Application.isQuitting = false;
         }
 
@@ -143,7 +141,7 @@ namespace UnityEngine
                 Time.timeValue = Time.fixedTime;
                 Time.deltaTimeValue = Time.fixedDeltaTime;
                 Send("FixedUpdate");
-                physicsStep?.Invoke();
+                Physics2D.Step();
                 ResumeCoroutines(w => w is WaitForFixedUpdate);
             }
             if (Time.fixedDeltaTime <= 0f) fixedAccumulator = 0f;

@@ -56,25 +56,28 @@ namespace UnityEngine
         internal static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
         internal static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
         internal static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
-        internal static readonly Dictionary<KeyCode, bool> pending = new Dictionary<KeyCode, bool>();
+        internal static readonly List<(KeyCode key, bool press)> pending = new List<(KeyCode, bool)>();
         internal static readonly HashSet<KeyCode> releaseAfterFrame = new HashSet<KeyCode>();
         internal static Vector3 mousePositionValue;
         internal static Vector2 mouseScrollDeltaValue;
         private static Vector2 pendingScroll;
 
-        internal static void Press(KeyCode key) => pending[key] = true;
-        internal static void Release(KeyCode key) => pending[key] = false;
-        internal static void Tap(KeyCode key) { pending[key] = true; releaseAfterFrame.Add(key); }
+        internal static void Press(KeyCode key) => pending.Add((key, true));
+        internal static void Release(KeyCode key) => pending.Add((key, false));
+        internal static void Tap(KeyCode key) { pending.Add((key, true)); releaseAfterFrame.Add(key); }
         internal static void Scroll(float delta) => pendingScroll.y += delta;
 
         internal static void BeginFrame()
         {
-            foreach (KeyValuePair<KeyCode, bool> change in pending)
+            // One change a key a frame: a later press or release of the same key waits for the next frame.
+            HashSet<KeyCode> changed = new HashSet<KeyCode>();
+            foreach ((KeyCode key, bool press) change in pending.ToList())
             {
-                if (change.Value && held.Add(change.Key)) down.Add(change.Key);
-                if (!change.Value && held.Remove(change.Key)) up.Add(change.Key);
+                if (!changed.Add(change.key)) continue;
+                pending.Remove(change);
+                if (change.press && held.Add(change.key)) down.Add(change.key);
+                if (!change.press && held.Remove(change.key)) up.Add(change.key);
             }
-            pending.Clear();
             mouseScrollDeltaValue = pendingScroll;
             pendingScroll = Vector2.zero;
         }
@@ -84,7 +87,7 @@ namespace UnityEngine
             down.Clear();
             up.Clear();
             mouseScrollDeltaValue = Vector2.zero;
-            foreach (KeyCode key in releaseAfterFrame.Where(k => !pending.ContainsKey(k))) pending[key] = false;
+            foreach (KeyCode key in releaseAfterFrame) pending.Insert(0, (key, false));
             releaseAfterFrame.Clear();
         }
 

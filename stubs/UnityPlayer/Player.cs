@@ -149,7 +149,9 @@ namespace UnityPlayer
             if (selectable is Button || selectable is Toggle)
             {
                 string state = selectable is Toggle toggle ? (toggle.isOn ? "[x] " : "[ ] ") : "";
-                sb.AppendLine("  " + state + "[" + Label(go) + "]" + (selectable.interactable ? "" : " (disabled)"));
+                string[] texts = go.GetComponentsInChildren<Text>().Select(t => t.text.Trim()).Where(t => t.Length > 0).ToArray();
+                string more = texts.Length > 1 ? " " + string.Join(" ", texts.Skip(1)) : "";
+                sb.AppendLine("  " + state + "[" + Label(go) + "]" + more + (selectable.interactable ? "" : " (disabled)"));
                 return;
             }
             if (selectable is Slider slider)

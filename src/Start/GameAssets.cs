@@ -1,0 +1,73 @@
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.PostProcessing;
+
+// The project's ScriptableObject assets under Resources, and the assets that scenes point at.
+public static class GameAssets
+{
+    public static PostProcessingProfile mainMenuProfile;
+    public static AudioClip uiSampleClip;
+
+    public static void Register()
+    {
+        mainMenuProfile = ScriptableObject.CreateInstance<PostProcessingProfile>();
+        mainMenuProfile.name = "MainMenuProfile";
+
+        uiSampleClip = new AudioClip();
+        uiSampleClip.name = "UI Sample";
+        uiSampleClip.length = 0.5f;
+
+        Resources.Register("GameParameters", CreateGameParameters());
+        Resources.Register("GameScenes", CreateGameScenes());
+    }
+
+    private static GameParameters CreateGameParameters()
+    {
+        GameParameters parameters = ScriptableObject.CreateInstance<GameParameters>();
+        parameters.name = "GameParameters";
+        parameters.audioMixer = CreateAudioMixer();
+        parameters.versionStampShort = "v1.0";
+        parameters.versionStamp = "Siphonophore v1.0";
+        return parameters;
+    }
+
+    // The exposed volume parameters (in dB) and the groups that OptionsMenuAudioUI looks up by name.
+    private static AudioMixer CreateAudioMixer()
+    {
+        AudioMixer mixer = new AudioMixer();
+        mixer.name = "AudioMixer";
+        AddGroup(mixer, "Master", "MasterVolume");
+        AddGroup(mixer, "Ambience", "AmbienceVolume");
+        AddGroup(mixer, "Music", "MusicVolume");
+        AddGroup(mixer, "Gameplay FX", "GameplayFXVolume");
+        AddGroup(mixer, "Movement", "MovementVolume");
+        AddGroup(mixer, "UI", "UIVolume");
+        return mixer;
+    }
+
+    private static void AddGroup(AudioMixer mixer, string groupName, string volumeParameter)
+    {
+        AudioMixerGroup group = new AudioMixerGroup();
+        group.name = groupName;
+        group.audioMixer = mixer;
+        mixer.groups.Add(group);
+        mixer.parameters[volumeParameter] = 0f;
+    }
+
+    // Scene paths are the full build-list paths: GameSceneManager compares them with the build list.
+    private static GameScenes CreateGameScenes()
+    {
+        GameScenes gameScenes = ScriptableObject.CreateInstance<GameScenes>();
+        gameScenes.name = "GameScenes";
+        gameScenes.environments = new GameScenes.Environment[0];
+        gameScenes.gameplayScenes = new SceneField[] { CreateSceneField(MainScene.Path) };
+        return gameScenes;
+    }
+
+    private static SceneField CreateSceneField(string path)
+    {
+        SceneField sceneField = new SceneField();
+        Wire.Set(sceneField, "m_SceneName", path);
+        return sceneField;
+    }
+}
