@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -25,7 +27,25 @@ namespace Siphonophore.Tests
             SetStatic(typeof(GlobalSavedSettings), "settings", null);
             SetStatic(typeof(SystemsLoader), "loaded", false);
             SetStatic(typeof(LongtermProgress), "currentProgression", null);
+            SetStatic(typeof(MenuUI), "menuStack", new Stack<MenuUI>());
+            GameSave.currentSave = null;
         }
+
+        // Boots the game as the player does, into the main menu.
+        protected static void Boot()
+        {
+            PlayerLoop.Boot(typeof(MainMenuUI).Assembly);
+        }
+
+        // Plays player commands (one a line) and returns what the player printed.
+        protected static string Play(string commands)
+        {
+            StringWriter output = new StringWriter();
+            foreach (string line in commands.Split('\n')) UnityPlayer.Player.Execute(line.Trim(), output);
+            return output.ToString();
+        }
+
+        protected static string Look() => UnityPlayer.Player.Look();
 
         protected static void SetStatic(Type type, string field, object value)
         {
