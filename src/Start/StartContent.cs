@@ -10,8 +10,10 @@ public static class StartContent
     {
         GameAssets.Register();
         MenuPrefabs.Register();
+        ZooidAssets.Register();
 
         SceneManager.AddToBuild(MainMenuScene.Path, MainMenuScene.Build);
         SceneManager.AddToBuild(MainScene.Path, MainScene.Build);
+        AreaScenes.Register();
     }
 }
