@@ -7,6 +7,7 @@ public static class GameAssets
 {
     public static PostProcessingProfile mainMenuProfile;
     public static AudioClip uiSampleClip;
+    public static GameParameters gameParameters;
 
     public static void Register()
     {
@@ -17,7 +18,8 @@ public static class GameAssets
         uiSampleClip.name = "UI Sample";
         uiSampleClip.length = 0.5f;
 
-        Resources.Register("GameParameters", CreateGameParameters());
+        gameParameters = CreateGameParameters();
+        Resources.Register("GameParameters", gameParameters);
         Resources.Register("GameScenes", CreateGameScenes());
     }
 
@@ -28,6 +30,26 @@ public static class GameAssets
         parameters.audioMixer = CreateAudioMixer();
         parameters.versionStampShort = "v1.0";
         parameters.versionStamp = "Siphonophore v1.0";
+
+        // A zooid costs a tenth more for each zooid the colony has past its fifth.
+        parameters.zooidCostIncreaseForEachZooidSeparately = false;
+        parameters.zooidCostMinZooidCountBeforeRising = 5;
+        parameters.zooidCostIncreasePerZooid = 0.1f;
+
+        // Below 1 unit a second the water drag on a colony is a quarter as strong, so it glides to rest.
+        parameters.deformableDragVelocityThreshold = 1f;
+        parameters.deformableDragUnderVelocityThresholdMultiplier = 0.25f;
+
+        // A zooid that eats swells by a quarter and shrinks back within a quarter second.
+        parameters.foodConsumeScaleCurve = new AnimationCurve(new Keyframe(0f, 1.25f), new Keyframe(0.25f, 1f));
+        parameters.invisibleBuffs = new Buff[0];
+
+        AudioClip invalidActionClip = new AudioClip();
+        invalidActionClip.name = "Invalid Action";
+        invalidActionClip.length = 0.25f;
+        parameters.uiSoundInvalidAction = invalidActionClip;
+
+        // The prefabs (food, effects, connector, despawner, build arrow) are set by ZooidAssets.
         return parameters;
     }
 

@@ -1,7 +1,300 @@
-// The zooid prefabs of each breed, their food and effects, and the physics layers (filled by [5 new game]).
+using System.Collections.Generic;
+using UnityEngine;
+
+// The zooid prefabs of each breed, their food and effects, and the physics layers. Made before any scene exists,
+// so every GameObject here is a prefab: outside every scene, never awake. Siphonophore.AddZooid switches a zooid
+// prefab off and on around its Instantiate itself, so they are saved active.
 public static class ZooidAssets
 {
+    // The head of each breed; its Inventory lists the breed's starting zooids.
+    public static Dictionary<ZooidInfo.ZooidBreed, Zooid> heads = new Dictionary<ZooidInfo.ZooidBreed, Zooid>();
+    public static Dictionary<ZooidInfo.ZooidBreed, Zooid> structureZooids = new Dictionary<ZooidInfo.ZooidBreed, Zooid>();
+    public static Dictionary<ZooidInfo.ZooidBreed, Zooid> movementZooids = new Dictionary<ZooidInfo.ZooidBreed, Zooid>();
+    public static Dictionary<ZooidInfo.ZooidBreed, Zooid> utilityZooids = new Dictionary<ZooidInfo.ZooidBreed, Zooid>();
+    // Every zooid prefab under Resources "Zooids", in the order they were registered (the roster's order).
+    public static List<Zooid> allZooids = new List<Zooid>();
+
+    public static Skill burstSkill;
+    public static Consumable foodSingle;
+    public static Consumable foodTriple;
+    public static GridSpawner despawner;
+    public static GameObject uiArrow;
+
+    private const float headRadius = 0.6f;
+    private const float zooidRadius = 0.5f;
+
     public static void Register()
     {
+        RegisterLayers();
+        EffectAssets.Register();
+
+        burstSkill = CreateBurstSkill();
+        Resources.Register("Skills/Burst", burstSkill);
+
+        // Sea first: it is the breed unlocked from the start, and head selection opens on the first head.
+        CreateSeaBreed();
+        CreateAlienBreed();
+        CreateBugBreed();
+        CreateBoneBreed();
+
+        foodSingle = CreateFood("Food", 1, 0.25f);
+        foodTriple = CreateFood("Triple Food", 3, 0.35f);
+        despawner = CreateDespawner();
+        uiArrow = CreateUIArrow();
+        SetGameParameters();
+    }
+
+    // The names GameLayers gives the layers, and the pairs of layers whose bodies pass through each other.
+    private static void RegisterLayers()
+    {
+        LayerMask.layerNames[GameLayers.DecorationLayer] = "Decoration";
+        LayerMask.layerNames[GameLayers.ProjectileLayer] = "Projectile";
+        LayerMask.layerNames[GameLayers.DestructibleContainerLayer] = "DestructibleContainer";
+        LayerMask.layerNames[GameLayers.FoodLayer] = "Food";
+        LayerMask.layerNames[GameLayers.CloudLayer] = "Cloud";
+        LayerMask.layerNames[GameLayers.ZooidLayer] = "Zooid";
+        LayerMask.layerNames[GameLayers.SpikeLayer] = "Spike";
+
+        // Shots fly through food: Projectile skips ignored layer pairs and food ("arms") alike.
+        Physics2D.IgnoreLayerCollision(GameLayers.ProjectileLayer, GameLayers.FoodLayer);
+    }
+
+    // Every Mover provides this skill (SkillManager groups providers by it): movement force ×3 for 0.35 s.
+    private static Skill CreateBurstSkill()
+    {
+        Skill skill = ScriptableObject.CreateInstance<Skill>();
+        skill.name = "Burst";
+        skill.skillName = "Burst";
+        skill.skillID = "burst";
+        skill.description = "Every swimming zooid pushes three times as hard for a moment.";
+        skill.icon = StartUI.blankSprite;
+        skill.coolDown = 3f;
+        skill.energyCost = 20;
+        skill.skillType = Skill.SkillType.Movement;
+        return skill;
+    }
+
+    private static void CreateSeaBreed()
+    {
+        ZooidInfo.ZooidBreed breed = ZooidInfo.ZooidBreed.Sea;
+        Color color = new Color(0.35f, 0.65f, 1f);
+        Zooid structure = CreateStructure(CreateInfo("sea_structure", breed, color, 3, "Stem", "Stolo marinus",
+            "A link of the stem. Other zooids grow on it."));
+        Zooid movement = CreateMovement(CreateInfo("sea_movement", breed, color, 5, "Nectophore", "Nectophora marina",
+            "A swimming bell that pulses the colony forward."));
+        Zooid utility = CreateUtility(CreateInfo("sea_utility", breed, color, 4, "Gastrozooid", "Gastrozooidea marina",
+            "A feeding polyp. It draws food in and stores nutrition."));
+        Zooid head = CreateHead(CreateInfo("sea_head", breed, color, 10, "Pneumatophore", "Physalia physalis",
+            "The float of a colony of the open sea. Calm, steady and easy to grow."), structure, movement, utility);
+        AddBreed(breed, head, structure, movement, utility);
+    }
+
+    private static void CreateAlienBreed()
+    {
+        ZooidInfo.ZooidBreed breed = ZooidInfo.ZooidBreed.Alien;
+        Color color = new Color(0.55f, 1f, 0.45f);
+        Zooid structure = CreateStructure(CreateInfo("alien_structure", breed, color, 3, "Xeno Stalk", "Xenoforma stipes",
+            "A glassy stalk. Other zooids grow on it."));
+        Zooid movement = CreateMovement(CreateInfo("alien_movement", breed, color, 5, "Xeno Fin", "Xenoforma pinna",
+            "A rippling fin that drives the colony."));
+        Zooid utility = CreateUtility(CreateInfo("alien_utility", breed, color, 4, "Xeno Maw", "Xenoforma os",
+            "A hungry maw. It pulls food in from afar and stores nutrition."));
+        Zooid head = CreateHead(CreateInfo("alien_head", breed, color, 10, "Xeno Crown", "Xenoforma regia",
+            "The crown of a colony that came from somewhere else."), structure, movement, utility);
+        AddBreed(breed, head, structure, movement, utility);
+    }
+
+    private static void CreateBugBreed()
+    {
+        ZooidInfo.ZooidBreed breed = ZooidInfo.ZooidBreed.Bug;
+        Color color = new Color(1f, 0.7f, 0.25f);
+        Zooid structure = CreateStructure(CreateInfo("bug_structure", breed, color, 3, "Chitin Segment", "Cimex segmentum",
+            "An armoured segment. Other zooids grow on it."));
+        Zooid movement = CreateMovement(CreateInfo("bug_movement", breed, color, 5, "Paddle Leg", "Cimex remus",
+            "A bristled leg that rows the colony along."));
+        Zooid utility = CreateUtility(CreateInfo("bug_utility", breed, color, 4, "Mandible", "Cimex mandibula",
+            "Snapping jaws. They pull food in and store nutrition."));
+        Zooid head = CreateHead(CreateInfo("bug_head", breed, color, 10, "Carapace Head", "Cimex siphonis",
+            "The shielded head of a swarming colony."), structure, movement, utility);
+        AddBreed(breed, head, structure, movement, utility);
+    }
+
+    private static void CreateBoneBreed()
+    {
+        ZooidInfo.ZooidBreed breed = ZooidInfo.ZooidBreed.Bone;
+        Color color = new Color(0.9f, 0.88f, 0.8f);
+        Zooid structure = CreateStructure(CreateInfo("bone_structure", breed, color, 3, "Vertebra", "Osseus vertebra",
+            "A hard vertebra. Other zooids grow on it."));
+        Zooid movement = CreateMovement(CreateInfo("bone_movement", breed, color, 5, "Rib Oar", "Osseus remus",
+            "A curved rib that sculls the colony forward."));
+        Zooid utility = CreateUtility(CreateInfo("bone_utility", breed, color, 4, "Jaw", "Osseus maxilla",
+            "A grinding jaw. It pulls food in and stores nutrition."));
+        Zooid head = CreateHead(CreateInfo("bone_head", breed, color, 10, "Skull", "Osseus cranium",
+            "The skull of a colony from the deep graveyards."), structure, movement, utility);
+        AddBreed(breed, head, structure, movement, utility);
+    }
+
+    private static void AddBreed(ZooidInfo.ZooidBreed breed, Zooid head, Zooid structure, Zooid movement, Zooid utility)
+    {
+        heads[breed] = head;
+        structureZooids[breed] = structure;
+        movementZooids[breed] = movement;
+        utilityZooids[breed] = utility;
+        foreach (Zooid zooid in new Zooid[] { head, structure, movement, utility })
+        {
+            allZooids.Add(zooid);
+            Resources.Register("Zooids/" + breed + "/" + zooid.info.UIName, zooid.gameObject);
+        }
+    }
+
+    // The id is the roster's key (saves and blueprints store it); the cost is in nutrition.
+    private static ZooidInfo CreateInfo(string id, ZooidInfo.ZooidBreed breed, Color connectionColor, int cost, string uiName, string uiLatinName, string uiDescription)
+    {
+        ZooidInfo info = ScriptableObject.CreateInstance<ZooidInfo>();
+        info.name = id;
+        Wire.Set(info, "id", id);
+        Wire.Set(info, "cost", cost);
+        Wire.Set(info, "uiName", uiName);
+        Wire.Set(info, "uiLatinName", uiLatinName);
+        Wire.Set(info, "uiDescription", uiDescription);
+        Wire.Set(info, "uiImage", StartUI.blankSprite);
+        Wire.Set(info, "breed", breed);
+        Wire.Set(info, "connectionColor", connectionColor);
+        return info;
+    }
+
+    // Head: 10 HP, swims on its own (a lone head must move), holds 15 nutrition and the colony's first energy.
+    private static Zooid CreateHead(ZooidInfo info, params Zooid[] startingZooids)
+    {
+        Zooid head = CreateZooid(info, ZooidType.Head, headRadius, CreateStats(10f, 0.25f, 0.05f, 0f, 50f, 5f));
+        Inventory inventory = head.gameObject.AddComponent<Inventory>();
+        inventory.availableZooids = new List<Zooid>(startingZooids);
+        AddMover(head);
+        return head;
+    }
+
+    // Structure: sturdy, the only zooid (with the head) that others can grow on.
+    private static Zooid CreateStructure(ZooidInfo info)
+    {
+        return CreateZooid(info, ZooidType.Structure, zooidRadius, CreateStats(6f, 0f, 0f, 0f, 10f, 1f));
+    }
+
+    // Movement: twice the head's swimming force, with a stroke burst.
+    private static Zooid CreateMovement(ZooidInfo info)
+    {
+        Zooid zooid = CreateZooid(info, ZooidType.Movement, zooidRadius, CreateStats(4f, 0.5f, 0.1f, 0f, 10f, 1f));
+        AddMover(zooid);
+        return zooid;
+    }
+
+    // Utility: an Eater that pulls food within twice its magnet radius.
+    private static Zooid CreateUtility(ZooidInfo info)
+    {
+        Zooid zooid = CreateZooid(info, ZooidType.Utility, zooidRadius, CreateStats(4f, 0f, 0f, 2f, 10f, 1f));
+        zooid.gameObject.AddComponent<Eater>();
+        return zooid;
+    }
+
+    private static void AddMover(Zooid zooid)
+    {
+        Mover mover = zooid.gameObject.AddComponent<Mover>();
+        mover.burstSkill = burstSkill;
+    }
+
+    // Layer 15; Zooid, Rigidbody2D, CircleCollider2D and ZooidGraphics in that order; a child "Graphics" with the sprite.
+    private static Zooid CreateZooid(ZooidInfo info, ZooidType zooidType, float radius, ZooidStats stats)
+    {
+        GameObject zooidObject = new GameObject(info.UIName);
+        zooidObject.layer = GameLayers.ZooidLayer;
+
+        Zooid zooid = zooidObject.AddComponent<Zooid>();
+        zooid.zooidType = zooidType;
+        zooid.info = info;
+        zooid.stats = stats;
+        zooid.neighbors = new List<Zooid>();
+
+        zooidObject.AddComponent<Rigidbody2D>();
+        zooidObject.AddComponent<CircleCollider2D>().radius = radius;
+        zooidObject.AddComponent<ZooidGraphics>();
+        AddGraphics(zooidObject);
+        return zooid;
+    }
+
+    // Every zooid regenerates 1 HP a second while the colony has regeneration points.
+    private static ZooidStats CreateStats(float maxHealth, float movementForce, float movementBurstForce, float foodPull, float energyCapacity, float energyRegeneration)
+    {
+        ZooidStats stats = new ZooidStats();
+        stats.maxHealth.valueBase = maxHealth;
+        stats.regenerationSpeed.valueBase = 0.5f;
+        stats.movementForce.valueBase = movementForce;
+        stats.movementBurstForce.valueBase = movementBurstForce;
+        stats.foodPull.valueBase = foodPull;
+        stats.energyCapacity.valueBase = energyCapacity;
+        stats.energyRegeneration.valueBase = energyRegeneration;
+        return stats;
+    }
+
+    // The child that ZooidGraphics animates, with the blank sprite.
+    private static void AddGraphics(GameObject owner)
+    {
+        GameObject graphics = new GameObject("Graphics");
+        graphics.layer = owner.layer;
+        graphics.transform.SetParent(owner.transform, false);
+        graphics.AddComponent<SpriteRenderer>().sprite = StartUI.blankSprite;
+    }
+
+    // Food drifts (a light body with water drag) on layer 11 with a solid collider: a zooid that touches it eats it,
+    // an Eater pulls its body. Each nutrition point also gives 5 energy. It goes back to its pool when eaten and at
+    // the end of an area.
+    private static Consumable CreateFood(string name, int nutritionValue, float radius)
+    {
+        GameObject foodObject = new GameObject(name);
+        foodObject.layer = GameLayers.FoodLayer;
+
+        Rigidbody2D body = foodObject.AddComponent<Rigidbody2D>();
+        body.mass = 0.1f;
+        body.drag = 2f;
+        body.angularDrag = 1f;
+        foodObject.AddComponent<CircleCollider2D>().radius = radius;
+
+        Consumable food = foodObject.AddComponent<Consumable>();
+        Wire.Set(food, "nutritionValue", nutritionValue);
+        Wire.Set(food, "energyValue", 5 * nutritionValue);
+        Wire.Set(food, "destroyEffect", EffectAssets.foodEatenEffect);
+        Wire.Set(food, "deinstantiateOnLevelEnd", true);
+        AddGraphics(foodObject);
+        return food;
+    }
+
+    // The grid that SpawnerManager adds to every area for dropped food: it spawns nothing, and returns what is
+    // attached to it to the pool once the player is far (its chunk unloads).
+    private static GridSpawner CreateDespawner()
+    {
+        GameObject despawnerObject = new GameObject("Despawner");
+        GridSpawner spawner = despawnerObject.AddComponent<GridSpawner>();
+        Wire.Set(spawner, "prefabs", new GameObject[0]);
+        spawner.spawnerFunction = new SpawnerFunction();
+        return spawner;
+    }
+
+    // The build panel puts these round the ghost of a movement zooid, to show which way it pushes.
+    private static GameObject CreateUIArrow()
+    {
+        GameObject arrow = StartUI.CreateRect("UI Arrow", null, Vector2.zero, new Vector2(40f, 40f));
+        StartUI.AddImage(arrow).raycastTarget = false;
+        return arrow;
+    }
+
+    private static void SetGameParameters()
+    {
+        GameParameters parameters = GameAssets.gameParameters;
+        parameters.foodPrefabSingle = foodSingle;
+        parameters.foodPrefabTriple = foodTriple;
+        parameters.rippleEffect = EffectAssets.rippleEffect;
+        parameters.zooidDamagedEffect = EffectAssets.zooidDamagedEffect;
+        parameters.zooidExplodeEffect = EffectAssets.zooidExplodeEffect;
+        parameters.defaultZooidConnectionRendererPrefab = EffectAssets.zooidConnector;
+        parameters.despawner = despawner;
+        parameters.UIArrow = uiArrow;
     }
 }
