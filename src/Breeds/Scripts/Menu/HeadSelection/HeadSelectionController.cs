@@ -159,8 +159,6 @@ public class HeadSelectionController : MonoBehaviour
             return;
         }
 
-        GameStateManager.ClearSavedState();
-
         Zooid selectedHead = unlockedHeadPrefabs[selectedHeadIndex];
 
         ZooidInfo.ZooidBreed breed = selectedHead.info.Breed;
@@ -168,6 +166,8 @@ public class HeadSelectionController : MonoBehaviour
         {
             return;
         }
+
+        GameStateManager.ClearSavedState();
 
         NewGameAnalytics.NewGameStarted(selectedHead, extraZooid);
 
