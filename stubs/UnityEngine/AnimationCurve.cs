@@ -35,6 +35,8 @@ namespace UnityEngine
         [SerializeField] private WrapMode m_PreWrapMode = WrapMode.ClampForever;
         [SerializeField] private WrapMode m_PostWrapMode = WrapMode.ClampForever;
 
+        public AnimationCurve() : this(new Keyframe[0]) { }
+
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 
         public Keyframe[] keys

@@ -95,7 +95,11 @@ namespace UnityEngine
             }
             if (value is Delegate) return null;
             if (type.IsValueType && type.Assembly == typeof(Object).Assembly) return value;
-            object made = Activator.CreateInstance(value.GetType(), true);
+            // Unity makes a class with no parameterless constructor without running one.
+            Type madeType = value.GetType();
+            object made = madeType.IsValueType || madeType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(madeType, true)
+                : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(madeType);
             CopyFields(value, made, map);
             return made;
         }

@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-namespace Siphonophore.Tests
+namespace SiphoTests
 {
     // The engine rules the game's code rests on, each seen through that code.
     public class EngineRuleTests : GameTest

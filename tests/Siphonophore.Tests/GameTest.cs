@@ -7,7 +7,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-namespace Siphonophore.Tests
+namespace SiphoTests
 {
     // Each test gets its own persistentDataPath, and the game's static state as a fresh start has it.
     public abstract class GameTest : IDisposable
@@ -18,6 +18,7 @@ namespace Siphonophore.Tests
         {
             Directory.CreateDirectory(dataPath);
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataPath);
+            PlayerLoop.Reset();
             Restart();
         }
 
@@ -46,6 +47,22 @@ namespace Siphonophore.Tests
         }
 
         protected static string Look() => UnityPlayer.Player.Look();
+
+        // A siphonophore as a scene would hold one, grown from a head prefab.
+        protected static Siphonophore Colony(string name, Vector2 position, Zooid head)
+        {
+            GameObject go = new GameObject(name);
+            go.transform.position = position;
+            go.SetActive(false);
+            Siphonophore siphonophore = go.AddComponent<Siphonophore>();
+            siphonophore.stats = new SiphonophoreStats { zooidStats = new ZooidStats() };
+            siphonophore.stats.zooidCostEfficiency.valueBase = 1f;
+            siphonophore.stats.regenerationPerNutrition.valueBase = 1f;
+            siphonophore.stats.cooldownSpeed.valueBase = 1f;
+            go.SetActive(true);
+            siphonophore.ProvideHead(head);
+            return siphonophore;
+        }
 
         protected static void SetStatic(Type type, string field, object value)
         {

@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-namespace Siphonophore.Tests
+namespace SiphoTests
 {
     public class KeyBindingTests : GameTest
     {

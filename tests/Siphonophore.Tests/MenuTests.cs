@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.Analytics;
 using Xunit;
 
-namespace Siphonophore.Tests
+namespace SiphoTests
 {
     public class MenuTests : GameTest
     {

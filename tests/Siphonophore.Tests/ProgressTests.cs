@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using Breed = ZooidInfo.ZooidBreed;
 
-namespace Siphonophore.Tests
+namespace SiphoTests
 {
     public class ProgressTests : GameTest
     {
