@@ -23,7 +23,7 @@ public class Deformable : MonoBehaviour
 		public float quadraticDrag;
 		public bool quadraticMatch;
 		/// <summary>
-		/// No deformation: bodies are pulled fully to the rotated rest shape.
+		/// No deformation: bodies are put on the rotated rest shape each step.
 		/// </summary>
 		public bool rigid;
 	}
@@ -126,7 +126,7 @@ public class Deformable : MonoBehaviour
 			{
 				return bodies[0].rig.rotation;
 			}
-			return BestRotation(CenterOfMass, RestCenter()) * Mathf.Rad2Deg;
+			return BestRotation(Positions(0), CenterOfMass, RestCenter()) * Mathf.Rad2Deg;
 		}
 	}
 
@@ -153,8 +153,7 @@ public class Deformable : MonoBehaviour
 		Vector2 delta = position - (Vector2)transform.position;
 		foreach (var body in bodies)
 		{
-			body.rig.transform.position += (Vector3)delta;
-			body.rig.position += delta;
+			SetPose(body, body.rig.position + delta, body.rig.rotation);
 			body.rig.velocity = Vector2.zero;
 			body.rig.angularVelocity = 0;
 		}
@@ -216,16 +215,25 @@ public class Deformable : MonoBehaviour
 			return;
 		}
 
-		Vector2 center = CenterOfMass;
-		Vector2 restCenter = RestCenter();
-		float angle = BestRotation(center, restCenter);
-		float[,] transformation = GoalTransformation(center, restCenter, angle);
-		float alpha = parameters.rigid ? 1.0f : parameters.alpha;
+		// The goals are matched to where the bodies are about to be, so that the pull toward them is damped.
 		float dt = Time.fixedDeltaTime;
-		float angleDegrees = angle * Mathf.Rad2Deg;
-
-		foreach (var body in bodies)
+		Vector2[] predicted = Positions(dt);
+		Vector2 center = Vector2.zero;
+		float mass = Mass;
+		for (int i = 0; i < bodies.Count; i++)
 		{
+			center += predicted[i] * bodies[i].rig.mass / mass;
+		}
+		Vector2 restCenter = RestCenter();
+		float angle = BestRotation(predicted, center, restCenter);
+		float[,] transformation = GoalTransformation(predicted, center, restCenter, angle);
+		float angleDegrees = angle * Mathf.Rad2Deg;
+		Vector2 velocity = Velocity;
+		float angularVelocity = AngularVelocity;
+
+		for (int b = 0; b < bodies.Count; b++)
+		{
+			var body = bodies[b];
 			float[] q = Features(body.rest - restCenter);
 			Vector2 goal = center;
 			for (int i = 0; i < q.Length; i++)
@@ -233,9 +241,34 @@ public class Deformable : MonoBehaviour
 				goal.x += transformation[0, i] * q[i];
 				goal.y += transformation[1, i] * q[i];
 			}
-			body.rig.velocity += alpha * (goal - body.rig.position) / dt;
-			body.rig.angularVelocity += alpha * Mathf.DeltaAngle(body.rig.rotation, angleDegrees + body.restAngle) / dt;
+			float goalAngle = angleDegrees + body.restAngle;
+			if (parameters.rigid)
+			{
+				// No deformation: every body snaps to its goal and moves with the whole.
+				Vector2 arm = goal - center;
+				Vector2 bodyVelocity = velocity + new Vector2(-arm.y, arm.x) * angularVelocity * Mathf.Deg2Rad;
+				SetPose(body, goal - bodyVelocity * dt, goalAngle - angularVelocity * dt);
+				body.rig.velocity = bodyVelocity;
+				body.rig.angularVelocity = angularVelocity;
+				continue;
+			}
+			float predictedAngle = body.rig.rotation + body.rig.angularVelocity * dt;
+			body.rig.velocity += parameters.alpha * (goal - predicted[b]) / dt;
+			body.rig.angularVelocity += parameters.alpha * Mathf.DeltaAngle(predictedAngle, goalAngle) / dt;
 		}
+	}
+
+	/// <summary>
+	/// Where the bodies will be after the given time at their current velocities.
+	/// </summary>
+	private Vector2[] Positions(float time)
+	{
+		var positions = new Vector2[bodies.Count];
+		for (int i = 0; i < bodies.Count; i++)
+		{
+			positions[i] = bodies[i].rig.position + bodies[i].rig.velocity * time;
+		}
+		return positions;
 	}
 
 	private void ApplyDrag()
@@ -269,13 +302,14 @@ public class Deformable : MonoBehaviour
 	/// <summary>
 	/// The angle (radians) of the rotation R that best maps the rest shape q on the current shape p: atan2(Σm q×p, Σm q·p).
 	/// </summary>
-	private float BestRotation(Vector2 center, Vector2 restCenter)
+	private float BestRotation(Vector2[] positions, Vector2 center, Vector2 restCenter)
 	{
 		float cross = 0;
 		float dot = 0;
-		foreach (var body in bodies)
+		for (int i = 0; i < bodies.Count; i++)
 		{
-			Vector2 p = body.rig.position - center;
+			var body = bodies[i];
+			Vector2 p = positions[i] - center;
 			Vector2 q = body.rest - restCenter;
 			cross += body.rig.mass * (q.x * p.y - q.y * p.x);
 			dot += body.rig.mass * Vector2.Dot(q, p);
@@ -299,7 +333,7 @@ public class Deformable : MonoBehaviour
 	/// The 2×n matrix that maps features to goal offsets: β·A + (1 − β)·R, where A is the best linear
 	/// (area preserving) or quadratic fit, and R the best rotation.
 	/// </summary>
-	private float[,] GoalTransformation(Vector2 center, Vector2 restCenter, float angle)
+	private float[,] GoalTransformation(Vector2[] positions, Vector2 center, Vector2 restCenter, float angle)
 	{
 		int n = parameters.quadraticMatch ? 5 : 2;
 		var result = new float[2, n];
@@ -318,10 +352,11 @@ public class Deformable : MonoBehaviour
 
 		var apq = new float[2, n];
 		var aqq = new float[n, n];
-		foreach (var body in bodies)
+		for (int b = 0; b < bodies.Count; b++)
 		{
+			var body = bodies[b];
 			float m = body.rig.mass;
-			Vector2 p = body.rig.position - center;
+			Vector2 p = positions[b] - center;
 			float[] q = Features(body.rest - restCenter);
 			for (int i = 0; i < n; i++)
 			{
