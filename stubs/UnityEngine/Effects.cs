@@ -13,8 +13,6 @@ namespace UnityEngine
         public bool loop { get; set; }
         public bool playOnAwake { get; set; } = true;
         public bool isPlaying => playing && !paused;
-        public bool isPaused => paused;
-        public bool isStopped => !playing;
         public float time { get => playTime; set => playTime = value; }
 
         private readonly EmissionModule emissionModule = new EmissionModule();
