@@ -1,10 +1,211 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.PostProcessing;
+using UnityEngine.UI;
+
 // Build index 1, the gameplay scene that GameScenes.gameplayScenes[0] names; its file name must be "Main".
-// Its objects (GameSetup, the main siphonophore, the gameplay UI ...) come with the new-game work.
+// The area scenes load beside it; it holds the player, the camera, the scene flow and the gameplay UI.
 public static class MainScene
 {
     public const string Path = "Assets/Scenes/Gameplay/Main.unity";
 
+    private static readonly Vector2 screenSize = new Vector2(1920f, 1080f);
+
+    // Objects are made in the order their Awake, OnEnable and Start must run: the camera and the player before
+    // the UI that reads CameraFollow.Instance and MainSiphonophore.Instance.
     public static void Build()
     {
+        CreateCamera();
+        new GameObject("EventSystem", typeof(EventSystem));
+        CreatePlayer();
+        CreateManagers();
+        CreatePlayerEffects();
+        CreateHud();
+        CreateMenuCanvas();
+    }
+
+    // As in the menu: CameraFollow with its deep camera, the transition the loader fades, post-processing
+    // that GraphicsSettings switches to each area's profile.
+    private static void CreateCamera()
+    {
+        GameObject cameraObject = new GameObject("Main Camera");
+        cameraObject.tag = "MainCamera";
+        cameraObject.transform.position = new Vector3(0f, 0f, -10f);
+        cameraObject.AddComponent<Camera>();
+        // Replaced by the area's profile once the area loads (GraphicsSettings.Update).
+        PostProcessingBehaviour postProcessing = cameraObject.AddComponent<PostProcessingBehaviour>();
+        postProcessing.profile = ScriptableObject.CreateInstance<PostProcessingProfile>();
+        CameraFollow cameraFollow = cameraObject.AddComponent<CameraFollow>();
+        TransitionEffect transitionEffect = cameraObject.AddComponent<TransitionEffect>();
+        transitionEffect.material = new Material(Shader.Find("Hidden/TransitionEffect"));
+        cameraObject.AddComponent<GraphicsSettings>();
+
+        GameObject deepCameraObject = new GameObject("Deep Camera");
+        deepCameraObject.transform.SetParent(cameraObject.transform, false);
+        Wire.Set(cameraFollow, "deepCamera", deepCameraObject.AddComponent<Camera>());
+    }
+
+    // Starts with no zooids: GameSetup gives it the chosen head (a new game), SiphoSaveLoader regrows the saved
+    // colony (CONTINUE), and otherwise Growth gives it the area's head. Components in the order their OnEnable
+    // needs: the Deformable from Siphonophore.Awake, MainSiphonophore.Instance, SkillManager for PlayerControls.
+    private static void CreatePlayer()
+    {
+        GameObject playerObject = new GameObject("Player");
+        Siphonophore siphonophore = playerObject.AddComponent<Siphonophore>();
+        siphonophore.stats = SiphonophorePrefabs.CreateStats();
+        Wire.Set(siphonophore, "faction", SiphonophorePrefabs.playerFaction);
+        // The player grows by hand in the build panel; Growth only regrows what its blueprint lost.
+        Growth growth = playerObject.AddComponent<Growth>();
+        growth.regrowBlueprint = true;
+        growth.allowProceduralGrowth = false;
+        playerObject.AddComponent<MainSiphonophore>();
+        playerObject.AddComponent<SkillManager>();
+        playerObject.AddComponent<PlayerControls>();
+        playerObject.AddComponent<SiphoSaveLoader>();
+    }
+
+    // GameSetup is found by GameSceneManager when Main loads; the loader fades each area in; CinematicManager
+    // hides the HUD and locks the controls meanwhile.
+    private static void CreateManagers()
+    {
+        new GameObject("GameSetup", typeof(GameSetup));
+        new GameObject("GameplaySceneLoader", typeof(GameplaySceneLoader));
+        new GameObject("CinematicManager", typeof(CinematicManager));
+    }
+
+    private static void CreatePlayerEffects()
+    {
+        GameObject effectsObject = new GameObject("PlayerEffects");
+        PlayerEffects effects = effectsObject.AddComponent<PlayerEffects>();
+        Wire.Set(effects, "slowMotionFX", CreateSound(effectsObject.transform, "Slow Motion FX", 1f));
+        Wire.Set(effects, "damagedFX", CreateSound(effectsObject.transform, "Damaged FX", 0.3f));
+    }
+
+    private static AudioSource CreateSound(Transform parent, string name, float length)
+    {
+        GameObject soundObject = new GameObject(name);
+        soundObject.transform.SetParent(parent, false);
+        AudioSource source = soundObject.AddComponent<AudioSource>();
+        source.playOnAwake = false;
+        AudioClip clip = new AudioClip();
+        clip.name = name;
+        clip.length = length;
+        source.clip = clip;
+        return source;
+    }
+
+    // The HUD that CinematicManager shows and hides as a whole: nutrition bar, speed, skill bar, energy orb.
+    private static void CreateHud()
+    {
+        GameObject hudObject = CreateCanvas("HUD");
+        Transform hud = hudObject.transform;
+
+        // Bottom left: "nutrition/capacity" over a bar that fills, brighter when full, red past full.
+        GameObject nutritionObject = StartUI.CreateRect("Nutrition", hud, new Vector2(220f, 80f), new Vector2(360f, 40f));
+        Image nutritionBackground = StartUI.AddImage(nutritionObject);
+        nutritionBackground.color = new Color(0f, 0f, 0f, 0.5f);
+        AudioSource gainSound = nutritionObject.AddComponent<AudioSource>();
+        gainSound.playOnAwake = false;
+        AudioClip gainClip = new AudioClip();
+        gainClip.name = "Food Gained";
+        gainClip.length = 0.2f;
+        gainSound.clip = gainClip;
+        NutritionUI nutritionUI = nutritionObject.AddComponent<NutritionUI>();
+        Image nutritionBar = StartUI.AddImage(StartUI.CreateRect("Nutrition Bar", nutritionObject.transform, Vector2.zero, new Vector2(360f, 40f)));
+        nutritionBar.type = Image.Type.Filled;
+        nutritionBar.fillAmount = 0f;
+        nutritionBar.raycastTarget = false;
+        Text nutritionText = StartUI.CreateText("Nutrition Text", nutritionObject.transform, string.Empty, Vector2.zero, new Vector2(360f, 40f));
+        Wire.Set(nutritionUI, "text", nutritionText);
+        Wire.Set(nutritionUI, "image", nutritionBar);
+        Wire.Set(nutritionUI, "normalNutritionColor", new Color(0.3f, 0.8f, 0.4f));
+        Wire.Set(nutritionUI, "fullNutritionColor", new Color(0.6f, 1f, 0.6f));
+        Wire.Set(nutritionUI, "overnutritionColor", new Color(1f, 0.3f, 0.3f));
+        // Each gain chirps higher the fuller the colony is.
+        Wire.Set(nutritionUI, "foodGainPitch", AnimationCurve.Linear(0f, 0.8f, 1f, 1.5f));
+
+        // Above it: movement zooids per unit of mass.
+        GameObject statsObject = StartUI.CreateRect("Stats", hud, new Vector2(220f, 140f), new Vector2(360f, 40f));
+        SiphonophoreStatsUI statsUI = statsObject.AddComponent<SiphonophoreStatsUI>();
+        GameObject sliderObject = StartUI.CreateRect("Speed", statsObject.transform, Vector2.zero, new Vector2(360f, 40f));
+        Slider speedSlider = sliderObject.AddComponent<Slider>();
+        speedSlider.interactable = false;
+        StartUI.CreateText("Label", sliderObject.transform, "Speed", new Vector2(-120f, 0f), new Vector2(120f, 40f));
+        Wire.Set(statsUI, "speedSlider", speedSlider);
+
+        // Bottom centre: one slot per skill binding (SkillUIElement parents its drag ghost to the HUD).
+        GameObject skillBar = StartUI.CreateRect("Skill Bar", hud, new Vector2(960f, 80f), new Vector2(600f, 100f));
+        SkillUIManager skillUIManager = skillBar.AddComponent<SkillUIManager>();
+        Wire.Set(skillUIManager, "skillUI", HudPrefabs.skillSlot);
+
+        // Bottom right: the colony's energy.
+        GameObject energyOrb = StartUI.CreateRect("Energy Orb", hud, new Vector2(1780f, 100f), new Vector2(120f, 120f));
+        StartUI.AddImage(energyOrb).raycastTarget = false;
+
+        GameUIManager gameUIManager = hudObject.AddComponent<GameUIManager>();
+        gameUIManager.skillBar = skillBar;
+        gameUIManager.energyOrb = energyOrb;
+    }
+
+    // The pause menu (RESUME, OPTIONS, QUIT) and what must stay on screen while the HUD is hidden.
+    private static void CreateMenuCanvas()
+    {
+        GameObject canvasObject = CreateCanvas("Menu Canvas");
+        Transform canvas = canvasObject.transform;
+
+        // Active at load: its Awake registers the instance and hides it. Made before the menus, so that its
+        // Escape (cancel) is handled before MenuToggle reads the same key.
+        GameObject rebindObject = StartUI.CreateRect("Rebind Prompt", canvas, new Vector2(960f, 540f), new Vector2(800f, 300f));
+        rebindObject.AddComponent<CanvasGroup>().alpha = 0f;
+        rebindObject.AddComponent<RebindUI>();
+        StartUI.CreateText("Text", rebindObject.transform, string.Empty, Vector2.zero, new Vector2(800f, 300f));
+
+        GameObject centerTextObject = StartUI.CreateRect("Center Text", canvas, new Vector2(960f, 800f), new Vector2(1200f, 100f));
+        centerTextObject.AddComponent<CenterTextUI>();
+        StartUI.CreateText("Text", centerTextObject.transform, string.Empty, Vector2.zero, new Vector2(1200f, 100f));
+
+        // GameplayMenuUI hides "Pause Menu" in its Start; the options page under it is made first, so that it
+        // has started (built its page) before then.
+        GameObject menu = StartUI.CreateRect("Pause Menu", canvas, Vector2.zero, screenSize);
+        ((RectTransform)menu.transform).pivot = Vector2.zero;
+        StartUI.AddImage(menu).color = new Color(0f, 0f, 0f, 0.5f);
+        GameObject optionsObject = StartUI.CreateRect("Options Menu", menu.transform, new Vector2(960f, 600f), new Vector2(400f, 600f));
+        GameObject menuItems = StartUI.CreateRect("Menu Items", menu.transform, new Vector2(960f, 600f), new Vector2(400f, 600f));
+
+        AudioSource sampleSource = optionsObject.AddComponent<AudioSource>();
+        sampleSource.playOnAwake = false;
+        sampleSource.clip = GameAssets.uiSampleClip;
+        OptionsMenuUI optionsMenuUI = optionsObject.AddComponent<OptionsMenuUI>();
+        Wire.Set(optionsMenuUI, "uiElementPrefabs", MenuPrefabs.elementPrefabs);
+        Wire.Set(optionsMenuUI, "targetTransform", menuItems.transform);
+
+        // startActive: it is the bottom of the menu stack in gameplay, and keeps its buttons when shown.
+        GameplayMenuUI gameplayMenuUI = menuItems.AddComponent<GameplayMenuUI>();
+        Wire.Set(gameplayMenuUI, "startActive", true);
+        Wire.Set(gameplayMenuUI, "uiElementPrefabs", MenuPrefabs.elementPrefabs);
+        Wire.Set(gameplayMenuUI, "targetTransform", menuItems.transform);
+        Wire.Set(gameplayMenuUI, "parent", menu);
+        Wire.Set(gameplayMenuUI, "optionsMenuUI", optionsMenuUI);
+        gameplayMenuUI.disableWhenActive = new MonoBehaviour[0];
+
+        // Escape opens and closes the pause menu; it sits outside the menu, which is hidden.
+        MenuToggle menuToggle = new GameObject("Pause Toggle").AddComponent<MenuToggle>();
+        menuToggle.targetMenu = gameplayMenuUI;
+
+        GameObject tooltipObject = StartUI.CreateRect("Tooltip", canvas, Vector2.zero, new Vector2(300f, 100f));
+        CanvasGroup tooltipGroup = tooltipObject.AddComponent<CanvasGroup>();
+        tooltipGroup.alpha = 0f;
+        tooltipGroup.blocksRaycasts = false;
+        tooltipObject.AddComponent<TooltipInstance>();
+        StartUI.CreateText("Text", tooltipObject.transform, string.Empty, Vector2.zero, new Vector2(300f, 100f));
+    }
+
+    private static GameObject CreateCanvas(string name)
+    {
+        GameObject canvasObject = StartUI.CreateRect(name, null, Vector2.zero, screenSize);
+        ((RectTransform)canvasObject.transform).pivot = Vector2.zero;
+        canvasObject.AddComponent<Canvas>();
+        canvasObject.AddComponent<CanvasScaler>();
+        return canvasObject;
     }
 }

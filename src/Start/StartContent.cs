@@ -11,6 +11,8 @@ public static class StartContent
         GameAssets.Register();
         MenuPrefabs.Register();
         ZooidAssets.Register();
+        SiphonophorePrefabs.Register();
+        HudPrefabs.Register();
 
         SceneManager.AddToBuild(MainMenuScene.Path, MainMenuScene.Build);
         SceneManager.AddToBuild(MainScene.Path, MainScene.Build);

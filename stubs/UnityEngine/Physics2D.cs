@@ -102,13 +102,16 @@ namespace UnityEngine
         {
             AddForce(force, mode);
             Vector2 arm = position - worldCenterOfMass;
-            AddTorque(arm.x * force.y - arm.y * force.x, mode);
+            AddPhysicalTorque(arm.x * force.y - arm.y * force.x, mode);
         }
 
-        // Torque in newton-metres; the angular velocity it gives is in degrees a second.
         public void AddTorque(float torque) => AddTorque(torque, ForceMode2D.Force);
 
-        public void AddTorque(float torque, ForceMode2D mode)
+        // As in Unity's 2D physics, a torque given here is in degrees: torque / inertia is the angular acceleration in deg/s².
+        public void AddTorque(float torque, ForceMode2D mode) => AddPhysicalTorque(torque * Mathf.Deg2Rad, mode);
+
+        // A torque in newton-metres, such as a force off the centre gives.
+        private void AddPhysicalTorque(float torque, ForceMode2D mode)
         {
             if (!IsDynamic) return;
             if (mode == ForceMode2D.Impulse) angularVelocity += torque / inertia * Mathf.Rad2Deg;

@@ -160,7 +160,7 @@ namespace UnityPlayer
                 return;
             }
             Text text = go.GetComponent<Text>();
-            if (text != null && text.enabled && text.text.Trim().Length > 0) sb.AppendLine("  " + text.text.Trim().Replace("\n", " / "));
+            if (text != null && text.enabled && text.color.a > 0f && text.text.Trim().Length > 0) sb.AppendLine("  " + text.text.Trim().Replace("\n", " / "));
             Image image = go.GetComponent<Image>();
             if (image != null && image.type == Image.Type.Filled) sb.AppendLine("  " + go.name + ": " + image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture));
             foreach (Transform child in go.transform.children.ToList()) DescribeUI(child.gameObject, sb);

@@ -66,11 +66,12 @@ namespace UnityEngine.UI
         [SerializeField] private Sprite m_Sprite;
         [SerializeField] private float m_FillAmount = 1f;
         [SerializeField] private bool m_PreserveAspect;
+        [SerializeField] private Type m_Type;
 
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
         public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
         public bool preserveAspect { get => m_PreserveAspect; set => m_PreserveAspect = value; }
-        public Type type { get; set; }
+        public Type type { get => m_Type; set => m_Type = value; }
     }
 
     public class Selectable : UIBehaviour

@@ -271,6 +271,9 @@ public class Deformable : MonoBehaviour
 		return positions;
 	}
 
+	/// <summary>
+	/// Water drag on each body's motion and turning (zooids have no angular drag of their own).
+	/// </summary>
 	private void ApplyDrag()
 	{
 		var gameParameters = GameParameters.Instance;
@@ -278,12 +281,16 @@ public class Deformable : MonoBehaviour
 		{
 			Vector2 velocity = body.rig.velocity;
 			float speed = velocity.magnitude;
+			float spin = body.rig.angularVelocity;
 			Vector2 force = -(parameters.drag + parameters.quadraticDrag * speed) * velocity;
+			float torque = -(parameters.drag + parameters.quadraticDrag * Mathf.Abs(spin)) * spin;
 			if (speed < gameParameters.deformableDragVelocityThreshold)
 			{
 				force *= gameParameters.deformableDragUnderVelocityThresholdMultiplier;
+				torque *= gameParameters.deformableDragUnderVelocityThresholdMultiplier;
 			}
 			body.rig.AddForce(force);
+			body.rig.AddTorque(torque);
 		}
 	}
 
