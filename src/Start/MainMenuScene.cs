@@ -15,32 +15,13 @@ public static class MainMenuScene
     // selection at once after Retry.
     public static void Build()
     {
-        CreateCamera();
+        StartContent.CreateMainCamera(GameAssets.mainMenuProfile);
         new GameObject("EventSystem", typeof(EventSystem));
         new GameObject("SteamLoader", typeof(SteamLoader));
         new GameObject("CursorController", typeof(CursorController));
         HeadSelectionController headSelectionController = CreateHeadSelection();
         MainMenuUI mainMenuUI = CreateMenuCanvas(headSelectionController);
         CreateHeadSelectionCanvas(headSelectionController, mainMenuUI);
-    }
-
-    // HeadSelectionController and GetBackFromNewGame find these on Camera.main; GraphicsSettings.Awake needs the profile.
-    private static void CreateCamera()
-    {
-        GameObject cameraObject = new GameObject("Main Camera");
-        cameraObject.tag = "MainCamera";
-        cameraObject.transform.position = new Vector3(0f, 0f, -10f);
-        cameraObject.AddComponent<Camera>();
-        PostProcessingBehaviour postProcessing = cameraObject.AddComponent<PostProcessingBehaviour>();
-        postProcessing.profile = GameAssets.mainMenuProfile;
-        CameraFollow cameraFollow = cameraObject.AddComponent<CameraFollow>();
-        TransitionEffect transitionEffect = cameraObject.AddComponent<TransitionEffect>();
-        transitionEffect.material = new Material(Shader.Find("Hidden/TransitionEffect"));
-        cameraObject.AddComponent<GraphicsSettings>();
-
-        GameObject deepCameraObject = new GameObject("Deep Camera");
-        deepCameraObject.transform.SetParent(cameraObject.transform, false);
-        Wire.Set(cameraFollow, "deepCamera", deepCameraObject.AddComponent<Camera>());
     }
 
     // Lays one entry per head round a circle at the world origin (each with its demo siphonophore) and plays

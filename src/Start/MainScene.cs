@@ -15,34 +15,14 @@ public static class MainScene
     // the UI that reads CameraFollow.Instance and MainSiphonophore.Instance.
     public static void Build()
     {
-        CreateCamera();
+        // The area's profile replaces this one once the area loads (GraphicsSettings.Update).
+        StartContent.CreateMainCamera(ScriptableObject.CreateInstance<PostProcessingProfile>());
         new GameObject("EventSystem", typeof(EventSystem));
         CreatePlayer();
         CreateManagers();
         CreatePlayerEffects();
         CreateHud();
         CreateMenuCanvas();
-    }
-
-    // As in the menu: CameraFollow with its deep camera, the transition the loader fades, post-processing
-    // that GraphicsSettings switches to each area's profile.
-    private static void CreateCamera()
-    {
-        GameObject cameraObject = new GameObject("Main Camera");
-        cameraObject.tag = "MainCamera";
-        cameraObject.transform.position = new Vector3(0f, 0f, -10f);
-        cameraObject.AddComponent<Camera>();
-        // Replaced by the area's profile once the area loads (GraphicsSettings.Update).
-        PostProcessingBehaviour postProcessing = cameraObject.AddComponent<PostProcessingBehaviour>();
-        postProcessing.profile = ScriptableObject.CreateInstance<PostProcessingProfile>();
-        CameraFollow cameraFollow = cameraObject.AddComponent<CameraFollow>();
-        TransitionEffect transitionEffect = cameraObject.AddComponent<TransitionEffect>();
-        transitionEffect.material = new Material(Shader.Find("Hidden/TransitionEffect"));
-        cameraObject.AddComponent<GraphicsSettings>();
-
-        GameObject deepCameraObject = new GameObject("Deep Camera");
-        deepCameraObject.transform.SetParent(cameraObject.transform, false);
-        Wire.Set(cameraFollow, "deepCamera", deepCameraObject.AddComponent<Camera>());
     }
 
     // Starts with no zooids: GameSetup gives it the chosen head (a new game), SiphoSaveLoader regrows the saved

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.PostProcessing;
 using UnityEngine.SceneManagement;
 
 // The start content: what the Unity editor would have saved as scenes, prefabs and assets, created in code.
@@ -17,5 +18,24 @@ public static class StartContent
         SceneManager.AddToBuild(MainMenuScene.Path, MainMenuScene.Build);
         SceneManager.AddToBuild(MainScene.Path, MainScene.Build);
         AreaScenes.Register();
+    }
+
+    // The camera each scene has: HeadSelectionController and GetBackFromNewGame find these on Camera.main, and
+    // GraphicsSettings.Awake needs the profile.
+    public static void CreateMainCamera(PostProcessingProfile profile)
+    {
+        GameObject cameraObject = new GameObject("Main Camera");
+        cameraObject.tag = "MainCamera";
+        cameraObject.transform.position = new Vector3(0f, 0f, -10f);
+        cameraObject.AddComponent<Camera>();
+        cameraObject.AddComponent<PostProcessingBehaviour>().profile = profile;
+        CameraFollow cameraFollow = cameraObject.AddComponent<CameraFollow>();
+        TransitionEffect transitionEffect = cameraObject.AddComponent<TransitionEffect>();
+        transitionEffect.material = new Material(Shader.Find("Hidden/TransitionEffect"));
+        cameraObject.AddComponent<GraphicsSettings>();
+
+        GameObject deepCameraObject = new GameObject("Deep Camera");
+        deepCameraObject.transform.SetParent(cameraObject.transform, false);
+        Wire.Set(cameraFollow, "deepCamera", deepCameraObject.AddComponent<Camera>());
     }
 }
