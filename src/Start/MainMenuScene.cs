@@ -38,10 +38,7 @@ public static class MainMenuScene
     // The menu pages (main, options and its sub-pages, credits) all lay their elements out in "Menu Items".
     private static MainMenuUI CreateMenuCanvas(HeadSelectionController headSelectionController)
     {
-        GameObject canvasObject = StartUI.CreateRect("Menu Canvas", null, Vector2.zero, screenSize);
-        ((RectTransform)canvasObject.transform).pivot = Vector2.zero;
-        canvasObject.AddComponent<Canvas>();
-        canvasObject.AddComponent<CanvasScaler>();
+        GameObject canvasObject = StartUI.CreateCanvas("Menu Canvas");
         Transform canvas = canvasObject.transform;
 
         // Active at load: its Awake registers the instance and hides it. Made before the menus, so that its
@@ -109,10 +106,7 @@ public static class MainMenuScene
     // head when they wake, which exists only once HeadSelectionController has started and NEW GAME opens it.
     private static void CreateHeadSelectionCanvas(HeadSelectionController controller, MainMenuUI mainMenuUI)
     {
-        GameObject canvasObject = StartUI.CreateRect("Head Selection Canvas", null, Vector2.zero, screenSize);
-        ((RectTransform)canvasObject.transform).pivot = Vector2.zero;
-        canvasObject.AddComponent<Canvas>();
-        canvasObject.AddComponent<CanvasScaler>();
+        GameObject canvasObject = StartUI.CreateCanvas("Head Selection Canvas");
         Transform canvas = canvasObject.transform;
         Wire.Set(controller, "uiCanvas", canvasObject);
 

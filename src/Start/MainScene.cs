@@ -77,7 +77,7 @@ public static class MainScene
     // The HUD that CinematicManager shows and hides as a whole: nutrition bar, speed, skill bar, energy orb.
     private static void CreateHud()
     {
-        GameObject hudObject = CreateCanvas("HUD");
+        GameObject hudObject = StartUI.CreateCanvas("HUD");
         Transform hud = hudObject.transform;
 
         // Bottom left: "nutrition/capacity" over a bar that fills, brighter when full, red past full.
@@ -130,7 +130,7 @@ public static class MainScene
     // The pause menu (RESUME, OPTIONS, QUIT) and what must stay on screen while the HUD is hidden.
     private static void CreateMenuCanvas()
     {
-        GameObject canvasObject = CreateCanvas("Menu Canvas");
+        GameObject canvasObject = StartUI.CreateCanvas("Menu Canvas");
         Transform canvas = canvasObject.transform;
 
         // Active at load: its Awake registers the instance and hides it. Made before the menus, so that its
@@ -178,14 +178,5 @@ public static class MainScene
         tooltipGroup.blocksRaycasts = false;
         tooltipObject.AddComponent<TooltipInstance>();
         StartUI.CreateText("Text", tooltipObject.transform, string.Empty, Vector2.zero, new Vector2(300f, 100f));
-    }
-
-    private static GameObject CreateCanvas(string name)
-    {
-        GameObject canvasObject = StartUI.CreateRect(name, null, Vector2.zero, screenSize);
-        ((RectTransform)canvasObject.transform).pivot = Vector2.zero;
-        canvasObject.AddComponent<Canvas>();
-        canvasObject.AddComponent<CanvasScaler>();
-        return canvasObject;
     }
 }

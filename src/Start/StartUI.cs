@@ -51,4 +51,14 @@ public static class StartUI
         CreateText("Text", buttonObject.transform, label, Vector2.zero, size);
         return button;
     }
+
+    // A screen-space canvas over the whole 1920×1080 screen, (0, 0) at the bottom left.
+    public static GameObject CreateCanvas(string name)
+    {
+        GameObject canvasObject = CreateRect(name, null, Vector2.zero, new Vector2(1920f, 1080f));
+        ((RectTransform)canvasObject.transform).pivot = Vector2.zero;
+        canvasObject.AddComponent<Canvas>();
+        canvasObject.AddComponent<CanvasScaler>();
+        return canvasObject;
+    }
 }
