@@ -19,9 +19,8 @@ public static class HudPrefabs
     private static SkillUIElement CreateSkillSlot()
     {
         GameObject slotObject = StartUI.CreateRect("Skill Slot", null, Vector2.zero, slotSize);
-        Image background = StartUI.AddImage(slotObject);
-        Button button = slotObject.AddComponent<Button>();
-        button.targetGraphic = background;
+        Button button = StartUI.AddButton(slotObject);
+        Image background = (Image)button.targetGraphic;
         SkillUIElement slot = slotObject.AddComponent<SkillUIElement>();
         button.onClick.AddPersistentCall(slot, "OnClick", false);
 

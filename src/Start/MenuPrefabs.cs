@@ -51,9 +51,7 @@ public static class MenuPrefabs
     private static EnumUI CreateEnumUI()
     {
         GameObject enumObject = StartUI.CreateRect("EnumUI", null, Vector2.zero, elementSize);
-        Image background = StartUI.AddImage(enumObject);
-        Button button = enumObject.AddComponent<Button>();
-        button.targetGraphic = background;
+        Button button = StartUI.AddButton(enumObject);
         EnumUI enumUI = enumObject.AddComponent<EnumUI>();
         Wire.Set(enumUI, "labelText", StartUI.CreateText("Label", enumObject.transform, string.Empty, new Vector2(-100f, 0f), new Vector2(200f, 50f)));
         Wire.Set(enumUI, "valueText", StartUI.CreateText("Value", enumObject.transform, string.Empty, new Vector2(100f, 0f), new Vector2(200f, 50f)));
@@ -64,9 +62,7 @@ public static class MenuPrefabs
     private static RebindOptionUI CreateRebindOption()
     {
         GameObject optionObject = StartUI.CreateRect("RebindOption", null, Vector2.zero, elementSize);
-        Image background = StartUI.AddImage(optionObject);
-        Button button = optionObject.AddComponent<Button>();
-        button.targetGraphic = background;
+        Button button = StartUI.AddButton(optionObject);
         RebindOptionUI option = optionObject.AddComponent<RebindOptionUI>();
         Wire.Set(option, "bindingName", StartUI.CreateText("Name", optionObject.transform, string.Empty, new Vector2(-100f, 0f), new Vector2(200f, 50f)));
         Wire.Set(option, "currentKeyText", StartUI.CreateText("Key", optionObject.transform, string.Empty, new Vector2(100f, 0f), new Vector2(200f, 50f)));

@@ -42,12 +42,19 @@ public static class StartUI
         return image;
     }
 
-    public static Button CreateButton(string name, Transform parent, string label, Vector2 position, Vector2 size)
+    // A Button tinting a blank Image on the same object.
+    public static Button AddButton(GameObject buttonObject)
     {
-        GameObject buttonObject = CreateRect(name, parent, position, size);
         Image image = AddImage(buttonObject);
         Button button = buttonObject.AddComponent<Button>();
         button.targetGraphic = image;
+        return button;
+    }
+
+    public static Button CreateButton(string name, Transform parent, string label, Vector2 position, Vector2 size)
+    {
+        GameObject buttonObject = CreateRect(name, parent, position, size);
+        Button button = AddButton(buttonObject);
         CreateText("Text", buttonObject.transform, label, Vector2.zero, size);
         return button;
     }
