@@ -31,10 +31,10 @@ public static class GameAssets
         parameters.versionStampShort = "v1.0";
         parameters.versionStamp = "Siphonophore v1.0";
 
-        // A zooid costs a tenth more for each zooid the colony has past its fifth.
-        parameters.zooidCostIncreaseForEachZooidSeparately = false;
-        parameters.zooidCostMinZooidCountBeforeRising = 5;
-        parameters.zooidCostIncreasePerZooid = 0.1f;
+        // A zooid costs 35% of its base cost more for each zooid of its kind that the colony has grown.
+        parameters.zooidCostIncreaseForEachZooidSeparately = true;
+        parameters.zooidCostMinZooidCountBeforeRising = 0;
+        parameters.zooidCostIncreasePerZooid = 0.35f;
 
         // Below 1 unit a second the water drag on a colony is a quarter as strong, so it glides to rest.
         parameters.deformableDragVelocityThreshold = 1f;
@@ -42,14 +42,14 @@ public static class GameAssets
 
         // A zooid that eats swells by a quarter and shrinks back within a quarter second.
         parameters.foodConsumeScaleCurve = new AnimationCurve(new Keyframe(0f, 1.25f), new Keyframe(0.25f, 1f));
-        parameters.invisibleBuffs = new Buff[0];
 
         AudioClip invalidActionClip = new AudioClip();
         invalidActionClip.name = "Invalid Action";
         invalidActionClip.length = 0.25f;
         parameters.uiSoundInvalidAction = invalidActionClip;
 
-        // The prefabs (food, effects, connector, despawner, build arrow) are set by ZooidAssets.
+        // The prefabs (food, effects, connector, despawner, build arrow) are set by ZooidAssets, the invisible
+        // buffs by SkillAssets.
         return parameters;
     }
 

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.Audio;
 using UnityEngine.EventSystems;
 using UnityEngine.PostProcessing;
 using UnityEngine.UI;
@@ -23,6 +24,7 @@ public static class MainScene
         CreatePlayerEffects();
         CreateHud();
         CreateMenuCanvas();
+        CreateBuildBackdrop();
     }
 
     // Starts with no zooids: GameSetup gives it the chosen head (a new game), SiphoSaveLoader regrows the saved
@@ -42,6 +44,7 @@ public static class MainScene
         playerObject.AddComponent<SkillManager>();
         playerObject.AddComponent<PlayerControls>();
         playerObject.AddComponent<SiphoSaveLoader>();
+        playerObject.AddComponent<SiphonophoreAutoBuff>().autoBuffs = new[] { SkillAssets.autoBuff };
     }
 
     // GameSetup is found by GameSceneManager when Main loads; the loader fades each area in; CinematicManager
@@ -67,11 +70,16 @@ public static class MainScene
         soundObject.transform.SetParent(parent, false);
         AudioSource source = soundObject.AddComponent<AudioSource>();
         source.playOnAwake = false;
+        source.clip = CreateClip(name, length);
+        return source;
+    }
+
+    private static AudioClip CreateClip(string name, float length)
+    {
         AudioClip clip = new AudioClip();
         clip.name = name;
         clip.length = length;
-        source.clip = clip;
-        return source;
+        return clip;
     }
 
     // The HUD that CinematicManager shows and hides as a whole: nutrition bar, speed, skill bar, energy orb.
@@ -122,9 +130,89 @@ public static class MainScene
         GameObject energyOrb = StartUI.CreateRect("Energy Orb", hud, new Vector2(1780f, 100f), new Vector2(120f, 120f));
         StartUI.AddImage(energyOrb).raycastTarget = false;
 
+        // Each zooid's picture over it, and the ghosts of lost blueprint zooids while the build panel is out.
+        GameObject overlays = StartUI.CreateRect("Zooid Overlays", hud, Vector2.zero, Vector2.zero);
+        overlays.AddComponent<ZooidOverlayController>().overlayPrefab = HudPrefabs.zooidOverlay;
+        GameObject regrowGhosts = StartUI.CreateRect("Regrow Ghosts", hud, Vector2.zero, Vector2.zero);
+        regrowGhosts.AddComponent<ZooidRegrowUIController>().prefab = HudPrefabs.regrowGhost;
+
+        CreateBuildUI(hudObject);
+
         GameUIManager gameUIManager = hudObject.AddComponent<GameUIManager>();
         gameUIManager.skillBar = skillBar;
         gameUIManager.energyOrb = energyOrb;
+    }
+
+    // Build mode: the Grow button (and Space) slide the build panel in from the left, pause the game and muffle
+    // the sound. The panel lists the zooids of the head's inventory by type, puts a button over each grown zooid,
+    // and a left drag beside it pans the camera. The button stays outside the panel, so that it can open it.
+    private static void CreateBuildUI(GameObject hudObject)
+    {
+        AudioSource buildSounds = hudObject.AddComponent<AudioSource>();
+        buildSounds.playOnAwake = false;
+        BuildUITransition transition = hudObject.AddComponent<BuildUITransition>();
+        transition.lerpDuration = 0.4f;
+        transition.lerpCurve = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
+        transition.regularSnapshot = CreateSnapshot("Regular");
+        transition.growthSnapshot = CreateSnapshot("Growth");
+        transition.growthEnterClip = CreateClip("Growth Enter", 0.5f);
+        transition.growthLeaveClip = CreateClip("Growth Leave", 0.5f);
+
+        // The panel's pivot sits at the left middle of the screen: in, it covers the left edge; out, it is
+        // its width further left. Made inactive, as BuildUITransition keeps it outside build mode.
+        GameObject anchor = StartUI.CreateRect("Build Panel Anchor", hudObject.transform, new Vector2(0f, 540f), Vector2.zero);
+        GameObject panel = StartUI.CreateRect("Build Panel", anchor.transform, Vector2.zero, new Vector2(320f, 1080f));
+        panel.SetActive(false);
+        RectTransform panelRect = (RectTransform)panel.transform;
+        panelRect.pivot = new Vector2(0f, 0.5f);
+        transition.panels = new[] { panelRect };
+        StartUI.AddImage(panel).color = new Color(0f, 0.05f, 0.1f, 0.8f);
+
+        GameObject sidebar = StartUI.CreateRect("Sidebar", panel.transform, new Vector2(160f, 20f), new Vector2(300f, 1040f));
+        GridLayoutGroup sidebarLayout = sidebar.AddComponent<GridLayoutGroup>();
+        sidebarLayout.cellSize = new Vector2(300f, 260f);
+        sidebarLayout.constraint = GridLayoutGroup.Constraint.FixedColumnCount;
+        sidebarLayout.constraintCount = 1;
+        Button saveButton = StartUI.CreateButton("Save Blueprint", panel.transform, "Save Blueprint", new Vector2(160f, -520f), new Vector2(300f, 40f));
+
+        BuildUIManager buildUIManager = panel.AddComponent<BuildUIManager>();
+        buildUIManager.buildElementCollection = HudPrefabs.buildElementCollection;
+        buildUIManager.buildElement = HudPrefabs.buildElement;
+        buildUIManager.sidebarLayout = sidebar.transform;
+        buildUIManager.blueprintSaveButton = saveButton;
+        Wire.Set(buildUIManager, "ungrowButtonPrefab", HudPrefabs.zooidButton);
+        panel.AddComponent<GrowingCameraManager>();
+
+        Button growButton = StartUI.CreateButton("Grow Button", hudObject.transform, "Grow", new Vector2(1780f, 240f), new Vector2(160f, 60f));
+        Image outline = StartUI.AddImage(StartUI.CreateRect("Outline", growButton.transform, Vector2.zero, new Vector2(170f, 70f)));
+        outline.color = new Color(1f, 1f, 1f, 0.2f);
+        outline.raycastTarget = false;
+        ToggleGrowButtonUI toggleGrowButton = growButton.gameObject.AddComponent<ToggleGrowButtonUI>();
+        Wire.Set(toggleGrowButton, "text", growButton.GetComponentInChildren<Text>());
+        Wire.Set(toggleGrowButton, "outline", outline);
+    }
+
+    private static AudioMixerSnapshot CreateSnapshot(string name)
+    {
+        AudioMixerSnapshot snapshot = new AudioMixerSnapshot();
+        snapshot.name = name;
+        snapshot.audioMixer = GameAssets.gameParameters.audioMixer;
+        return snapshot;
+    }
+
+    // The dark water behind the colony in build mode: BackgroundUI keeps it on the player and shows it while
+    // the build panel is out.
+    private static void CreateBuildBackdrop()
+    {
+        GameObject backdrop = new GameObject("Build Backdrop");
+        GameObject graphics = new GameObject("Graphics");
+        graphics.transform.SetParent(backdrop.transform, false);
+        graphics.transform.localScale = new Vector3(60f, 60f, 1f);
+        SpriteRenderer renderer = graphics.AddComponent<SpriteRenderer>();
+        renderer.sprite = StartUI.blankSprite;
+        renderer.color = new Color(0f, 0.05f, 0.1f, 0.6f);
+        renderer.sortingOrder = -100;
+        backdrop.AddComponent<BackgroundUI>();
     }
 
     // The pause menu (RESUME, OPTIONS, QUIT) and what must stay on screen while the HUD is hidden.

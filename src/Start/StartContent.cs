@@ -15,6 +15,10 @@ public static class StartContent
         SiphonophorePrefabs.Register();
         HudPrefabs.Register();
 
+        // The project's Script Execution Order: a placement in progress takes Escape (and blanks the input)
+        // before the pause menu's toggle reads it.
+        PlayerLoop.executionOrder[typeof(BuildElementUI)] = -100;
+
         SceneManager.AddToBuild(MainMenuScene.Path, MainMenuScene.Build);
         SceneManager.AddToBuild(MainScene.Path, MainScene.Build);
         AreaScenes.Register();

@@ -14,7 +14,6 @@ public static class ZooidAssets
     // Every zooid prefab under Resources "Zooids", in the order they were registered (the roster's order).
     public static List<Zooid> allZooids = new List<Zooid>();
 
-    public static Skill burstSkill;
     public static Consumable foodSingle;
     public static Consumable foodTriple;
     public static GridSpawner despawner;
@@ -27,9 +26,7 @@ public static class ZooidAssets
     {
         RegisterLayers();
         EffectAssets.Register();
-
-        burstSkill = CreateBurstSkill();
-        Resources.Register("Skills/Burst", burstSkill);
+        SkillAssets.Register();
 
         // Sea first: it is the breed unlocked from the start, and head selection opens on the first head.
         CreateSeaBreed();
@@ -57,21 +54,8 @@ public static class ZooidAssets
 
         // Shots fly through food: Projectile skips ignored layer pairs and food ("arms") alike.
         Physics2D.IgnoreLayerCollision(GameLayers.ProjectileLayer, GameLayers.FoodLayer);
-    }
-
-    // Every Mover provides this skill (SkillManager groups providers by it): movement force ×3 for 0.35 s.
-    private static Skill CreateBurstSkill()
-    {
-        Skill skill = ScriptableObject.CreateInstance<Skill>();
-        skill.name = "Burst";
-        skill.skillName = "Burst";
-        skill.skillID = "burst";
-        skill.description = "Every swimming zooid pushes three times as hard for a moment.";
-        skill.icon = StartUI.blankSprite;
-        skill.coolDown = 3f;
-        skill.energyCost = 20;
-        skill.skillType = Skill.SkillType.Movement;
-        return skill;
+        // An eater's mouth (a trigger on Ignore Raycast, which shots skip too) senses food, not zooids.
+        Physics2D.IgnoreLayerCollision(GameLayers.IgnoreRaycastLayer, GameLayers.ZooidLayer);
     }
 
     private static void CreateSeaBreed()
@@ -84,9 +68,19 @@ public static class ZooidAssets
             "A swimming bell that pulses the colony forward."));
         Zooid utility = CreateUtility(CreateInfo("sea_utility", breed, color, 4, "Gastrozooid", "Gastrozooidea marina",
             "A feeding polyp. It draws food in and stores nutrition."));
+        Zooid shell = CreateUtility(CreateInfo("sea_shell", breed, color, 6, "Shell Bract", "Bractea testacea",
+            "A hard bract. Its skill grows shells on it and its neighbours."), false);
+        ShellGrower shellGrower = shell.gameObject.AddComponent<ShellGrower>();
+        shellGrower.skill = SkillAssets.shellSkill;
+        shellGrower.shellPrefab = SkillAssets.shell;
+        Zooid healer = CreateUtility(CreateInfo("sea_healer", breed, color, 6, "Palpon", "Palpo medicus",
+            "A tending polyp. Its skill spends nutrition to heal the colony."), false);
+        Healer healing = healer.gameObject.AddComponent<Healer>();
+        healing.skill = SkillAssets.healSkill;
+        healing.healAmount = 4;
         Zooid head = CreateHead(CreateInfo("sea_head", breed, color, 10, "Pneumatophore", "Physalia physalis",
-            "The float of a colony of the open sea. Calm, steady and easy to grow."), structure, movement, utility);
-        AddBreed(breed, head, structure, movement, utility);
+            "The float of a colony of the open sea. Calm, steady and easy to grow."), structure, movement, utility, shell, healer);
+        AddBreed(breed, head, structure, movement, utility, shell, healer);
     }
 
     private static void CreateAlienBreed()
@@ -126,7 +120,7 @@ public static class ZooidAssets
         Zooid structure = CreateStructure(CreateInfo("bone_structure", breed, color, 3, "Vertebra", "Osseus vertebra",
             "A hard vertebra. Other zooids grow on it."));
         Zooid movement = CreateMovement(CreateInfo("bone_movement", breed, color, 5, "Rib Oar", "Osseus remus",
-            "A curved rib that sculls the colony forward."));
+            "A curved rib that sculls the colony forward."), true);
         Zooid utility = CreateUtility(CreateInfo("bone_utility", breed, color, 4, "Jaw", "Osseus maxilla",
             "A grinding jaw. It pulls food in and stores nutrition."));
         Zooid head = CreateHead(CreateInfo("bone_head", breed, color, 10, "Skull", "Osseus cranium",
@@ -134,13 +128,15 @@ public static class ZooidAssets
         AddBreed(breed, head, structure, movement, utility);
     }
 
-    private static void AddBreed(ZooidInfo.ZooidBreed breed, Zooid head, Zooid structure, Zooid movement, Zooid utility)
+    private static void AddBreed(ZooidInfo.ZooidBreed breed, Zooid head, Zooid structure, Zooid movement, Zooid utility, params Zooid[] others)
     {
         heads[breed] = head;
         structureZooids[breed] = structure;
         movementZooids[breed] = movement;
         utilityZooids[breed] = utility;
-        foreach (Zooid zooid in new Zooid[] { head, structure, movement, utility })
+        List<Zooid> zooids = new List<Zooid> { head, structure, movement, utility };
+        zooids.AddRange(others);
+        foreach (Zooid zooid in zooids)
         {
             allZooids.Add(zooid);
             Resources.Register("Zooids/" + breed + "/" + zooid.info.UIName, zooid.gameObject);
@@ -169,7 +165,7 @@ public static class ZooidAssets
         Zooid head = CreateZooid(info, ZooidType.Head, headRadius, CreateStats(10f, 0.25f, 0.05f, 0f, 50f, 5f));
         Inventory inventory = head.gameObject.AddComponent<Inventory>();
         inventory.availableZooids = new List<Zooid>(startingZooids);
-        AddMover(head);
+        AddMover(head, true);
         return head;
     }
 
@@ -179,26 +175,57 @@ public static class ZooidAssets
         return CreateZooid(info, ZooidType.Structure, zooidRadius, CreateStats(6f, 0f, 0f, 0f, 10f, 1f));
     }
 
-    // Movement: twice the head's swimming force, with a stroke burst.
-    private static Zooid CreateMovement(ZooidInfo info)
+    // Movement: twice the head's swimming force, with a stroke burst. Its body waves as it pushes; the Bone
+    // breed's rib oars instead row with a limb on each side.
+    private static Zooid CreateMovement(ZooidInfo info, bool boneLimbs = false)
     {
         Zooid zooid = CreateZooid(info, ZooidType.Movement, zooidRadius, CreateStats(4f, 0.5f, 0.1f, 0f, 10f, 1f));
-        AddMover(zooid);
+        AddMover(zooid, !boneLimbs);
+        if (boneLimbs)
+        {
+            MoverGraphicsBone limbs = zooid.gameObject.AddComponent<MoverGraphicsBone>();
+            Wire.Set(limbs, "animatorRight", AddLimb(zooid.gameObject, "Limb Right", -0.4f));
+            Wire.Set(limbs, "animatorLeft", AddLimb(zooid.gameObject, "Limb Left", 0.4f));
+        }
         return zooid;
     }
 
-    // Utility: an Eater that pulls food within twice its magnet radius.
-    private static Zooid CreateUtility(ZooidInfo info)
+    private static Animator AddLimb(GameObject owner, string name, float side)
     {
-        Zooid zooid = CreateZooid(info, ZooidType.Utility, zooidRadius, CreateStats(4f, 0f, 0f, 2f, 10f, 1f));
-        zooid.gameObject.AddComponent<Eater>();
+        GameObject limb = new GameObject(name);
+        limb.transform.SetParent(owner.transform, false);
+        limb.transform.localPosition = new Vector3(0f, side, 0f);
+        limb.AddComponent<SpriteRenderer>().sprite = StartUI.blankSprite;
+        return limb.AddComponent<Animator>();
+    }
+
+    // Utility: by default an Eater that pulls food within twice its magnet radius, its mouth (a child trigger)
+    // turning toward the food it senses.
+    private static Zooid CreateUtility(ZooidInfo info, bool eats = true)
+    {
+        Zooid zooid = CreateZooid(info, ZooidType.Utility, zooidRadius, CreateStats(4f, 0f, 0f, eats ? 2f : 0f, 10f, 1f));
+        if (eats)
+        {
+            zooid.gameObject.AddComponent<Eater>();
+            GameObject mouth = new GameObject("Mouth");
+            mouth.layer = GameLayers.IgnoreRaycastLayer;
+            mouth.transform.SetParent(zooid.transform, false);
+            CircleCollider2D sense = mouth.AddComponent<CircleCollider2D>();
+            sense.isTrigger = true;
+            sense.radius = 1.5f;
+            Wire.Set(mouth.AddComponent<EaterGraphic>(), "shouldLookAtFood", true);
+        }
         return zooid;
     }
 
-    private static void AddMover(Zooid zooid)
+    private static void AddMover(Zooid zooid, bool waves)
     {
         Mover mover = zooid.gameObject.AddComponent<Mover>();
-        mover.burstSkill = burstSkill;
+        mover.burstSkill = SkillAssets.burstSkill;
+        if (waves)
+        {
+            zooid.gameObject.AddComponent<MoverGraphics>().canWave = zooid.zooidType == ZooidType.Movement;
+        }
     }
 
     // Layer 15; Zooid, Rigidbody2D, CircleCollider2D and ZooidGraphics in that order; a child "Graphics" with the sprite.

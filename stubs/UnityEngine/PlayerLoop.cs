@@ -16,6 +16,8 @@ namespace UnityEngine
         private static bool registered;
         private static float fixedAccumulator;
         private static readonly HashSet<Component> started = new HashSet<Component>();
+        // The project's Script Execution Order: scripts with a lower number get each message first (0 by default).
+        internal static readonly Dictionary<Type, int> executionOrder = new Dictionary<Type, int>();
 
         // Starts the game as the player does: registration once, then the first scene and the start-up methods.
         internal static void Boot(params Assembly[] gameAssemblies)
@@ -93,7 +95,7 @@ namespace UnityEngine
                     if (c is MonoBehaviour b && !c.destroyed && Engine.HasAwoken(c)) result.Add(b);
                 }
             }
-            return result;
+            return result.OrderBy(b => executionOrder.TryGetValue(b.GetType(), out int order) ? order : 0).ToList();
         }
 
         private static void Send(string message, object argument = null)
@@ -155,6 +157,7 @@ namespace UnityEngine
             ResumeCoroutines(IsDueAfterUpdate);
             Animators.Advance();
             Send("LateUpdate");
+            UI.GridLayoutGroup.ArrangeAll();
             RunOnGUI();
             ResumeCoroutines(w => w is WaitForEndOfFrame);
             AdvanceParticles(scaledDelta);

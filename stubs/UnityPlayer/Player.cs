@@ -151,7 +151,9 @@ namespace UnityPlayer
                 string state = selectable is Toggle toggle ? (toggle.isOn ? "[x] " : "[ ] ") : "";
                 string[] texts = go.GetComponentsInChildren<Text>().Select(t => t.text.Trim()).Where(t => t.Length > 0).ToArray();
                 string more = texts.Length > 1 ? " " + string.Join(" ", texts.Skip(1)) : "";
-                sb.AppendLine("  " + state + "[" + Label(go) + "]" + more + (selectable.interactable ? "" : " (disabled)"));
+                string fills = string.Concat(go.GetComponentsInChildren<Image>().Where(i => i.gameObject != go && i.type == Image.Type.Filled)
+                    .Select(i => " " + i.name + ": " + i.fillAmount.ToString("0.00", CultureInfo.InvariantCulture)));
+                sb.AppendLine("  " + state + "[" + Label(go) + "]" + more + fills + (selectable.interactable ? "" : " (disabled)"));
                 return;
             }
             if (selectable is Slider slider)

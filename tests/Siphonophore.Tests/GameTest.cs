@@ -38,6 +38,14 @@ namespace SiphoTests
             PlayerLoop.Boot(typeof(MainMenuUI).Assembly);
         }
 
+        // A new run with the first breed's head, its area faded in.
+        protected static Siphonophore StartRun()
+        {
+            Boot();
+            Play("frames 3\nclick NEW GAME\nframes 2\ntap Return\nframes 240");
+            return MainSiphonophore.Instance;
+        }
+
         // Plays player commands (one a line) and returns what the player printed.
         protected static string Play(string commands)
         {

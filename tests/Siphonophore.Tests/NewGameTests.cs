@@ -11,13 +11,6 @@ namespace SiphoTests
     // A run started from the main menu, through the start content's scenes.
     public class NewGameTests : GameTest
     {
-        private static Siphonophore StartRun()
-        {
-            Boot();
-            Play("frames 3\nclick NEW GAME\nframes 2\ntap Return\nframes 240");
-            return MainSiphonophore.Instance;
-        }
-
         [Fact]
         public void NewGameStartsWithTheChosenHeadAndItsBreedsInventory()
         {

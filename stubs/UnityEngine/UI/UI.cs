@@ -191,6 +191,29 @@ namespace UnityEngine.UI
         public Vector2 spacing { get; set; }
         public Constraint constraint { get; set; }
         public int constraintCount { get; set; } = 2;
+
+        // The layout pass before drawing: each grid puts its active children in cells of cellSize, a row at a
+        // time from its top left, and sizes them to the cell.
+        internal static void ArrangeAll()
+        {
+            foreach (GridLayoutGroup grid in Object.FindObjectsOfType<GridLayoutGroup>().Where(g => g.isActiveAndEnabled)) grid.Arrange();
+        }
+
+        private void Arrange()
+        {
+            Rect area = ((RectTransform)transform).rect;
+            List<RectTransform> cells = transform.children.OfType<RectTransform>().Where(c => c.gameObject.activeSelf).ToList();
+            int columns = constraint == Constraint.FixedColumnCount ? constraintCount
+                : constraint == Constraint.FixedRowCount ? Mathf.CeilToInt(cells.Count / (float)constraintCount)
+                : Mathf.Max(1, Mathf.FloorToInt((area.width + spacing.x) / (cellSize.x + spacing.x)));
+            for (int i = 0; i < cells.Count; i++)
+            {
+                int column = i % Mathf.Max(1, columns), row = i / Mathf.Max(1, columns);
+                cells[i].sizeDelta = cellSize;
+                cells[i].anchoredPosition = new Vector2(area.xMin + column * (cellSize.x + spacing.x) + cellSize.x * cells[i].pivot.x,
+                    area.yMax - row * (cellSize.y + spacing.y) - cellSize.y * (1f - cells[i].pivot.y));
+            }
+        }
     }
 
     public static class LayoutRebuilder

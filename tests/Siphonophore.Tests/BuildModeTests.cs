@@ -1,0 +1,156 @@
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Breed = ZooidInfo.ZooidBreed;
+
+namespace SiphoTests
+{
+    // The build panel, from the player's keys and mouse: growing, ungrowing, moving and regrowing zooids.
+    public class BuildModeTests : GameTest
+    {
+        // A run whose player has eaten `meals` pieces of triple food, in build mode.
+        private static Siphonophore BuildModeAfterMeals(int meals)
+        {
+            Siphonophore player = StartRun();
+            for (int i = 0; i < meals; i++)
+            {
+                GameParameters.Instance.foodPrefabTriple.Create(player.Head.transform.position + new Vector3(0.8f, 0f, 0f), Quaternion.identity);
+                Play("frames 10");
+            }
+            Play("tap Space\nframes 40");
+            return player;
+        }
+
+        // The player's mouse over a world point.
+        private static string MouseOver(Vector3 world)
+        {
+            Vector3 screen = Camera.main.WorldToScreenPoint(world);
+            return string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", screen.x, screen.y);
+        }
+
+        // Picks the first affordable element of a type by its key and clicks at a point beside the head.
+        private static void Grow(Siphonophore player, string typeKey, Vector2 besideHead)
+        {
+            Play("tap " + typeKey + "\nframes 2\n" + MouseOver(player.Head.transform.position + (Vector3)besideHead) + "\nframes 3\ntap Mouse0\nframes 3");
+        }
+
+        private static BuildElementUI Element(Zooid prefab) => Object.FindObjectsOfType<BuildElementUI>().Single(e => e.ZooidPrefab == prefab);
+
+        [Fact]
+        public void GrowingPaysTheCostAttachesTheZooidAndRaisesTheNextCost()
+        {
+            Siphonophore player = BuildModeAfterMeals(3);
+            Assert.True(BuildUITransition.InBuildMode);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.True(File.Exists(Path.Combine(dataPath, "dat1.sav")));
+            Text cost = Element(ZooidAssets.structureZooids[Breed.Sea]).costText;
+            Assert.Equal("3", cost.text);
+
+            Grow(player, "Alpha1", new Vector2(1.1f, 0f));
+
+            Assert.Equal(6, player.Nutrition);
+            Zooid stem = player.zooids[1];
+            Assert.Equal(ZooidAssets.structureZooids[Breed.Sea].info, stem.info);
+            Assert.Contains(player.Head, stem.neighbors);
+            Assert.Equal("4", cost.text);
+
+            // A second stem leaves 2: the movement zooid (5) is refused, nothing grows and nothing is paid.
+            Grow(player, "Alpha1", new Vector2(2.2f, 0f));
+            Assert.Equal(2, player.Nutrition);
+            BuildElementUI movement = Element(ZooidAssets.movementZooids[Breed.Sea]);
+            Vector3 elementCentre = movement.transform.position;
+            Play(string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}\ntap Mouse0\nframes 3", elementCentre.x, elementCentre.y));
+            Assert.Same(movement, BuildUIManager.ActiveUIElement);
+            Play(MouseOver(player.Head.transform.position + new Vector3(0f, 1.1f, 0f)) + "\nframes 3\ntap Mouse0\nframes 3");
+            Assert.Equal(3, player.zooids.Count);
+            Assert.Equal(2, player.Nutrition);
+
+            Play("tap Space\nframes 40");
+            Assert.False(BuildUITransition.InBuildMode);
+            Assert.Equal(1f, Time.timeScale);
+        }
+
+        [Fact]
+        public void ShiftClickUngrowsAZooidWithItsDependantsForNutrition()
+        {
+            Siphonophore player = BuildModeAfterMeals(3);
+            Grow(player, "Alpha1", new Vector2(1.1f, 0f));
+            Grow(player, "Alpha1", new Vector2(2.2f, 0f));
+            Zooid stem = player.zooids[1];
+
+            Play(MouseOver(stem.transform.position) + "\nframes 2\nhold LeftShift\ntap Mouse0\nframes 60\nrelease LeftShift");
+
+            // Both are refunded at what they cost (3 and 4).
+            Assert.Single(player.zooids);
+            Assert.Equal(9, player.Nutrition);
+            Assert.Single(player.growth.Blueprint.entries);
+        }
+
+        [Fact]
+        public void DraggingAZooidMovesItsDependantsAndKeepsTheColonyJoined()
+        {
+            Siphonophore player = BuildModeAfterMeals(3);
+            Grow(player, "Alpha1", new Vector2(1.1f, 0f));
+            Grow(player, "Alpha1", new Vector2(2.2f, 0f));
+            Zooid head = player.Head, stem = player.zooids[1], tip = player.zooids[2];
+
+            Play(MouseOver(stem.transform.position) + "\nhold Mouse0\nframes 2\n"
+                + MouseOver(head.transform.position + new Vector3(0f, 1.1f, 0f)) + "\nframes 20\nrelease Mouse0\nframes 3");
+
+            Assert.True(stem.transform.position.y - head.transform.position.y > 0.9f);
+            Assert.True(tip.transform.position.y - head.transform.position.y > 1.9f);
+            Assert.Contains(head, stem.neighbors);
+            Assert.Contains(stem, tip.neighbors);
+            List<Zooid> cutOff = new List<Zooid>();
+            player.connections.GetDisconnectedNodes(head, cutOff);
+            Assert.Empty(cutOff);
+            Assert.True(stem.CircleCollider.enabled);
+        }
+
+        [Fact]
+        public void ALostBlueprintZooidShowsAsAGhostAndRegrowsWithNutrition()
+        {
+            Siphonophore player = BuildModeAfterMeals(3);
+            Grow(player, "Alpha1", new Vector2(1.1f, 0f));
+            Play("tap Escape\nframes 2\ntap Space\nframes 40");
+            Zooid stem = player.zooids[1];
+            stem.Damage(100);
+            Play("frames 2");
+            Assert.Single(player.zooids);
+
+            Play("tap Space\nframes 40");
+            ZooidRegrowUIElement ghost = Object.FindObjectsOfType<ZooidRegrowUIElement>().Single(g => g.gameObject.activeInHierarchy);
+            Assert.Same(stem.info.UIImage, ghost.image.sprite);
+            // It regrows within seconds, paying its cost in that frame (the stem may also eat its own corpse's food then).
+            Play("tap Space");
+            int before = 0, collectedBefore = 0;
+            for (int frame = 0; frame < 600 && player.zooids.Count == 1; frame++)
+            {
+                before = player.Nutrition;
+                collectedBefore = player.Statistics.NutritionCollected;
+                Play("frames 1");
+            }
+
+            Assert.Equal(stem.info, player.zooids[1].info);
+            Assert.Equal(before + player.Statistics.NutritionCollected - collectedBefore - 3, player.Nutrition);
+        }
+
+        [Fact]
+        public void EachZooidHasAnOverlayThatFollowsTheStructure()
+        {
+            Siphonophore player = BuildModeAfterMeals(3);
+            Grow(player, "Alpha1", new Vector2(1.1f, 0f));
+            Play("tap Escape\nframes 2\ntap Space\nframes 40\nhold W\nframes 30");
+
+            List<ZooidUIOverlay> overlays = Object.FindObjectsOfType<ZooidUIOverlay>().Where(o => o.gameObject.activeInHierarchy).ToList();
+            Assert.Equal(2, overlays.Count);
+            Vector3 stemOnScreen = Camera.main.WorldToScreenPoint(player.zooids[1].transform.position);
+            Assert.Contains(overlays, o => ((Vector2)o.transform.position - (Vector2)stemOnScreen).magnitude < 1f);
+            Assert.Contains("Health: ", overlays[0].GetTooltipText());
+        }
+    }
+}
