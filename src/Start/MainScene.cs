@@ -121,8 +121,13 @@ public static class MainScene
         StartUI.CreateText("Label", sliderObject.transform, "Speed", new Vector2(-120f, 0f), new Vector2(120f, 40f));
         Wire.Set(statsUI, "speedSlider", speedSlider);
 
-        // Bottom centre: one slot per skill binding (SkillUIElement parents its drag ghost to the HUD).
-        GameObject skillBar = StartUI.CreateRect("Skill Bar", hud, new Vector2(960f, 80f), new Vector2(600f, 100f));
+        // Bottom centre: one slot per skill binding in a row (SkillUIElement parents its drag ghost to the HUD).
+        GameObject skillBar = StartUI.CreateRect("Skill Bar", hud, new Vector2(960f, 80f), new Vector2(630f, 80f));
+        GridLayoutGroup skillRow = skillBar.AddComponent<GridLayoutGroup>();
+        skillRow.cellSize = new Vector2(80f, 80f);
+        skillRow.spacing = new Vector2(10f, 0f);
+        skillRow.constraint = GridLayoutGroup.Constraint.FixedRowCount;
+        skillRow.constraintCount = 1;
         SkillUIManager skillUIManager = skillBar.AddComponent<SkillUIManager>();
         Wire.Set(skillUIManager, "skillUI", HudPrefabs.skillSlot);
 
