@@ -75,6 +75,27 @@ namespace SiphoTests
         }
 
         [Fact]
+        public void TypeKeysCycleThroughAffordableElementsAndQPicksAGrownZooidsType()
+        {
+            Siphonophore player = BuildModeAfterMeals(2);
+            string[] picked = new string[4];
+            for (int i = 0; i < picked.Length; i++)
+            {
+                Play("tap Alpha4\nframes 2");
+                picked[i] = ((BuildElementUI)BuildUIManager.ActiveUIElement).ZooidPrefab.info.ID;
+            }
+            Assert.Equal(new[] { "sea_utility", "sea_shell", "sea_healer", "sea_utility" }, picked);
+
+            // 3 left after a stem: no utility zooid is affordable, so 4 picks none; Q over the stem picks its kind.
+            Play("tap Escape\nframes 2");
+            Grow(player, "Alpha1", new Vector2(1.1f, 0f));
+            Play("tap Alpha4\nframes 2");
+            Assert.Null(BuildUIManager.ActiveUIElement);
+            Play(MouseOver(player.zooids[1].transform.position) + "\nframes 2\ntap Q\nframes 2");
+            Assert.Same(Element(ZooidAssets.structureZooids[Breed.Sea]), BuildUIManager.ActiveUIElement);
+        }
+
+        [Fact]
         public void ShiftClickUngrowsAZooidWithItsDependantsForNutrition()
         {
             Siphonophore player = BuildModeAfterMeals(3);
@@ -108,6 +129,12 @@ namespace SiphoTests
             List<Zooid> cutOff = new List<Zooid>();
             player.connections.GetDisconnectedNodes(head, cutOff);
             Assert.Empty(cutOff);
+            Assert.True(stem.CircleCollider.enabled);
+
+            // Leaving build mode in the middle of a drag puts the zooid back, solid.
+            Vector3 placed = stem.transform.position;
+            Play(MouseOver(placed) + "\nhold Mouse0\nframes 2\n" + MouseOver(head.transform.position + new Vector3(1.1f, 0f, 0f)) + "\nframes 5\ntap Space\nframes 2\nrelease Mouse0");
+            Assert.InRange((stem.transform.position - placed).magnitude, 0f, 0.05f);
             Assert.True(stem.CircleCollider.enabled);
         }
 

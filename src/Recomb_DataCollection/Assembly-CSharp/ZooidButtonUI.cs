@@ -222,6 +222,7 @@ public class ZooidButtonUI : Poolable, IPointerClickHandler, IBeginDragHandler, 
 			CameraFollow.Instance.suspend = false;
 			this.UnhighlightZooids();
 			this.zooid.Graphics.UpdateConnectionBackgrounds();
+			this.zooid.CircleCollider.enabled = true;
 			if (BuildUIManager.ActiveUIElement == this)
 			{
 				BuildUIManager.ChangeActiveUIElement(null);
