@@ -144,7 +144,7 @@ public static class ZooidAssets
     }
 
     // The id is the roster's key (saves and blueprints store it); the cost is in nutrition.
-    private static ZooidInfo CreateInfo(string id, ZooidInfo.ZooidBreed breed, Color connectionColor, int cost, string uiName, string uiLatinName, string uiDescription)
+    public static ZooidInfo CreateInfo(string id, ZooidInfo.ZooidBreed breed, Color connectionColor, int cost, string uiName, string uiLatinName, string uiDescription)
     {
         ZooidInfo info = ScriptableObject.CreateInstance<ZooidInfo>();
         info.name = id;
@@ -229,7 +229,7 @@ public static class ZooidAssets
     }
 
     // Layer 15; Zooid, Rigidbody2D, CircleCollider2D and ZooidGraphics in that order; a child "Graphics" with the sprite.
-    private static Zooid CreateZooid(ZooidInfo info, ZooidType zooidType, float radius, ZooidStats stats)
+    public static Zooid CreateZooid(ZooidInfo info, ZooidType zooidType, float radius, ZooidStats stats)
     {
         GameObject zooidObject = new GameObject(info.UIName);
         zooidObject.layer = GameLayers.ZooidLayer;
@@ -248,7 +248,7 @@ public static class ZooidAssets
     }
 
     // Every zooid regenerates 1 HP a second while the colony has regeneration points.
-    private static ZooidStats CreateStats(float maxHealth, float movementForce, float movementBurstForce, float foodPull, float energyCapacity, float energyRegeneration)
+    public static ZooidStats CreateStats(float maxHealth, float movementForce, float movementBurstForce, float foodPull, float energyCapacity, float energyRegeneration)
     {
         ZooidStats stats = new ZooidStats();
         stats.maxHealth.valueBase = maxHealth;
@@ -262,7 +262,7 @@ public static class ZooidAssets
     }
 
     // The child that ZooidGraphics animates, with the blank sprite.
-    private static void AddGraphics(GameObject owner)
+    public static void AddGraphics(GameObject owner)
     {
         GameObject graphics = new GameObject("Graphics");
         graphics.layer = owner.layer;
