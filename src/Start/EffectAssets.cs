@@ -16,6 +16,11 @@ public static class EffectAssets
         rippleEffect = CreateFollowingEffect("Ripple Effect", 1f);
         zooidDamagedEffect = CreateSimpleEffect("Zooid Damaged Effect", 0.5f);
         zooidExplodeEffect = CreateSimpleEffect("Zooid Explode Effect", 1f);
+        // A zooid killed outright bursts, and its burst pops the corpses round it in a quarter second: a killed
+        // head's colony, dead already, bursts zooid by zooid into food.
+        DeadZooidSweeper sweeper = zooidExplodeEffect.gameObject.AddComponent<DeadZooidSweeper>();
+        sweeper.range = 1.5f;
+        sweeper.speed = 4f;
         foodEatenEffect = CreateSimpleEffect("Food Eaten Effect", 0.5f);
         zooidConnector = CreateConnector("Zooid Connector");
     }

@@ -197,6 +197,36 @@ public static class MainScene
         Wire.Set(toggleGrowButton, "outline", outline);
     }
 
+    // Hidden (its children off, see-through, letting the pointer by) until the player's colony dies; then it
+    // fades in with the run's statistics, the zooids adapted in the run and Retry, which returns to head selection.
+    private static void CreateGameOverScreen(Transform canvas)
+    {
+        GameObject screen = StartUI.CreateRect("Game Over", canvas, Vector2.zero, screenSize);
+        ((RectTransform)screen.transform).pivot = Vector2.zero;
+        CanvasGroup group = screen.AddComponent<CanvasGroup>();
+        group.alpha = 0f;
+        group.blocksRaycasts = false;
+        StartUI.AddImage(screen).color = new Color(0f, 0f, 0f, 0f);
+        StartUI.CreateText("Title", screen.transform, "Your colony has died", new Vector2(960f, 850f), new Vector2(1000f, 80f));
+        Text statistics = StartUI.CreateText("Statistics", screen.transform, string.Empty, new Vector2(960f, 620f), new Vector2(800f, 300f));
+
+        GameObject adapted = StartUI.CreateRect("Adapted Zooids", screen.transform, new Vector2(960f, 400f), new Vector2(800f, 64f));
+        GridLayoutGroup adaptedRow = adapted.AddComponent<GridLayoutGroup>();
+        adaptedRow.cellSize = new Vector2(64f, 64f);
+        adaptedRow.spacing = new Vector2(10f, 0f);
+        adaptedRow.constraint = GridLayoutGroup.Constraint.FixedRowCount;
+        adaptedRow.constraintCount = 1;
+        GameObject adaptedZooid = StartUI.CreateRect("Adapted Zooid", adapted.transform, Vector2.zero, new Vector2(64f, 64f));
+        ZooidInfoUI adaptedZooidInfo = adaptedZooid.AddComponent<ZooidInfoUI>();
+        adaptedZooidInfo.icon = StartUI.AddImage(adaptedZooid);
+
+        Button retry = StartUI.CreateButton("Retry", screen.transform, "Retry", new Vector2(960f, 250f), new Vector2(300f, 60f));
+        GameOverUI gameOver = screen.AddComponent<GameOverUI>();
+        Wire.Set(gameOver, "retryButton", retry);
+        Wire.Set(gameOver, "deathStatisticsText", statistics);
+        Wire.Set(gameOver, "adaptedZooidInfoPrefab", adaptedZooidInfo);
+    }
+
     private static AudioMixerSnapshot CreateSnapshot(string name)
     {
         AudioMixerSnapshot snapshot = new AudioMixerSnapshot();
@@ -264,6 +294,8 @@ public static class MainScene
         // Escape opens and closes the pause menu; it sits outside the menu, which is hidden.
         MenuToggle menuToggle = new GameObject("Pause Toggle").AddComponent<MenuToggle>();
         menuToggle.targetMenu = gameplayMenuUI;
+
+        CreateGameOverScreen(canvas);
 
         GameObject tooltipObject = StartUI.CreateRect("Tooltip", canvas, Vector2.zero, new Vector2(300f, 100f));
         CanvasGroup tooltipGroup = tooltipObject.AddComponent<CanvasGroup>();

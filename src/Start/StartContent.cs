@@ -14,6 +14,7 @@ public static class StartContent
         ZooidAssets.Register();
         SiphonophorePrefabs.Register();
         HudPrefabs.Register();
+        EnemyAssets.Register();
 
         // The project's Script Execution Order: a placement in progress takes Escape (and blanks the input)
         // before the pause menu's toggle reads it.

@@ -11,6 +11,7 @@ public class SiphonophoreStatsUI : MonoBehaviour {
 
   private void UpdateStats() {
     siphonophore = MainSiphonophore.Instance;
+    if(siphonophore == null) return;
     speedSlider.value = siphonophore.MovementZooidCount / siphonophore.Mass;
   }
 }
