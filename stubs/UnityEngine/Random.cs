@@ -17,7 +17,8 @@ namespace UnityEngine
             internal uint this[int i] => (uint)(i == 0 ? s0 : i == 1 ? s1 : i == 2 ? s2 : s3);
         }
 
-        private static State current = Seeded(Environment.TickCount);
+        // Unity seeds it from the clock at start-up; the setting UNITY_RANDOM_SEED fixes it for a repeatable run.
+        private static State current = Seeded(int.TryParse(Environment.GetEnvironmentVariable("UNITY_RANDOM_SEED"), out int seed) ? seed : Environment.TickCount);
 
         public static State state
         {

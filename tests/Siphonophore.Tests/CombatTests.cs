@@ -14,6 +14,67 @@ namespace SiphoTests
     // Death and its consequences, and the wild colonies' choices.
     public class CombatTests : GameTest
     {
+        // A wild colony as the area's spawner makes one, grown from a start-content blueprint.
+        private static Enemy Wild(string blueprint, EnemySettings.AggresivenessLevel aggressiveness, Vector2 position)
+        {
+            Enemy enemy = UnityEngine.Object.Instantiate(EnemyAssets.enemyPrefab, position, Quaternion.identity);
+            enemy.enemySettings.aggresivenessTowardsOtherBreed = aggressiveness;
+            enemy.enemySettings.aggroRange = 2f;
+            enemy.enemySettings.foodCheckRange = 8f;
+            enemy.Siphonophore.Faction = EnemyAssets.enemyFaction;
+            enemy.Siphonophore.growth.BlueprintAsset = EnemyAssets.blueprints.Single(b => b.name == blueprint);
+            return enemy;
+        }
+
+        private static string Action(Enemy enemy) => typeof(Enemy).GetField("currentAction", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(enemy).ToString();
+
+        [Fact]
+        public void AKilledWildColonyBurstsIntoFoodCreditsItsKillerAndLeavesItsPickups()
+        {
+            Siphonophore player = StartRun();
+            Enemy enemy = Wild("Alien Colony 2", EnemySettings.AggresivenessLevel.IgnoreDamage, player.Position + new Vector2(6f, 0f));
+            Play("frames 5");
+            Siphonophore wild = enemy.Siphonophore;
+            Assert.Equal(6, wild.zooids.Count);
+            Vector2 place = wild.CenterOfMass;
+            int food = FoodAround(place);
+
+            wild.Head.Damage(100, player);
+            Play("frames 60");
+
+            Assert.True(enemy == null);
+            Assert.Equal(1, player.Statistics.KilledSiphos);
+            Assert.True(FoodAround(place) - food > 10);
+            Assert.Single(Live<ZooidPickupConsumable>());
+            Assert.Equal(Breed.Alien, Live<ProgressConsumable>().Single().targetBreed);
+        }
+
+        private static List<T> Live<T>() where T : Component => UnityEngine.Object.FindObjectsOfType<T>().Where(c => c.gameObject.activeInHierarchy).ToList();
+
+        private static int FoodAround(Vector2 place) => Live<Consumable>().Count(c => c.NutritionValue > 0 && ((Vector2)c.transform.position - place).magnitude < 5f);
+
+        [Fact]
+        public void WildColoniesIgnoreFightBackOrHuntByTheirAggressiveness()
+        {
+            Boot();
+            UnityEngine.Random.InitState(7);
+            Siphonophore player = Colony("Player", Vector2.zero, ZooidAssets.heads[Breed.Sea]);
+            Enemy ignoring = Wild("Sea Colony 2", EnemySettings.AggresivenessLevel.IgnoreDamage, new Vector2(0f, 6f));
+            Enemy reacting = Wild("Sea Colony 2", EnemySettings.AggresivenessLevel.ReactToDamage, new Vector2(0f, -6f));
+            Enemy hunting = Wild("Sea Colony 2", EnemySettings.AggresivenessLevel.AttackAnyoneIfNoFoodIsAround, new Vector2(5f, 0f));
+            Play("frames 70");
+            Assert.Equal("Wandering", Action(ignoring));
+            Assert.Equal("Wandering", Action(reacting));
+            Assert.Equal("Attacking", Action(hunting));
+
+            ignoring.Siphonophore.Head.Damage(1, player);
+            reacting.Siphonophore.Head.Damage(1, player);
+            Play("frames 70");
+
+            Assert.Equal("Wandering", Action(ignoring));
+            Assert.Equal("Attacking", Action(reacting));
+        }
+
         [Fact]
         public void ThePlayersDeathReportsItDeletesTheSaveAndRetryReturnsToHeadSelection()
         {
