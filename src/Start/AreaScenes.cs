@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.PostProcessing;
 using UnityEngine.SceneManagement;
@@ -16,9 +17,13 @@ public static class AreaScenes
         public Color waterTint;
         public Color particleTint;
         public float rockThreshold;
+        // The lowest noise at which each kind of scenery and life appears: lower is more of it.
+        public float spikeThreshold;
+        public float spikeBallThreshold;
+        public float obstacleThreshold;
+        public float critterThreshold;
     }
 
-    public static GameObject rock;
     public static Texture2D[] lightingCookies;
 
     // Environment 0, level 0: the calm shallows, then the rockier drop-off below them.
@@ -26,11 +31,13 @@ public static class AreaScenes
 
     public static void Register()
     {
-        rock = CreateRock();
+        EnvironmentAssets.Register();
         lightingCookies = new Texture2D[] { new Texture2D(64, 64), new Texture2D(64, 64) };
 
-        areas.Add(CreateArea(0, 0, 0, "The Shallows", new Color(0.15f, 0.45f, 0.6f), 0.55f));
-        areas.Add(CreateArea(0, 0, 1, "The Drop-off", new Color(0.08f, 0.25f, 0.45f), 0.5f));
+        // The shallows: few spikes, a few obstacles, many critters. The drop-off: spiky rocks, spinning spike
+        // balls and more obstacles to break, fewer critters.
+        areas.Add(CreateArea(0, 0, 0, "The Shallows", new Color(0.15f, 0.45f, 0.6f), 0.55f, 0.6f, 0.7f, 0.65f, 0.4f));
+        areas.Add(CreateArea(0, 0, 1, "The Drop-off", new Color(0.08f, 0.25f, 0.45f), 0.5f, 0.45f, 0.55f, 0.4f, 0.45f));
         foreach (Area area in areas)
         {
             Area buildArea = area;
@@ -50,7 +57,8 @@ public static class AreaScenes
         gameScenes.environments = new GameScenes.Environment[] { environment };
     }
 
-    private static Area CreateArea(int environmentIndex, int levelIndex, int areaIndex, string zoneName, Color waterTint, float rockThreshold)
+    private static Area CreateArea(int environmentIndex, int levelIndex, int areaIndex, string zoneName, Color waterTint, float rockThreshold,
+        float spikeThreshold, float spikeBallThreshold, float obstacleThreshold, float critterThreshold)
     {
         Area area = new Area();
         area.path = string.Format("{0}Env{1}_Level{2}_Area{3}.unity", AreasFolder, environmentIndex, levelIndex, areaIndex);
@@ -60,6 +68,10 @@ public static class AreaScenes
         area.waterTint = waterTint;
         area.particleTint = Color.Lerp(waterTint, Color.white, 0.6f);
         area.rockThreshold = rockThreshold;
+        area.spikeThreshold = spikeThreshold;
+        area.spikeBallThreshold = spikeBallThreshold;
+        area.obstacleThreshold = obstacleThreshold;
+        area.critterThreshold = critterThreshold;
         return area;
     }
 
@@ -68,18 +80,6 @@ public static class AreaScenes
         SceneField sceneField = new SceneField();
         Wire.Set(sceneField, "m_SceneName", path);
         return sceneField;
-    }
-
-    // A static obstacle on the default layer (growth and the spawners' overlap checks see it); its circle
-    // collider gives the spawner its size. Not pooled: unloading a chunk destroys it.
-    private static GameObject CreateRock()
-    {
-        GameObject rockObject = new GameObject("Rock");
-        rockObject.AddComponent<CircleCollider2D>().radius = 1f;
-        GameObject graphics = new GameObject("Graphics");
-        graphics.transform.SetParent(rockObject.transform, false);
-        graphics.AddComponent<SpriteRenderer>().sprite = StartUI.blankSprite;
-        return rockObject;
     }
 
     // The area's look and zone title, and the world round the player. EnvironmentSettings also names the head
@@ -95,29 +95,94 @@ public static class AreaScenes
         Wire.Set(environment, "particleTint", area.particleTint);
         Wire.Set(environment, "cookies", lightingCookies);
 
+        // The water behind everything, kept on the camera.
+        GameObject background = new GameObject("Background");
+        background.transform.position = new Vector3(0f, 0f, 100f);
+        background.transform.localScale = new Vector3(150f, 90f, 1f);
+        SpriteRenderer water = background.AddComponent<SpriteRenderer>();
+        water.sprite = StartUI.blankSprite;
+        water.color = area.waterTint;
+        water.sortingOrder = -1000;
+        background.AddComponent<Background>();
+
         CreateSpawners(area);
     }
 
-    // Rocks first, then food that skips the spots rocks took. Chunks of 20 units load within 30 of the
-    // player's chunk (3 by 3 chunks round it) and unload past that, one chunk a physics step.
+    // Rocks first: the spawners under them wait until the rocks of the chunks to load are placed. When the world
+    // first fills, SpawnerManager runs them last to first, so the spikes and obstacles round the start come
+    // before the critters and food that skip what they overlap (later, as the player moves, food may land on a
+    // spike or obstacle and is pushed off it). Chunks of 20 units (density × 20 whole, so every grid shares them)
+    // load within 30 of the player's chunk (3 by 3 chunks round it) and unload past that, one chunk a physics
+    // step. Nothing solid within 8 of the start, where the player appears.
     private static void CreateSpawners(Area area)
     {
         GameObject managerObject = new GameObject("Spawners");
         managerObject.AddComponent<SpawnerManager>();
 
-        // Rocks where the noise is high: clumps with open water between, none within 8 of the start.
-        GridSpawner rocks = CreateGridSpawner("Rocks", managerObject.transform, new GameObject[] { rock },
+        // Rocks where the noise is high: clumps with open water between.
+        GridSpawner rocks = CreateGridSpawner("Rocks", managerObject.transform, new GameObject[] { EnvironmentAssets.rock },
             new FloatMinMax(area.rockThreshold, 1f), 0.15f, 0.15f);
         Wire.Set(rocks, "objectScale", new FloatMinMax(0.8f, 2.5f));
         Wire.Set(rocks, "minimumDistance", 8f);
 
-        // Food on most cells of about 3 units, mostly single pieces; none on a rock.
-        GridSpawner food = CreateGridSpawner("Food", managerObject.transform,
+        // Food on most cells of about 3 units, mostly single pieces; none on what is already there.
+        GridSpawner food = CreateGridSpawner("Food", rocks.transform,
             new GameObject[] { ZooidAssets.foodSingle.gameObject, ZooidAssets.foodSingle.gameObject, ZooidAssets.foodTriple.gameObject },
             new FloatMinMax(0.35f, 1f), 0.3f, 0.2f);
         Wire.Set(food, "minimumDistance", 1.5f);
-        Wire.Set(food, "skipSpawnIfOverlapping", true);
-        Wire.Set(food, "overlapCheckScaleMultiplier", 1f);
+        SkipOverlaps(food);
+
+        // Critters in open water, away from the rock clumps; they swim off from wherever they start.
+        GridSpawner critters = CreateGridSpawner("Critters", rocks.transform, new GameObject[] { EnvironmentAssets.critter },
+            new FloatMinMax(area.critterThreshold, 1f), 0.1f, 0.1f);
+        Wire.Set(critters, "minimumDistance", 8f);
+        SetParentOption(critters, "SkipIfParentSpawns");
+        SkipOverlaps(critters);
+
+        // Spinning spike balls, still in open water.
+        GridSpawner spikeBalls = CreateGridSpawner("Spike Balls", rocks.transform, new GameObject[] { EnvironmentAssets.spikeBall },
+            new FloatMinMax(area.spikeBallThreshold, 1f), 0.1f, 0.12f);
+        Wire.Set(spikeBalls, "objectScale", new FloatMinMax(0.8f, 1.5f));
+        Wire.Set(spikeBalls, "minimumDistance", 10f);
+        SetParentOption(spikeBalls, "SkipIfParentSpawns");
+        SkipOverlaps(spikeBalls);
+
+        // Breakable obstacles in open water, full of food.
+        GridSpawner obstacles = CreateGridSpawner("Destructible Obstacles", rocks.transform, new GameObject[] { EnvironmentAssets.obstacle },
+            new FloatMinMax(area.obstacleThreshold, 1f), 0.15f, 0.12f);
+        Wire.Set(obstacles, "objectScale", new FloatMinMax(0.8f, 1.4f));
+        Wire.Set(obstacles, "minimumDistance", 10f);
+        SetParentOption(obstacles, "SkipIfParentSpawns");
+        SkipOverlaps(obstacles);
+
+        // Spikes on the rocks: from a cell where the rocks pass, a line in a random direction up to 2 units
+        // long puts the spike where it meets a rock (the default layer; from inside a rock, on its edge); none
+        // where it meets nothing. That moves a spike by at most a rock's radius (2.5), so none starts within 11.
+        GridSpawner spikes = CreateGridSpawner("Rock Spikes", rocks.transform, new GameObject[] { EnvironmentAssets.spike },
+            new FloatMinMax(area.spikeThreshold, 1f), 0.5f, 0.3f);
+        Wire.Set(spikes, "objectScale", new FloatMinMax(0.6f, 1.2f));
+        Wire.Set(spikes, "minimumDistance", 11f);
+        Wire.Set(spikes, "useParentSeed", true);
+        SetParentOption(spikes, "SpawnIfParentSpawnsAndRaycast");
+
+        // Deep rocks far below, sparse, on their own grid.
+        GridSpawner deepRocks = CreateGridSpawner("Deep Rocks", managerObject.transform, new GameObject[] { EnvironmentAssets.deepRock },
+            new FloatMinMax(0.45f, 1f), 0.1f, 0.1f);
+        Wire.Set(deepRocks, "objectScale", new FloatMinMax(2f, 5f));
+    }
+
+    // GridSpawner's ParentSpawnerOptions enum is private to it; the scene holds the option's value.
+    private static void SetParentOption(GridSpawner spawner, string option)
+    {
+        System.Type options = typeof(GridSpawner).GetNestedType("ParentSpawnerOptions", BindingFlags.NonPublic);
+        Wire.Set(spawner, "parentSpawnerOptions", System.Enum.Parse(options, option));
+    }
+
+    // Skips a cell whose object would overlap a collider already there, at the object's full size.
+    private static void SkipOverlaps(GridSpawner spawner)
+    {
+        Wire.Set(spawner, "skipSpawnIfOverlapping", true);
+        Wire.Set(spawner, "overlapCheckScaleMultiplier", 1f);
     }
 
     private static GridSpawner CreateGridSpawner(string name, Transform parent, GameObject[] prefabs, FloatMinMax passRange, float density, float noiseFrequency)
