@@ -7,15 +7,6 @@ namespace SiphoTests
     // The area scenes' scenery and life, as the start content's prefabs and spawners make them.
     public class EnvironmentTests : GameTest
     {
-        // StartRun as a new start of the game has it: no area loaded yet (a run earlier in this process left one
-        // marked loaded, and GameSceneManager is set up once the start content is registered).
-        private static void StartNewRun()
-        {
-            Boot();
-            SetStatic(typeof(GameSceneManager), "<IsAreaSceneLoaded>k__BackingField", false);
-            StartRun();
-        }
-
         private static T Spawn<T>(GameObject prefab, Vector2 position, float angle = 0f) where T : Component
         {
             return Object.Instantiate(prefab, position, Quaternion.Euler(0f, 0f, angle)).GetComponent<T>();
@@ -69,7 +60,7 @@ namespace SiphoTests
         [Fact]
         public void EachAreaPlacesSceneryAndLifeAroundThePlayerAndTheDropOffIsSpikier()
         {
-            StartNewRun();
+            StartRun();
             int[] shallows = CountAroundThePlayer("The Shallows");
             GameplaySceneLoader.Instance.GoToNextLevel();
             Play("frames 240");

@@ -42,6 +42,8 @@ namespace SiphoTests
         protected static Siphonophore StartRun()
         {
             Boot();
+            // No area is loaded at a new start (GameSceneManager is set up once, after the start content registers).
+            SetStatic(typeof(GameSceneManager), "<IsAreaSceneLoaded>k__BackingField", false);
             Play("frames 3\nclick NEW GAME\nframes 2\ntap Return\nframes 240");
             return MainSiphonophore.Instance;
         }
