@@ -22,6 +22,8 @@ public static class AreaScenes
         public float spikeBallThreshold;
         public float obstacleThreshold;
         public float critterThreshold;
+        // How the area's wild colonies take to other colonies.
+        public EnemySettings.AggresivenessLevel aggressiveness;
     }
 
     public static Texture2D[] lightingCookies;
@@ -34,10 +36,13 @@ public static class AreaScenes
         EnvironmentAssets.Register();
         lightingCookies = new Texture2D[] { new Texture2D(64, 64), new Texture2D(64, 64) };
 
-        // The shallows: few spikes, a few obstacles, many critters. The drop-off: spiky rocks, spinning spike
-        // balls and more obstacles to break, fewer critters.
-        areas.Add(CreateArea(0, 0, 0, "The Shallows", new Color(0.15f, 0.45f, 0.6f), 0.55f, 0.6f, 0.7f, 0.65f, 0.4f));
-        areas.Add(CreateArea(0, 0, 1, "The Drop-off", new Color(0.08f, 0.25f, 0.45f), 0.5f, 0.45f, 0.55f, 0.4f, 0.45f));
+        // The shallows: few spikes, a few obstacles, many critters, wild colonies that only fight back. The
+        // drop-off: spiky rocks, spinning spike balls and more obstacles to break, fewer critters, and wild
+        // colonies that hunt other colonies once they have eaten their fill.
+        areas.Add(CreateArea(0, 0, 0, "The Shallows", new Color(0.15f, 0.45f, 0.6f), 0.55f, 0.6f, 0.7f, 0.65f, 0.4f,
+            EnemySettings.AggresivenessLevel.ReactToDamage));
+        areas.Add(CreateArea(0, 0, 1, "The Drop-off", new Color(0.08f, 0.25f, 0.45f), 0.5f, 0.45f, 0.55f, 0.4f, 0.45f,
+            EnemySettings.AggresivenessLevel.FocusOnOtherFactionIfNearby));
         foreach (Area area in areas)
         {
             Area buildArea = area;
@@ -58,7 +63,7 @@ public static class AreaScenes
     }
 
     private static Area CreateArea(int environmentIndex, int levelIndex, int areaIndex, string zoneName, Color waterTint, float rockThreshold,
-        float spikeThreshold, float spikeBallThreshold, float obstacleThreshold, float critterThreshold)
+        float spikeThreshold, float spikeBallThreshold, float obstacleThreshold, float critterThreshold, EnemySettings.AggresivenessLevel aggressiveness)
     {
         Area area = new Area();
         area.path = string.Format("{0}Env{1}_Level{2}_Area{3}.unity", AreasFolder, environmentIndex, levelIndex, areaIndex);
@@ -72,6 +77,7 @@ public static class AreaScenes
         area.spikeBallThreshold = spikeBallThreshold;
         area.obstacleThreshold = obstacleThreshold;
         area.critterThreshold = critterThreshold;
+        area.aggressiveness = aggressiveness;
         return area;
     }
 
@@ -106,6 +112,7 @@ public static class AreaScenes
         background.AddComponent<Background>();
 
         CreateSpawners(area);
+        EnemyAssets.CreateEnemySpawner(area.aggressiveness);
     }
 
     // Rocks first: the spawners under them wait until the rocks of the chunks to load are placed. When the world
