@@ -33,7 +33,7 @@ public static class SkillAssets
         GameAssets.gameParameters.invisibleBuffs = new[] { autoBuff };
     }
 
-    private static Skill CreateSkill(string skillName, string skillID, float coolDown, int energyCost, int nutritionCost, Skill.SkillType skillType, string description)
+    public static Skill CreateSkill(string skillName, string skillID, float coolDown, int energyCost, int nutritionCost, Skill.SkillType skillType, string description)
     {
         Skill skill = ScriptableObject.CreateInstance<Skill>();
         skill.name = skillName;
@@ -63,7 +63,7 @@ public static class SkillAssets
     }
 
     // A buff on the given zooid types (all of them when none), adding its stats while it lasts.
-    private static Buff CreateBuff(string name, float duration, BuffStacking stackingType, ZooidType[] affectedZooidTypes)
+    public static Buff CreateBuff(string name, float duration, BuffStacking stackingType, ZooidType[] affectedZooidTypes)
     {
         Buff buff = ScriptableObject.CreateInstance<Buff>();
         buff.name = name;

@@ -27,6 +27,7 @@ public static class ZooidAssets
         RegisterLayers();
         EffectAssets.Register();
         SkillAssets.Register();
+        WeaponAssets.Register();
 
         // Sea first: it is the breed unlocked from the start, and head selection opens on the first head.
         CreateSeaBreed();
@@ -78,9 +79,12 @@ public static class ZooidAssets
         Healer healing = healer.gameObject.AddComponent<Healer>();
         healing.skill = SkillAssets.healSkill;
         healing.healAmount = 4;
+        Zooid claw = WeaponAssets.CreateClaw(breed, color);
+        Zooid poison = WeaponAssets.CreatePoisonSack(breed, color);
+        Zooid pusher = WeaponAssets.CreatePusher(breed, color);
         Zooid head = CreateHead(CreateInfo("sea_head", breed, color, 10, "Pneumatophore", "Physalia physalis",
-            "The float of a colony of the open sea. Calm, steady and easy to grow."), structure, movement, utility, shell, healer);
-        AddBreed(breed, head, structure, movement, utility, shell, healer);
+            "The float of a colony of the open sea. Calm, steady and easy to grow."), structure, movement, utility, shell, healer, claw, poison, pusher);
+        AddBreed(breed, head, structure, movement, utility, shell, healer, claw, poison, pusher);
     }
 
     private static void CreateAlienBreed()
@@ -93,9 +97,12 @@ public static class ZooidAssets
             "A rippling fin that drives the colony."));
         Zooid utility = CreateUtility(CreateInfo("alien_utility", breed, color, 4, "Xeno Maw", "Xenoforma os",
             "A hungry maw. It pulls food in from afar and stores nutrition."));
+        Zooid flak = WeaponAssets.CreateFlak(breed, color);
+        Zooid volter = WeaponAssets.CreateVolter(breed, color);
+        Zooid leech = WeaponAssets.CreateLeech(breed, color);
         Zooid head = CreateHead(CreateInfo("alien_head", breed, color, 10, "Xeno Crown", "Xenoforma regia",
-            "The crown of a colony that came from somewhere else."), structure, movement, utility);
-        AddBreed(breed, head, structure, movement, utility);
+            "The crown of a colony that came from somewhere else."), structure, movement, utility, flak, volter, leech);
+        AddBreed(breed, head, structure, movement, utility, flak, volter, leech);
     }
 
     private static void CreateBugBreed()
@@ -108,9 +115,12 @@ public static class ZooidAssets
             "A bristled leg that rows the colony along."));
         Zooid utility = CreateUtility(CreateInfo("bug_utility", breed, color, 4, "Mandible", "Cimex mandibula",
             "Snapping jaws. They pull food in and store nutrition."));
+        Zooid spike = WeaponAssets.CreateSpike(breed, color);
+        Zooid hook = WeaponAssets.CreateGrapplingHook(breed, color);
+        Zooid sticky = WeaponAssets.CreateSticky(breed, color);
         Zooid head = CreateHead(CreateInfo("bug_head", breed, color, 10, "Carapace Head", "Cimex siphonis",
-            "The shielded head of a swarming colony."), structure, movement, utility);
-        AddBreed(breed, head, structure, movement, utility);
+            "The shielded head of a swarming colony."), structure, movement, utility, spike, hook, sticky);
+        AddBreed(breed, head, structure, movement, utility, spike, hook, sticky);
     }
 
     private static void CreateBoneBreed()
@@ -123,9 +133,11 @@ public static class ZooidAssets
             "A curved rib that sculls the colony forward."), true);
         Zooid utility = CreateUtility(CreateInfo("bone_utility", breed, color, 4, "Jaw", "Osseus maxilla",
             "A grinding jaw. It pulls food in and stores nutrition."));
+        Zooid mine = WeaponAssets.CreateMineLayer(breed, color);
+        Zooid spawner = WeaponAssets.CreateSpawner(breed, color);
         Zooid head = CreateHead(CreateInfo("bone_head", breed, color, 10, "Skull", "Osseus cranium",
-            "The skull of a colony from the deep graveyards."), structure, movement, utility);
-        AddBreed(breed, head, structure, movement, utility);
+            "The skull of a colony from the deep graveyards."), structure, movement, utility, mine, spawner);
+        AddBreed(breed, head, structure, movement, utility, mine, spawner);
     }
 
     private static void AddBreed(ZooidInfo.ZooidBreed breed, Zooid head, Zooid structure, Zooid movement, Zooid utility, params Zooid[] others)

@@ -385,7 +385,10 @@ namespace UnityEngine
         }
     }
 
-    // Drives its body toward linearOffset and angularOffset in the connected body's frame (or the world), within maxForce and maxTorque.
+    // Drives its body so that the connected body (or the world origin) stands at linearOffset in this body's frame and
+    // turned by angularOffset from it, within maxForce and maxTorque: Unity's RelativeJoint2D is Box2D's motor joint
+    // with the joint's own body as body A, whose linear offset is B's position seen from A and angular offset B's
+    // angle minus A's (the game's spike thrusts forward by lowering linearOffset.x).
     public sealed class RelativeJoint2D : Joint2D
     {
         public float maxForce { get; set; } = 10000f;
@@ -398,17 +401,19 @@ namespace UnityEngine
         internal override (float force, float torque) Solve(Rigidbody2D body, float dt)
         {
             Rigidbody2D other = connectedBody;
+            Vector2 otherPosition = other != null ? other.position : Vector2.zero;
+            float otherRotation = other != null ? other.rotation : 0f;
             if (!configured)
             {
                 configured = true;
                 if (autoConfigureOffset)
                 {
-                    linearOffset = other != null ? (Vector2)other.transform.InverseTransformPoint(body.position) : body.position;
-                    angularOffset = body.rotation - (other != null ? other.rotation : 0f);
+                    linearOffset = Quaternion.Euler(0f, 0f, -body.rotation) * (Vector3)(otherPosition - body.position);
+                    angularOffset = otherRotation - body.rotation;
                 }
             }
-            Vector2 target = other != null ? other.GetRelativePoint(Vector2.Scale(linearOffset, other.transform.lossyScale)) : linearOffset;
-            float targetAngle = (other != null ? other.rotation : 0f) + angularOffset;
+            Vector2 target = otherPosition - body.GetRelativeVector(linearOffset);
+            float targetAngle = otherRotation - angularOffset;
             Vector2 desired = (target - body.position) * correctionScale / dt;
             float desiredSpin = Mathf.DeltaAngle(body.rotation, targetAngle) * correctionScale / dt;
             return Physics2D.Drive(body, other, desired, desiredSpin, maxForce, maxTorque, dt);
@@ -805,9 +810,19 @@ namespace UnityEngine
                 }
             }
 
-            foreach (Rigidbody2D body in bodies)
+            // As in Unity, a body under another body's GameObject moves by its own velocity only, not along with its
+            // parent body: parents move first, then each such child is put back at its own pose plus its own motion.
+            Dictionary<Rigidbody2D, (Vector2 position, float rotation)> carried = bodies.Where(b => BodyAbove(b) != null)
+                .ToDictionary(b => b, b => (b.position, b.rotation));
+            foreach (Rigidbody2D body in bodies.OrderBy(b => Depth(b.transform)))
             {
                 if (body.bodyType == RigidbodyType2D.Static) continue;
+                if (carried.TryGetValue(body, out var pose))
+                {
+                    body.position = pose.position + body.velocity * dt;
+                    body.rotation = pose.rotation + body.angularVelocity * dt;
+                    continue;
+                }
                 if (body.velocity != Vector2.zero) body.position += body.velocity * dt;
                 if (body.angularVelocity != 0f) body.rotation += body.angularVelocity * dt;
             }
@@ -815,6 +830,23 @@ namespace UnityEngine
             Dictionary<(Collider2D, Collider2D), Contact> previous = contacts;
             contacts = FindContacts(joints);
             SendMessages(previous);
+        }
+
+        private static Rigidbody2D BodyAbove(Rigidbody2D body)
+        {
+            for (Transform t = body.transform.parent; t != null; t = t.parent)
+            {
+                Rigidbody2D above = t.GetComponent<Rigidbody2D>();
+                if (above != null && above.simulated) return above;
+            }
+            return null;
+        }
+
+        private static int Depth(Transform t)
+        {
+            int depth = 0;
+            for (; t.parent != null; t = t.parent) depth++;
+            return depth;
         }
 
         private static bool Connected(Rigidbody2D a, Rigidbody2D b, List<Joint2D> joints)
