@@ -57,11 +57,10 @@ namespace SiphoTests
         public void WildColoniesIgnoreFightBackOrHuntByTheirAggressiveness()
         {
             Boot();
-            UnityEngine.Random.InitState(7);
             Siphonophore player = Colony("Player", Vector2.zero, ZooidAssets.heads[Breed.Sea]);
             Enemy ignoring = Wild("Sea Colony 2", EnemySettings.AggresivenessLevel.IgnoreDamage, new Vector2(0f, 6f));
             Enemy reacting = Wild("Sea Colony 2", EnemySettings.AggresivenessLevel.ReactToDamage, new Vector2(0f, -6f));
-            Enemy hunting = Wild("Sea Colony 2", EnemySettings.AggresivenessLevel.AttackAnyoneIfNoFoodIsAround, new Vector2(5f, 0f));
+            Enemy hunting = Wild("Sea Colony 2", EnemySettings.AggresivenessLevel.FocusOnOtherFactionIfNearby, new Vector2(5f, 0f));
             Play("frames 70");
             Assert.Equal("Wandering", Action(ignoring));
             Assert.Equal("Wandering", Action(reacting));

@@ -30,6 +30,7 @@ namespace SiphoTests
             SetStatic(typeof(LongtermProgress), "currentProgression", null);
             SetStatic(typeof(MenuUI), "menuStack", new Stack<MenuUI>());
             GameSave.currentSave = null;
+            SetStatic(typeof(BuildUIManager), "<ActiveUIElement>k__BackingField", null);
         }
 
         // Boots the game as the player does, into the main menu.

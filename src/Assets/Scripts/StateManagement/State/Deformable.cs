@@ -289,6 +289,10 @@ public class Deformable : MonoBehaviour
 				force *= gameParameters.deformableDragUnderVelocityThresholdMultiplier;
 				torque *= gameParameters.deformableDragUnderVelocityThresholdMultiplier;
 			}
+			// Drag brings a body to rest at most: it never turns its motion round within a step.
+			float dt = Time.fixedDeltaTime;
+			force = Vector2.ClampMagnitude(force, speed * body.rig.mass / dt);
+			torque = Mathf.Clamp(torque, -Mathf.Abs(spin) * body.rig.inertia / dt, Mathf.Abs(spin) * body.rig.inertia / dt);
 			body.rig.AddForce(force);
 			body.rig.AddTorque(torque);
 		}
