@@ -12,16 +12,12 @@ namespace SiphoTests
     // The build panel, from the player's keys and mouse: growing, ungrowing, moving and regrowing zooids.
     public class BuildModeTests : GameTest
     {
-        // A run whose player has eaten `meals` pieces of triple food, in build mode.
-        private static Siphonophore BuildModeAfterMeals(int meals)
+        // A new run in build mode (paused, so it eats nothing more) with this much nutrition.
+        private static Siphonophore BuildModeWith(int nutrition)
         {
             Siphonophore player = StartRun();
-            for (int i = 0; i < meals; i++)
-            {
-                GameParameters.Instance.foodPrefabTriple.Create(player.Head.transform.position + new Vector3(0.8f, 0f, 0f), Quaternion.identity);
-                Play("frames 10");
-            }
             Play("tap Space\nframes 40");
+            player.Nutrition = nutrition;
             return player;
         }
 
@@ -43,7 +39,7 @@ namespace SiphoTests
         [Fact]
         public void GrowingPaysTheCostAttachesTheZooidAndRaisesTheNextCost()
         {
-            Siphonophore player = BuildModeAfterMeals(3);
+            Siphonophore player = BuildModeWith(9);
             Assert.True(BuildUITransition.InBuildMode);
             Assert.Equal(0f, Time.timeScale);
             Assert.True(File.Exists(Path.Combine(dataPath, "dat1.sav")));
@@ -77,7 +73,7 @@ namespace SiphoTests
         [Fact]
         public void TypeKeysCycleThroughAffordableElementsAndQPicksAGrownZooidsType()
         {
-            Siphonophore player = BuildModeAfterMeals(2);
+            Siphonophore player = BuildModeWith(6);
             string[] picked = new string[4];
             for (int i = 0; i < picked.Length; i++)
             {
@@ -98,7 +94,7 @@ namespace SiphoTests
         [Fact]
         public void ShiftClickUngrowsAZooidWithItsDependantsForNutrition()
         {
-            Siphonophore player = BuildModeAfterMeals(3);
+            Siphonophore player = BuildModeWith(9);
             Grow(player, "Alpha1", new Vector2(1.1f, 0f));
             Grow(player, "Alpha1", new Vector2(2.2f, 0f));
             Zooid stem = player.zooids[1];
@@ -114,7 +110,7 @@ namespace SiphoTests
         [Fact]
         public void DraggingAZooidMovesItsDependantsAndKeepsTheColonyJoined()
         {
-            Siphonophore player = BuildModeAfterMeals(3);
+            Siphonophore player = BuildModeWith(9);
             Grow(player, "Alpha1", new Vector2(1.1f, 0f));
             Grow(player, "Alpha1", new Vector2(2.2f, 0f));
             Zooid head = player.Head, stem = player.zooids[1], tip = player.zooids[2];
@@ -141,7 +137,7 @@ namespace SiphoTests
         [Fact]
         public void ALostBlueprintZooidShowsAsAGhostAndRegrowsWithNutrition()
         {
-            Siphonophore player = BuildModeAfterMeals(3);
+            Siphonophore player = BuildModeWith(9);
             Grow(player, "Alpha1", new Vector2(1.1f, 0f));
             Play("tap Escape\nframes 2\ntap Space\nframes 40");
             Zooid stem = player.zooids[1];
@@ -169,7 +165,7 @@ namespace SiphoTests
         [Fact]
         public void EachZooidHasAnOverlayThatFollowsTheStructure()
         {
-            Siphonophore player = BuildModeAfterMeals(3);
+            Siphonophore player = BuildModeWith(9);
             Grow(player, "Alpha1", new Vector2(1.1f, 0f));
             Play("tap Escape\nframes 2\ntap Space\nframes 40\nhold W\nframes 30");
 
