@@ -74,6 +74,8 @@ public static class EnemyAssets
         growth.allowProceduralGrowth = false;
         enemyObject.AddComponent<SkillManager>();
         Enemy enemy = enemyObject.AddComponent<Enemy>();
+        // Poisoned, it no longer steers round poison clouds.
+        Wire.Set(enemy, "poisonBuff", WeaponAssets.poisonDebuff);
         enemyObject.AddComponent<MinionMaster>();
         RewardOnDeath reward = enemyObject.AddComponent<RewardOnDeath>();
         reward.zooidPickup = zooidPickup;

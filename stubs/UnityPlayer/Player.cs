@@ -131,10 +131,22 @@ namespace UnityPlayer
                 sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "siphonophore {0} at {1} heading {2:F0}, nutrition {3}: {4}",
                     sipho.name, Format(sipho.Position), sipho.Rotation, sipho.Nutrition, zooids.Length > 0 ? zooids : "no zooids"));
             }
-            List<GameObject> others = roots.Where(go => !(go.transform is RectTransform) && go.GetComponent<Canvas>() == null && !colonyParts.Contains(go)
-                && go.GetComponent<Zooid>() == null && !string.IsNullOrEmpty(go.name)).ToList();
-            foreach (GameObject go in others.Take(40)) sb.AppendLine("object " + go.name + " at " + Format(go.transform.position));
-            if (others.Count > 40) sb.AppendLine("... and " + (others.Count - 40) + " more objects");
+            // What the screen shows: the objects drawn in the camera's view, by name, each with the one nearest its centre.
+            Camera camera = Camera.main;
+            if (camera != null)
+            {
+                Vector2 eye = camera.transform.position;
+                Vector2 half = new Vector2(camera.orthographicSize * camera.aspect, camera.orthographicSize);
+                var shown = roots.Where(go => !(go.transform is RectTransform) && !colonyParts.Contains(go) && go.GetComponent<Zooid>() == null
+                        && go.GetComponentsInChildren<Renderer>().Any(r => r.enabled)
+                        && Mathf.Abs(go.transform.position.x - eye.x) <= half.x && Mathf.Abs(go.transform.position.y - eye.y) <= half.y)
+                    .GroupBy(go => go.name).OrderBy(g => g.Key);
+                foreach (var group in shown)
+                {
+                    GameObject nearest = group.OrderBy(go => ((Vector2)go.transform.position - eye).sqrMagnitude).First();
+                    sb.AppendLine("on screen: " + group.Count() + " " + group.Key + ", nearest at " + Format(nearest.transform.position));
+                }
+            }
             return sb.ToString();
         }
 
