@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 // The wild colonies: their faction, the enemy prefab that each area's EnemySpawner copies, the blueprints it
-// grows them from (under Resources "Blueprints"), and the pickups that their deaths leave. Made before any
-// scene exists, so they are prefabs and assets.
+// grows them from (under Resources "Blueprints"), and the pickups that their deaths leave, with the powerup that
+// capsules hold. Made before any scene exists, so they are prefabs and assets.
 public static class EnemyAssets
 {
     public static Faction enemyFaction;
@@ -11,6 +11,7 @@ public static class EnemyAssets
     public static List<SiphonophoreBlueprintAsset> blueprints = new List<SiphonophoreBlueprintAsset>();
     public static ZooidPickupConsumable zooidPickup;
     public static ProgressConsumable progressPickup;
+    public static PowerupConsumable powerupPickup;
 
     // Each breed's weapons, by zooid id, in the order its blueprints use them.
     private static readonly Dictionary<ZooidInfo.ZooidBreed, string[]> weapons = new Dictionary<ZooidInfo.ZooidBreed, string[]>
@@ -32,6 +33,8 @@ public static class EnemyAssets
         progressPickup = CreatePickup<ProgressConsumable>("DNA");
         GameAssets.gameParameters.zooidPickupConsumable = zooidPickup;
         GameAssets.gameParameters.progressConsumable = progressPickup;
+        powerupPickup = CreatePickup<PowerupConsumable>("Powerup");
+        powerupPickup.buff = SkillAssets.powerupBuff;
 
         foreach (ZooidInfo.ZooidBreed breed in weapons.Keys)
         {
@@ -46,7 +49,7 @@ public static class EnemyAssets
     }
 
     // A pickup a zooid eats on touch (layer 11), drifting like food: the zooid it carries shows on it.
-    private static T CreatePickup<T>(string name) where T : Consumable
+    public static T CreatePickup<T>(string name) where T : Consumable
     {
         GameObject pickupObject = new GameObject(name);
         pickupObject.layer = GameLayers.FoodLayer;

@@ -9,6 +9,7 @@ public static class EnvironmentAssets
     public static GameObject spike;
     public static GameObject spikeBall;
     public static GameObject obstacle;
+    public static GameObject capsule;
     public static GameObject critter;
     public static GameObject deepRock;
     public static SimpleEffect sinkEffect;
@@ -23,7 +24,9 @@ public static class EnvironmentAssets
         // A bigger spike that slowly turns round.
         spikeBall = CreateSpike("Spike Ball", 0.7f, 1f, cutEffect, chipEffect);
         spikeBall.AddComponent<Rotate>().degreesPerSecond = 40f;
-        obstacle = CreateObstacle();
+        obstacle = CreateObstacle("Destructible Obstacle", new FloatMinMax(2f, 4f), new Consumable[0]);
+        // The same shell holding a powerup instead of food.
+        capsule = CreateObstacle("Powerup Capsule", new FloatMinMax(0f, 0f), new Consumable[] { EnemyAssets.powerupPickup });
         critter = CreateCritter();
         deepRock = CreateDeepRock();
     }
@@ -67,10 +70,10 @@ public static class EnvironmentAssets
 
     // A shell on the destructible layer (claws and leeches reach it). The starting breeds have no weapon, so
     // ramming it breaks it too: 3 knocks faster than 3 units a second, each dissolving it further; then it
-    // bursts into 2 to 4 food with a small shake and a crack.
-    private static GameObject CreateObstacle()
+    // bursts into its food (or its powerup) with a small shake and a crack.
+    private static GameObject CreateObstacle(string name, FloatMinMax foodDrop, Consumable[] powerupDrop)
     {
-        GameObject obstacleObject = new GameObject("Destructible Obstacle");
+        GameObject obstacleObject = new GameObject(name);
         obstacleObject.layer = GameLayers.DestructibleContainerLayer;
         obstacleObject.AddComponent<CircleCollider2D>().radius = 0.8f;
         AddGraphics(obstacleObject);
@@ -94,8 +97,8 @@ public static class EnvironmentAssets
         Wire.Set(destructible, "damagedEffect", EffectAssets.CreateSimpleEffect("Obstacle Damaged Effect", 0.5f));
         Wire.Set(destructible, "destroyedEffect", destroyedEffect);
         Wire.Set(destructible, "damageDissolve", new AnimationCurve(new Keyframe(0f, 0.2f), new Keyframe(1f, 1f)));
-        Wire.Set(destructible, "foodDrop", new FloatMinMax(2f, 4f));
-        Wire.Set(destructible, "powerupDrop", new Consumable[0]);
+        Wire.Set(destructible, "foodDrop", foodDrop);
+        Wire.Set(destructible, "powerupDrop", powerupDrop);
         return obstacleObject;
     }
 

@@ -45,6 +45,8 @@ public static class MainScene
         playerObject.AddComponent<PlayerControls>();
         playerObject.AddComponent<SiphoSaveLoader>();
         playerObject.AddComponent<SiphonophoreAutoBuff>().autoBuffs = new[] { SkillAssets.autoBuff };
+        // From the second environment's second area on, each new area swaps the inventory for unowned zooids.
+        playerObject.AddComponent<InventoryScrambler>();
     }
 
     // GameSetup is found by GameSceneManager when Main loads; the loader fades each area in; CinematicManager
@@ -227,6 +229,53 @@ public static class MainScene
         Wire.Set(gameOver, "adaptedZooidInfoPrefab", adaptedZooidInfo);
     }
 
+    // Rewards as they come: a popup sliding in from the left for each zooid the inventory gains, and at the top the
+    // DNA collected towards a locked breed, fading in and out.
+    private static void CreateRewardUI(Transform canvas)
+    {
+        GameObject popup = StartUI.CreateRect("Side Popup", canvas, new Vector2(0f, 700f), new Vector2(420f, 100f));
+        ((RectTransform)popup.transform).pivot = new Vector2(0f, 0.5f);
+        StartUI.AddImage(popup).color = new Color(0f, 0f, 0f, 0.6f);
+        Image popupIcon = StartUI.AddImage(StartUI.CreateRect("Icon", popup.transform, new Vector2(50f, 0f), new Vector2(80f, 80f)));
+        popupIcon.raycastTarget = false;
+        StartUI.CreateText("Text", popup.transform, string.Empty, new Vector2(250f, 0f), new Vector2(320f, 100f));
+        SidePopup sidePopup = popup.AddComponent<SidePopup>();
+        Wire.Set(sidePopup, "icon", popupIcon);
+        Wire.Set(sidePopup, "animation", AnimationCurve.EaseInOut(0f, 0f, 1f, 1f));
+        popup.AddComponent<RewardUI>();
+
+        GameObject dna = StartUI.CreateRect("DNA Progress", canvas, new Vector2(960f, 980f), new Vector2(500f, 60f));
+        dna.AddComponent<CanvasGroup>().blocksRaycasts = false;
+        Image dnaIcon = StartUI.AddImage(StartUI.CreateRect("Icon", dna.transform, new Vector2(-220f, 0f), new Vector2(60f, 60f)));
+        Image dnaBar = StartUI.AddImage(StartUI.CreateRect("DNA Bar", dna.transform, new Vector2(30f, 0f), new Vector2(400f, 30f)));
+        dnaBar.type = Image.Type.Filled;
+        dnaBar.fillAmount = 0f;
+        StartUI.CreateText("Text", dna.transform, string.Empty, new Vector2(30f, 0f), new Vector2(400f, 30f));
+        LongtermProgressUI progressUI = dna.AddComponent<LongtermProgressUI>();
+        Wire.Set(progressUI, "bar", dnaBar);
+        Wire.Set(progressUI, "icon", dnaIcon);
+    }
+
+    // The end of the game, after the last environment's boss: the game pauses, the screen darkens, then the thanks,
+    // the note on what was achieved and Play Again (back to head selection) fade in one by one.
+    private static void CreateGameEndScreen(Transform canvas)
+    {
+        GameObject screen = StartUI.CreateRect("Game End", canvas, Vector2.zero, screenSize);
+        ((RectTransform)screen.transform).pivot = Vector2.zero;
+        CanvasGroup group = screen.AddComponent<CanvasGroup>();
+        group.alpha = 0f;
+        group.blocksRaycasts = false;
+        StartUI.AddImage(screen).color = new Color(0f, 0f, 0f, 0.85f);
+        CanvasGroup title = StartUI.CreateText("Title", screen.transform, "The deep is yours", new Vector2(960f, 800f), new Vector2(1200f, 100f))
+            .gameObject.AddComponent<CanvasGroup>();
+        CanvasGroup thanks = StartUI.CreateText("Thanks", screen.transform, "Every boss of the deep has fallen to your colony. Thank you for playing!",
+            new Vector2(960f, 600f), new Vector2(1200f, 100f)).gameObject.AddComponent<CanvasGroup>();
+        Button playAgain = StartUI.CreateButton("Play Again", screen.transform, "Play Again", new Vector2(960f, 350f), new Vector2(300f, 60f));
+        GameEndUI gameEnd = screen.AddComponent<GameEndUI>();
+        playAgain.onClick.AddPersistentCall(gameEnd, "PlayAgain", false);
+        Wire.Set(gameEnd, "childGroups", new[] { title, thanks, playAgain.gameObject.AddComponent<CanvasGroup>() });
+    }
+
     private static AudioMixerSnapshot CreateSnapshot(string name)
     {
         AudioMixerSnapshot snapshot = new AudioMixerSnapshot();
@@ -295,7 +344,9 @@ public static class MainScene
         MenuToggle menuToggle = new GameObject("Pause Toggle").AddComponent<MenuToggle>();
         menuToggle.targetMenu = gameplayMenuUI;
 
+        CreateRewardUI(canvas);
         CreateGameOverScreen(canvas);
+        CreateGameEndScreen(canvas);
 
         GameObject tooltipObject = StartUI.CreateRect("Tooltip", canvas, Vector2.zero, new Vector2(300f, 100f));
         CanvasGroup tooltipGroup = tooltipObject.AddComponent<CanvasGroup>();

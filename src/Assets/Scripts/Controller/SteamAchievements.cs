@@ -15,7 +15,7 @@ public class SteamAchievements : MonoBehaviour {
 
 
     void Start() {
-        if(instance == null){
+        if(instance == null || instance == this){
             DontDestroyOnLoad(gameObject);
             instance = this;
             m_UserStatsReceived = Callback<UserStatsReceived_t>.Create(OnUserStatsReceived);
@@ -32,7 +32,7 @@ public class SteamAchievements : MonoBehaviour {
     public static SteamAchievements GetInstance(){
         if(instance == null){
             GameObject singletonObject = new GameObject();
-            SteamAchievements singleton = singletonObject.AddComponent<SteamAchievements>();
+            instance = singletonObject.AddComponent<SteamAchievements>();
         }
 
         return instance;
