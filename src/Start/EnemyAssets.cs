@@ -159,4 +159,26 @@ public static class EnemyAssets
         Wire.Set(spawner, "blueprints", new List<SiphonophoreBlueprintAsset>(blueprints));
         return spawner;
     }
+
+    // A ring of water to hold: while the player's colony is in it, its bar fills (it empties outside), and a Bone
+    // minion swims in every second to contest it.
+    public static CaptureObjective CreateCaptureObjective(Vector2 position)
+    {
+        GameObject area = new GameObject("Capture Objective");
+        area.transform.position = position;
+        area.layer = GameLayers.IgnoreRaycastLayer;
+        CircleCollider2D zone = area.AddComponent<CircleCollider2D>();
+        zone.isTrigger = true;
+        zone.radius = 4f;
+        GameObject bar = new GameObject("Bar");
+        bar.transform.SetParent(area.transform, false);
+        bar.transform.localPosition = new Vector3(0f, 5f, 0f);
+        bar.transform.localScale = new Vector3(0f, 0.3f, 1f);
+        bar.AddComponent<SpriteRenderer>().sprite = StartUI.blankSprite;
+        area.AddComponent<BarUI>().barTransform = bar.transform;
+        CaptureObjective objective = area.AddComponent<CaptureObjective>();
+        Wire.Set(objective, "targetCaptureTime", 10f);
+        Wire.Set(objective, "enemyPrefab", WeaponAssets.minion.gameObject);
+        return objective;
+    }
 }

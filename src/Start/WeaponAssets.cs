@@ -18,6 +18,7 @@ public static class WeaponAssets
     public static Skill spawnSkill;
     public static Buff poisonDebuff;
     public static Buff shockDebuff;
+    public static Siphonophore minion;
 
     private const float weaponRadius = 0.5f;
     private const float hookDistance = 0.8f;
@@ -243,7 +244,8 @@ public static class WeaponAssets
         SpawnerWeapon spawner = zooid.gameObject.AddComponent<SpawnerWeapon>();
         Wire.Set(spawner, "skill", spawnSkill);
         Wire.Set(spawner, "skilUseScaleCurve", PulseCurve(1.4f, 0.5f));
-        Wire.Set(spawner, "siphonophorePrefab", CreateMinion());
+        minion = CreateMinion();
+        Wire.Set(spawner, "siphonophorePrefab", minion);
         zooid.gameObject.AddComponent<AudioSource>();
         return zooid;
     }

@@ -85,5 +85,20 @@ namespace SiphoTests
             SteamUserStats.GetAchievement("ACH_PACIFIST_LEVEL", out bool achieved);
             Assert.False(achieved);
         }
+
+        [Fact]
+        public void ACaptureObjectiveFillsWhileThePlayerStaysInItAndDrawsMinions()
+        {
+            Siphonophore player = StartRun();
+            CaptureObjective objective = EnemyAssets.CreateCaptureObjective(player.CenterOfMass);
+            Transform bar = objective.transform.Find("Bar");
+            Play("frames 120");
+            Assert.InRange(bar.localScale.x, 0.15f, 0.25f);
+            Assert.Contains(Object.FindObjectsOfType<Siphonophore>(), s => s.name.StartsWith("Bone Minion"));
+
+            objective.transform.position = player.CenterOfMass + new Vector2(20f, 0f);
+            Play("frames 60");
+            Assert.InRange(bar.localScale.x, 0.05f, 0.15f);
+        }
     }
 }
