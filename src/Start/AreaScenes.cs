@@ -11,6 +11,7 @@ public static class AreaScenes
 
     private sealed class Area
     {
+        public int environmentIndex;
         public string path;
         public string zoneName;
         public PostProcessingProfile profile;
@@ -24,11 +25,14 @@ public static class AreaScenes
         public float critterThreshold;
         // How the area's wild colonies take to other colonies.
         public EnemySettings.AggresivenessLevel aggressiveness;
+        // A zone to hold north of the start, contested by minions.
+        public bool captureObjective;
     }
 
     public static Texture2D[] lightingCookies;
 
-    // Environment 0, level 0: the calm shallows, then the rockier drop-off below them.
+    // Environment 0, level 0: the calm shallows, then the rockier drop-off below them. Environment 1, level 0:
+    // the twilight deep further down. After its last area the game loops round to environment 0.
     private static readonly List<Area> areas = new List<Area>();
 
     public static void Register()
@@ -43,29 +47,41 @@ public static class AreaScenes
             EnemySettings.AggresivenessLevel.ReactToDamage));
         areas.Add(CreateArea(0, 0, 1, "The Drop-off", new Color(0.08f, 0.25f, 0.45f), 0.5f, 0.45f, 0.55f, 0.4f, 0.45f,
             EnemySettings.AggresivenessLevel.FocusOnOtherFactionIfNearby));
+        // The twilight deep: dark violet water, dense rock with many spikes, spike balls and obstacles, few
+        // critters, and wild colonies that go for other colonies whenever they are near.
+        areas.Add(CreateArea(1, 0, 0, "The Twilight Deep", new Color(0.12f, 0.08f, 0.3f), 0.45f, 0.4f, 0.5f, 0.4f, 0.55f,
+            EnemySettings.AggresivenessLevel.FocusOnOtherFactionAlways));
+        // Below it the abyss, with a zone to hold. Arriving there, a player's inventory is scrambled.
+        Area abyss = CreateArea(1, 0, 1, "The Abyss", new Color(0.05f, 0.03f, 0.15f), 0.45f, 0.4f, 0.5f, 0.4f, 0.6f,
+            EnemySettings.AggresivenessLevel.FocusOnOtherFactionAlways);
+        abyss.captureObjective = true;
+        areas.Add(abyss);
         foreach (Area area in areas)
         {
             Area buildArea = area;
             SceneManager.AddToBuild(area.path, () => Build(buildArea));
         }
 
-        // Paths in full, as in the build list: GameSceneManager compares and loads them by path.
+        // Paths in full, as in the build list: GameSceneManager compares and loads them by path. Each environment
+        // has one level, its areas in order.
         GameScenes gameScenes = Resources.Load<GameScenes>("GameScenes");
-        GameScenes.Level level = new GameScenes.Level();
-        level.areas = new SceneField[areas.Count];
-        for (int i = 0; i < areas.Count; i++)
+        int environmentCount = areas[areas.Count - 1].environmentIndex + 1;
+        gameScenes.environments = new GameScenes.Environment[environmentCount];
+        for (int environmentIndex = 0; environmentIndex < environmentCount; environmentIndex++)
         {
-            level.areas[i] = CreateSceneField(areas[i].path);
+            GameScenes.Level level = new GameScenes.Level();
+            level.areas = areas.FindAll(area => area.environmentIndex == environmentIndex).ConvertAll(area => CreateSceneField(area.path)).ToArray();
+            GameScenes.Environment environment = new GameScenes.Environment();
+            environment.levels = new GameScenes.Level[] { level };
+            gameScenes.environments[environmentIndex] = environment;
         }
-        GameScenes.Environment environment = new GameScenes.Environment();
-        environment.levels = new GameScenes.Level[] { level };
-        gameScenes.environments = new GameScenes.Environment[] { environment };
     }
 
     private static Area CreateArea(int environmentIndex, int levelIndex, int areaIndex, string zoneName, Color waterTint, float rockThreshold,
         float spikeThreshold, float spikeBallThreshold, float obstacleThreshold, float critterThreshold, EnemySettings.AggresivenessLevel aggressiveness)
     {
         Area area = new Area();
+        area.environmentIndex = environmentIndex;
         area.path = string.Format("{0}Env{1}_Level{2}_Area{3}.unity", AreasFolder, environmentIndex, levelIndex, areaIndex);
         area.zoneName = zoneName;
         area.profile = ScriptableObject.CreateInstance<PostProcessingProfile>();
@@ -88,7 +104,8 @@ public static class AreaScenes
         return sceneField;
     }
 
-    // The area's look and zone title, and the world round the player. EnvironmentSettings also names the head
+    // The area's look and zone title, the world round the player, its wild colonies and its progress towards the
+    // dive (one ProgressManager an area: its completion is never reset). EnvironmentSettings also names the head
     // that a headless siphonophore grows here.
     private static void Build(Area area)
     {
@@ -113,6 +130,11 @@ public static class AreaScenes
 
         CreateSpawners(area);
         EnemyAssets.CreateEnemySpawner(area.aggressiveness);
+        if (area.captureObjective)
+        {
+            EnemyAssets.CreateCaptureObjective(new Vector2(0f, 25f));
+        }
+        ProgressAssets.CreateProgressManager();
     }
 
     // Rocks first: the spawners under them wait until the rocks of the chunks to load are placed. When the world
@@ -120,7 +142,8 @@ public static class AreaScenes
     // before the critters and food that skip what they overlap (later, as the player moves, food may land on a
     // spike or obstacle and is pushed off it). Chunks of 20 units (density × 20 whole, so every grid shares them)
     // load within 30 of the player's chunk (3 by 3 chunks round it) and unload past that, one chunk a physics
-    // step. Nothing solid within 8 of the start, where the player appears.
+    // step. Nothing solid within 8 of the start, where the player appears. At full progress the food, the
+    // critters and the obstacles (full of food) stop, so that the area can be emptied; the scenery goes on.
     private static void CreateSpawners(Area area)
     {
         GameObject managerObject = new GameObject("Spawners");
@@ -138,6 +161,7 @@ public static class AreaScenes
             new FloatMinMax(0.35f, 1f), 0.3f, 0.2f);
         Wire.Set(food, "minimumDistance", 1.5f);
         SkipOverlaps(food);
+        Wire.Set(food, "stopSpawningAfterLevelEnd", true);
 
         // Critters in open water, away from the rock clumps; they swim off from wherever they start.
         GridSpawner critters = CreateGridSpawner("Critters", rocks.transform, new GameObject[] { EnvironmentAssets.critter },
@@ -145,6 +169,7 @@ public static class AreaScenes
         Wire.Set(critters, "minimumDistance", 8f);
         SetParentOption(critters, "SkipIfParentSpawns");
         SkipOverlaps(critters);
+        Wire.Set(critters, "stopSpawningAfterLevelEnd", true);
 
         // Spinning spike balls, still in open water.
         GridSpawner spikeBalls = CreateGridSpawner("Spike Balls", rocks.transform, new GameObject[] { EnvironmentAssets.spikeBall },
@@ -155,12 +180,13 @@ public static class AreaScenes
         SkipOverlaps(spikeBalls);
 
         // Breakable obstacles in open water, full of food.
-        GridSpawner obstacles = CreateGridSpawner("Destructible Obstacles", rocks.transform, new GameObject[] { EnvironmentAssets.obstacle },
+        GridSpawner obstacles = CreateGridSpawner("Destructible Obstacles", rocks.transform, new GameObject[] { EnvironmentAssets.obstacle, EnvironmentAssets.obstacle, EnvironmentAssets.obstacle, EnvironmentAssets.capsule },
             new FloatMinMax(area.obstacleThreshold, 1f), 0.15f, 0.12f);
         Wire.Set(obstacles, "objectScale", new FloatMinMax(0.8f, 1.4f));
         Wire.Set(obstacles, "minimumDistance", 10f);
         SetParentOption(obstacles, "SkipIfParentSpawns");
         SkipOverlaps(obstacles);
+        Wire.Set(obstacles, "stopSpawningAfterLevelEnd", true);
 
         // Spikes on the rocks: from a cell where the rocks pass, a line in a random direction up to 2 units
         // long puts the spike where it meets a rock (the default layer; from inside a rock, on its edge); none

@@ -25,6 +25,8 @@ public static class MainScene
         CreateHud();
         CreateMenuCanvas();
         CreateBuildBackdrop();
+        ProgressAssets.CreateLevelEndEffect();
+        ProgressAssets.CreateDiveUI();
     }
 
     // Starts with no zooids: GameSetup gives it the chosen head (a new game), SiphoSaveLoader regrows the saved

@@ -15,6 +15,7 @@ public static class StartContent
         SiphonophorePrefabs.Register();
         HudPrefabs.Register();
         EnemyAssets.Register();
+        ProgressAssets.Register();
 
         // The project's Script Execution Order: a placement in progress takes Escape (and blanks the input)
         // before the pause menu's toggle reads it.

@@ -100,5 +100,26 @@ namespace SiphoTests
             Play("frames 60");
             Assert.InRange(bar.localScale.x, 0.05f, 0.15f);
         }
+
+        [Fact]
+        public void LeavingAnAreaReportsTheLevelAndIsPacifistOnlyWithoutKills()
+        {
+            Siphonophore player = StartRun();
+            SteamUserStats.ClearAchievement("ACH_PACIFIST_LEVEL");
+            player.Statistics.KilledZooids = 2;
+            Analytics.sent.Clear();
+            GameplaySceneLoader.Instance.GoToNextLevel();
+            Play("frames 150");
+            var levelEnded = Analytics.sent.Single(e => e.name == "levelEnded").data;
+            Assert.Equal(2, levelEnded["kills"]);
+            Assert.Equal(1, levelEnded["zooidCount"]);
+            SteamUserStats.GetAchievement("ACH_PACIFIST_LEVEL", out bool pacifist);
+            Assert.False(pacifist);
+
+            GameplaySceneLoader.Instance.GoToNextLevel();
+            Play("frames 150");
+            SteamUserStats.GetAchievement("ACH_PACIFIST_LEVEL", out pacifist);
+            Assert.True(pacifist);
+        }
     }
 }

@@ -13,10 +13,12 @@ public class LevelEndEffect : MonoBehaviour {
     private float currentEnvironmentRot = -1;
 
     private void OnEnable() {
+        ProgressManager.onProgressComplete += ProgressComplete;
         ProgressManager.onLevelComplete += LevelComplete;
     }
 
     private void OnDisable() {
+        ProgressManager.onProgressComplete -= ProgressComplete;
         ProgressManager.onLevelComplete -= LevelComplete;
     }
 

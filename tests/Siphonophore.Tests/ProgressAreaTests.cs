@@ -1,0 +1,112 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Analytics;
+using Xunit;
+
+namespace SiphoTests
+{
+    // An area played to full progress, the whirlpools that open then, and the dive to the next area.
+    public class ProgressAreaTests : GameTest
+    {
+        private static WhirlpoolTeleport[] Whirlpools() => Object.FindObjectsOfType<WhirlpoolTeleport>();
+
+        // A run whose area is at full progress: eating raises it with the progress cue, then nutrition to spare.
+        private static Siphonophore FinishArea()
+        {
+            Siphonophore player = StartRun();
+            AudioSource cue = Object.FindObjectsOfType<AudioSource>().Single(a => a.name == "Progress Made");
+            GameParameters.Instance.foodPrefabTriple.Create(player.Head.transform.position + new Vector3(0.8f, 0f, 0f), Quaternion.identity);
+            Play("frames 10");
+            Assert.InRange(ProgressManager.Instance.FullGameProgress, 0.05f, 0.5f);
+            Assert.True(cue.isPlaying);
+
+            player.AddNutrition(40, true);
+            Play("frames 60");
+            return player;
+        }
+
+        [Fact]
+        public void FullProgressShowsFinishThemOpensWhirlpoolsRoundThePlayerAndAnEmptiedAreaIsClear()
+        {
+            int completions = 0;
+            System.Action listener = () => completions++;
+            ProgressManager.onProgressComplete += listener;
+            try
+            {
+                Siphonophore player = FinishArea();
+                Assert.Equal(1, completions);
+                Assert.True(ProgressManager.Instance.ProgressComplete);
+                Assert.Contains("Finish Them", Look());
+                Assert.Contains("Whirlpool", Look());
+                Assert.All(Whirlpools(), w => Assert.InRange(((Vector2)w.transform.position - player.Position).magnitude, 2f, 45f));
+                Assert.False(WhirlpoolTeleport.TeleportReady);
+
+                foreach (Enemy enemy in Object.FindObjectsOfType<Enemy>()) Object.Destroy(enemy.gameObject);
+                foreach (Consumable food in Object.FindObjectsOfType<Consumable>()) food.Deinstantiate();
+                Play("frames 5");
+                Assert.True(ProgressManager.Instance.LevelComplete);
+                Assert.Contains("Area Clear", Look());
+            }
+            finally
+            {
+                ProgressManager.onProgressComplete -= listener;
+            }
+        }
+
+        [Fact]
+        public void HoldingReturnInAWhirlpoolDivesToTheNextAreaAtTheOriginAndSaves()
+        {
+            Siphonophore player = FinishArea();
+            player.TeleportTo(Whirlpools().OrderBy(w => ((Vector2)w.transform.position - player.Position).sqrMagnitude).First().transform.position);
+            Play("frames 2");
+            Assert.True(WhirlpoolTeleport.TeleportReady);
+            Assert.Contains("Hold Return to dive", Look());
+            Analytics.sent.Clear();
+
+            Play("hold Return\nframes 20\nrelease Return\nframes 240");
+
+            Assert.Equal(new[] { 0, 0, 1 }, GameSceneManager.GetLoadedSceneIndices());
+            Assert.Contains("The Drop-off", Look());
+            Assert.DoesNotContain("Hold Return to dive", Look());
+            Assert.Equal("levelEnded", Analytics.sent.Single().name);
+            Assert.True(player.Position.magnitude < 1f, "at " + player.Position);
+            Assert.False(ProgressManager.Instance.ProgressComplete);
+            Assert.InRange(ProgressManager.Instance.FullGameProgress, 0f, 0.2f);
+            Assert.True(File.Exists(Path.Combine(dataPath, "dat1.sav")));
+            GameSave save = JsonUtility.FromJson<GameSave>(GameFile.ReadFile("dat1.sav"));
+            Assert.Equal(new[] { 0, 0, 1 }, save.sceneIndices);
+        }
+
+        [Fact]
+        public void AfterTheLastAreaOfAnEnvironmentComesTheNextAndAfterTheLastEnvironmentTheFirst()
+        {
+            StartRun();
+            GameSceneManager.LoadNextAreaScene();
+            Play("frames 240");
+            Assert.Equal(new[] { 0, 0, 1 }, GameSceneManager.GetLoadedSceneIndices());
+
+            GameplaySceneLoader.Instance.GoToNextLevel();
+            Play("frames 240");
+            Assert.Equal(new[] { 1, 0, 0 }, GameSceneManager.GetLoadedSceneIndices());
+            Assert.Contains("The Twilight Deep", Look());
+            Assert.Single(Object.FindObjectsOfType<ProgressManager>());
+
+            // The abyss scrambles the inventory: as many zooids, drawn afresh.
+            List<string> inventory = MainSiphonophore.Instance.GetInventory().GetAvailableZooidIDs().ToList();
+            GameplaySceneLoader.Instance.GoToNextLevel();
+            Play("frames 240");
+            Assert.Equal(new[] { 1, 0, 1 }, GameSceneManager.GetLoadedSceneIndices());
+            List<string> scrambled = MainSiphonophore.Instance.GetInventory().GetAvailableZooidIDs().ToList();
+            Assert.Equal(inventory.Count, scrambled.Count);
+            Assert.NotEqual(inventory.OrderBy(id => id), scrambled.OrderBy(id => id));
+
+            GameplaySceneLoader.Instance.GoToNextLevel();
+            Play("frames 240");
+            Assert.Equal(new[] { 0, 0, 0 }, GameSceneManager.GetLoadedSceneIndices());
+            Assert.Contains("The Shallows", Look());
+            Assert.Contains("scenes: Main (active), Env0_Level0_Area0", Look());
+        }
+    }
+}
