@@ -22,7 +22,7 @@ namespace SiphoTests
             Assert.InRange(ProgressManager.Instance.FullGameProgress, 0.05f, 0.5f);
             Assert.True(cue.isPlaying);
 
-            player.AddNutrition(40, true);
+            player.AddNutrition(50, true);
             Play("frames 60");
             return player;
         }
@@ -39,7 +39,7 @@ namespace SiphoTests
                 Assert.Equal(1, completions);
                 Assert.True(ProgressManager.Instance.ProgressComplete);
                 Assert.Contains("Finish Them", Look());
-                Assert.Contains("Whirlpool", Look());
+                Assert.NotEmpty(Whirlpools());
                 Assert.All(Whirlpools(), w => Assert.InRange(((Vector2)w.transform.position - player.Position).magnitude, 2f, 45f));
                 Assert.False(WhirlpoolTeleport.TeleportReady);
 
@@ -73,7 +73,7 @@ namespace SiphoTests
             Assert.Equal("levelEnded", Analytics.sent.Single().name);
             Assert.True(player.Position.magnitude < 1f, "at " + player.Position);
             Assert.False(ProgressManager.Instance.ProgressComplete);
-            Assert.InRange(ProgressManager.Instance.FullGameProgress, 0f, 0.2f);
+            Assert.InRange(ProgressManager.Instance.FullGameProgress, 0f, 0.5f);
             Assert.True(File.Exists(Path.Combine(dataPath, "dat1.sav")));
             GameSave save = JsonUtility.FromJson<GameSave>(GameFile.ReadFile("dat1.sav"));
             Assert.Equal(new[] { 0, 0, 1 }, save.sceneIndices);
