@@ -22,14 +22,17 @@ namespace SiphoTests
         [Fact]
         public void AZooidPickupJoinsTheInventoryAndTheNextRunMayKeepIt()
         {
+            // Picked up outside build mode, after the build panel was built once.
             Siphonophore player = StartRun();
+            Play("tap Space\nframes 40\ntap Space\nframes 40");
             Feed(player, EnemyAssets.zooidPickup).Initialize(Prefab("bug_spike"));
             Play("frames 10");
 
             Assert.Contains("bug_spike", player.GetInventory().GetAvailableZooidIDs());
             Assert.Contains("Zooid Added! / <color=Orange>Saw Spike</color>", Look());
             Play("tap Space\nframes 40");
-            Assert.Contains(Object.FindObjectsOfType<BuildElementUI>(), e => e.ZooidPrefab.info.ID == "bug_spike");
+            Assert.Equal(player.GetInventory().GetAvailableZooidIDs().OrderBy(id => id),
+                Object.FindObjectsOfType<BuildElementUI>().Select(e => e.ZooidPrefab.info.ID).OrderBy(id => id));
 
             // Quit, and a new run: head selection offers to keep it, and the run starts with it.
             Play("tap Space\nframes 40\ntap Escape\nframes 40\nclick QUIT\nframes 3\nclick NEW GAME\nframes 5");

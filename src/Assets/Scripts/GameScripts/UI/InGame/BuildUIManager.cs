@@ -256,7 +256,7 @@ public class BuildUIManager : MonoBehaviour {
             existingZooidTypeLayout.GetComponentInChildren<SimpleTooltip>().text = GetZooidUIGroupDescription(zooidType);
         }
 
-        return existingZooidTypeLayout.GetComponentInChildren<GridLayoutGroup>();
+        return existingZooidTypeLayout.GetComponentInChildren<GridLayoutGroup>(true);
     }
 
     string GetZooidUIGroupDescription(ZooidType zooidType) {
