@@ -205,12 +205,7 @@ public static class MainScene
     // fades in with the run's statistics, the zooids adapted in the run and Retry, which returns to head selection.
     private static void CreateGameOverScreen(Transform canvas)
     {
-        GameObject screen = StartUI.CreateRect("Game Over", canvas, Vector2.zero, screenSize);
-        ((RectTransform)screen.transform).pivot = Vector2.zero;
-        CanvasGroup group = screen.AddComponent<CanvasGroup>();
-        group.alpha = 0f;
-        group.blocksRaycasts = false;
-        StartUI.AddImage(screen).color = new Color(0f, 0f, 0f, 0f);
+        GameObject screen = CreateHiddenScreen("Game Over", canvas, new Color(0f, 0f, 0f, 0f));
         StartUI.CreateText("Title", screen.transform, "Your colony has died", new Vector2(960f, 850f), new Vector2(1000f, 80f));
         Text statistics = StartUI.CreateText("Statistics", screen.transform, string.Empty, new Vector2(960f, 620f), new Vector2(800f, 300f));
 
@@ -262,12 +257,7 @@ public static class MainScene
     // the note on what was achieved and Play Again (back to head selection) fade in one by one.
     private static void CreateGameEndScreen(Transform canvas)
     {
-        GameObject screen = StartUI.CreateRect("Game End", canvas, Vector2.zero, screenSize);
-        ((RectTransform)screen.transform).pivot = Vector2.zero;
-        CanvasGroup group = screen.AddComponent<CanvasGroup>();
-        group.alpha = 0f;
-        group.blocksRaycasts = false;
-        StartUI.AddImage(screen).color = new Color(0f, 0f, 0f, 0.85f);
+        GameObject screen = CreateHiddenScreen("Game End", canvas, new Color(0f, 0f, 0f, 0.85f));
         CanvasGroup title = StartUI.CreateText("Title", screen.transform, "The deep is yours", new Vector2(960f, 800f), new Vector2(1200f, 100f))
             .gameObject.AddComponent<CanvasGroup>();
         CanvasGroup thanks = StartUI.CreateText("Thanks", screen.transform, "Every boss of the deep has fallen to your colony. Thank you for playing!",
@@ -276,6 +266,18 @@ public static class MainScene
         GameEndUI gameEnd = screen.AddComponent<GameEndUI>();
         playAgain.onClick.AddPersistentCall(gameEnd, "PlayAgain", false);
         Wire.Set(gameEnd, "childGroups", new[] { title, thanks, playAgain.gameObject.AddComponent<CanvasGroup>() });
+    }
+
+    // A backdrop over the whole screen, see-through and letting the pointer by until its script fades it in.
+    private static GameObject CreateHiddenScreen(string name, Transform canvas, Color backdrop)
+    {
+        GameObject screen = StartUI.CreateRect(name, canvas, Vector2.zero, screenSize);
+        ((RectTransform)screen.transform).pivot = Vector2.zero;
+        CanvasGroup group = screen.AddComponent<CanvasGroup>();
+        group.alpha = 0f;
+        group.blocksRaycasts = false;
+        StartUI.AddImage(screen).color = backdrop;
+        return screen;
     }
 
     private static AudioMixerSnapshot CreateSnapshot(string name)
