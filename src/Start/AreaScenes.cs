@@ -27,12 +27,15 @@ public static class AreaScenes
         public EnemySettings.AggresivenessLevel aggressiveness;
         // A zone to hold north of the start, contested by minions.
         public bool captureObjective;
+        // A boss lair: the last area of one level variant of its environment, with the boss its builder places.
+        public System.Func<Siphonophore> boss;
     }
 
     public static Texture2D[] lightingCookies;
 
-    // Environment 0, level 0: the calm shallows, then the rockier drop-off below them. Environment 1, level 0:
-    // the twilight deep further down. After its last area the game loops round to environment 0.
+    // Environment 0: the calm shallows, then the rockier drop-off below them. Environment 1: the twilight deep
+    // further down, then the abyss. Each environment has a level variant for each of its boss lairs, picked at
+    // random on entering it: its areas, then that lair. After the last environment the game loops round to 0.
     private static readonly List<Area> areas = new List<Area>();
 
     public static void Register()
@@ -56,25 +59,46 @@ public static class AreaScenes
             EnemySettings.AggresivenessLevel.FocusOnOtherFactionAlways);
         abyss.captureObjective = true;
         areas.Add(abyss);
+        // The lairs: open water round the start and the boss, the Sea and Bug bosses below the drop-off, the Bone,
+        // Alien and patchwork ones below the abyss. The last environment's boss ends the game.
+        areas.Add(CreateLair(0, 0, "The Overgrowth", new Color(0.1f, 0.3f, 0.2f), BossAssets.BuildPlantLair));
+        areas.Add(CreateLair(0, 1, "The Sunken Lair", new Color(0.05f, 0.2f, 0.4f), BossAssets.BuildUnderwaterLair));
+        areas.Add(CreateLair(1, 0, "The Patchwork Pit", new Color(0.15f, 0.05f, 0.1f), MinionBossAssets.BuildFrankensteinLair));
+        areas.Add(CreateLair(1, 1, "The Boneyard", new Color(0.12f, 0.1f, 0.08f), MinionBossAssets.BuildBoneLair));
+        areas.Add(CreateLair(1, 2, "The Crater", new Color(0.05f, 0.15f, 0.1f), BossAssets.BuildAlienLair));
         foreach (Area area in areas)
         {
             Area buildArea = area;
             SceneManager.AddToBuild(area.path, () => Build(buildArea));
         }
 
-        // Paths in full, as in the build list: GameSceneManager compares and loads them by path. Each environment
-        // has one level, its areas in order.
+        // Paths in full, as in the build list: GameSceneManager compares and loads them by path. Each level of an
+        // environment has its areas in order, then its lair.
         GameScenes gameScenes = Resources.Load<GameScenes>("GameScenes");
         int environmentCount = areas[areas.Count - 1].environmentIndex + 1;
         gameScenes.environments = new GameScenes.Environment[environmentCount];
         for (int environmentIndex = 0; environmentIndex < environmentCount; environmentIndex++)
         {
-            GameScenes.Level level = new GameScenes.Level();
-            level.areas = areas.FindAll(area => area.environmentIndex == environmentIndex).ConvertAll(area => CreateSceneField(area.path)).ToArray();
+            List<Area> shared = areas.FindAll(area => area.environmentIndex == environmentIndex && area.boss == null);
+            List<Area> lairs = areas.FindAll(area => area.environmentIndex == environmentIndex && area.boss != null);
             GameScenes.Environment environment = new GameScenes.Environment();
-            environment.levels = new GameScenes.Level[] { level };
+            environment.levels = lairs.ConvertAll(lair =>
+            {
+                GameScenes.Level level = new GameScenes.Level();
+                level.areas = new List<Area>(shared) { lair }.ConvertAll(area => CreateSceneField(area.path)).ToArray();
+                return level;
+            }).ToArray();
             gameScenes.environments[environmentIndex] = environment;
         }
+    }
+
+    private static Area CreateLair(int environmentIndex, int levelIndex, string zoneName, Color waterTint, System.Func<Siphonophore> boss)
+    {
+        int areaIndex = areas.FindAll(area => area.environmentIndex == environmentIndex && area.boss == null).Count;
+        Area lair = CreateArea(environmentIndex, levelIndex, areaIndex, zoneName, waterTint, 0.6f, 0.6f, 0.7f, 0.6f, 0.6f,
+            EnemySettings.AggresivenessLevel.ReactToDamage);
+        lair.boss = boss;
+        return lair;
     }
 
     private static Area CreateArea(int environmentIndex, int levelIndex, int areaIndex, string zoneName, Color waterTint, float rockThreshold,
@@ -129,7 +153,16 @@ public static class AreaScenes
         background.AddComponent<Background>();
 
         CreateSpawners(area);
-        EnemyAssets.CreateEnemySpawner(area.aggressiveness);
+        if (area.boss != null)
+        {
+            // The boss's fight: no wild colonies here, only the boss (and its own minions).
+            BossBattleManager battle = new GameObject("Boss Battle").AddComponent<BossBattleManager>();
+            battle.boss = area.boss();
+        }
+        else
+        {
+            EnemyAssets.CreateEnemySpawner(area.aggressiveness);
+        }
         if (area.captureObjective)
         {
             EnemyAssets.CreateCaptureObjective(new Vector2(0f, 25f));
@@ -147,13 +180,15 @@ public static class AreaScenes
     private static void CreateSpawners(Area area)
     {
         GameObject managerObject = new GameObject("Spawners");
+        // A lair keeps open water round the start and the boss north of it: only food and critters there.
+        float arena = area.boss != null ? 35f : 0f;
         managerObject.AddComponent<SpawnerManager>();
 
         // Rocks where the noise is high: clumps with open water between.
         GridSpawner rocks = CreateGridSpawner("Rocks", managerObject.transform, new GameObject[] { EnvironmentAssets.rock },
             new FloatMinMax(area.rockThreshold, 1f), 0.15f, 0.15f);
         Wire.Set(rocks, "objectScale", new FloatMinMax(0.8f, 2.5f));
-        Wire.Set(rocks, "minimumDistance", 8f);
+        Wire.Set(rocks, "minimumDistance", Mathf.Max(arena, 8f));
 
         // Food on most cells of about 3 units, mostly single pieces; none on what is already there.
         GridSpawner food = CreateGridSpawner("Food", rocks.transform,
@@ -175,7 +210,7 @@ public static class AreaScenes
         GridSpawner spikeBalls = CreateGridSpawner("Spike Balls", rocks.transform, new GameObject[] { EnvironmentAssets.spikeBall },
             new FloatMinMax(area.spikeBallThreshold, 1f), 0.1f, 0.12f);
         Wire.Set(spikeBalls, "objectScale", new FloatMinMax(0.8f, 1.5f));
-        Wire.Set(spikeBalls, "minimumDistance", 10f);
+        Wire.Set(spikeBalls, "minimumDistance", Mathf.Max(arena, 10f));
         SetParentOption(spikeBalls, "SkipIfParentSpawns");
         SkipOverlaps(spikeBalls);
 
@@ -183,7 +218,7 @@ public static class AreaScenes
         GridSpawner obstacles = CreateGridSpawner("Destructible Obstacles", rocks.transform, new GameObject[] { EnvironmentAssets.obstacle, EnvironmentAssets.obstacle, EnvironmentAssets.obstacle, EnvironmentAssets.capsule },
             new FloatMinMax(area.obstacleThreshold, 1f), 0.15f, 0.12f);
         Wire.Set(obstacles, "objectScale", new FloatMinMax(0.8f, 1.4f));
-        Wire.Set(obstacles, "minimumDistance", 10f);
+        Wire.Set(obstacles, "minimumDistance", Mathf.Max(arena, 10f));
         SetParentOption(obstacles, "SkipIfParentSpawns");
         SkipOverlaps(obstacles);
         Wire.Set(obstacles, "stopSpawningAfterLevelEnd", true);

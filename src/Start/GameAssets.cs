@@ -48,6 +48,15 @@ public static class GameAssets
         invalidActionClip.length = 0.25f;
         parameters.uiSoundInvalidAction = invalidActionClip;
 
+        // The boss lairs' music, looping while the boss lives.
+        GameObject musicObject = new GameObject("Boss Battle Music");
+        parameters.bossBattleMusic = musicObject.AddComponent<AudioSource>();
+        parameters.bossBattleMusic.playOnAwake = false;
+        parameters.bossBattleMusic.loop = true;
+        parameters.bossBattleMusic.clip = new AudioClip();
+        parameters.bossBattleMusic.clip.name = "Boss Battle";
+        parameters.bossBattleMusic.clip.length = 90f;
+
         // The prefabs (food, effects, connector, despawner, build arrow) are set by ZooidAssets, the invisible
         // buffs by SkillAssets.
         return parameters;

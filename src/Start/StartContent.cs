@@ -16,6 +16,8 @@ public static class StartContent
         HudPrefabs.Register();
         EnemyAssets.Register();
         ProgressAssets.Register();
+        BossAssets.Register();
+        MinionBossAssets.Register();
 
         // The project's Script Execution Order: a placement in progress takes Escape (and blanks the input)
         // before the pause menu's toggle reads it.

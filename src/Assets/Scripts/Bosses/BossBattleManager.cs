@@ -1,9 +1,13 @@
 using UnityEngine;
 
-// Tracks the boss fight of the area scene that holds it
+// Tracks the boss fight of the area scene that holds it: the boss music plays until the boss dies
 public class BossBattleManager : MonoBehaviour
 {
     public static bool BossKilled { get; private set; }
+
+    public Siphonophore boss;
+
+    AudioSource music;
 
     void Awake()
     {
@@ -13,9 +17,11 @@ public class BossBattleManager : MonoBehaviour
 
     void Start()
     {
-        foreach (EnemyBoss boss in FindObjectsOfType<EnemyBoss>())
+        boss.onDeath += OnBossDeath;
+        if (GameParameters.Instance.bossBattleMusic != null)
         {
-            boss.GetComponent<Siphonophore>().onDeath += OnBossDeath;
+            music = Instantiate(GameParameters.Instance.bossBattleMusic, transform);
+            music.Play();
         }
     }
 
@@ -26,11 +32,11 @@ public class BossBattleManager : MonoBehaviour
 
     void OnBossDeath()
     {
-        if (BossKilled)
-        {
-            return;
-        }
         BossKilled = true;
+        if (music != null)
+        {
+            music.Stop();
+        }
 
         bool lastEnvironment = GameSceneManager.CurrentEnvironmentIndex == GameSceneManager.gameScenes.environments.Length - 1;
         if (lastEnvironment && GameEndUI.instance != null)
