@@ -27,6 +27,21 @@ public static class MainScene
         CreateBuildBackdrop();
         ProgressAssets.CreateLevelEndEffect();
         ProgressAssets.CreateDiveUI();
+        CreateDevelopmentMenu();
+    }
+
+    // The development window (F2, only in the editor or with -bikinibottom): what its Spawn, Spawn Enemy and
+    // Loadout menus place, and the factions a spawned colony can join.
+    private static void CreateDevelopmentMenu()
+    {
+        GameObject menuObject = new GameObject("Development Menu");
+        DevelopmentMenu.DevelopmentMenu menu = menuObject.AddComponent<DevelopmentMenu.DevelopmentMenu>();
+        Wire.Set(menu, "spawnablePrefabs", new GameObject[] { ZooidAssets.foodSingle.gameObject, ZooidAssets.foodTriple.gameObject,
+            EnvironmentAssets.critter, EnvironmentAssets.obstacle, EnvironmentAssets.capsule, EnvironmentAssets.spikeBall, EnvironmentAssets.rock });
+        Wire.Set(menu, "siphonophorePrefab", EnemyAssets.enemyPrefab.GetComponent<Siphonophore>());
+        Wire.Set(menu, "zooidPickupConsumablePrefab", EnemyAssets.zooidPickup);
+        Wire.Set(menu, "factions", new Faction[] { EnemyAssets.enemyFaction, SiphonophorePrefabs.playerFaction });
+        menuObject.AddComponent<DevelopmentMenu.DevelopmentMenuToggle>();
     }
 
     // Starts with no zooids: GameSetup gives it the chosen head (a new game), SiphoSaveLoader regrows the saved
