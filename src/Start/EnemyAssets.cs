@@ -124,7 +124,7 @@ public static class EnemyAssets
     }
 
     // An entry joined to the entries it grows on, which list it back.
-    private static void AddEntry(List<BlueprintEntry> entries, string id, ZooidType type, Vector2 position, float angle, params int[] neighbors)
+    public static void AddEntry(List<BlueprintEntry> entries, string id, ZooidType type, Vector2 position, float angle, params int[] neighbors)
     {
         BlueprintEntry entry = new BlueprintEntry();
         entry.id = id;
