@@ -100,7 +100,8 @@ public static class BossAssets
     // The Alien boss: spitters round its body (ahead and on both rear flanks) and a venom sac behind; it keeps
     // only the weapons that face its foe and regrows the others as it turns. Its zooids count three times their
     // cost, so it holds on until the player has broken a good part of it; then it sheds its body for a head
-    // with two fins (grown where its body leaves room, on the head's front flanks) and drops a powerup.
+    // with two fins (grown where its body leaves room, on the head's front flanks) and drops a powerup on its
+    // head, which it eats at once: the frenzy speeds its fins.
     private static Siphonophore CreateAlienBoss()
     {
         SiphonophoreBlueprintAsset blueprint = CreateBlueprint("Alien Boss");
