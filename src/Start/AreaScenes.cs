@@ -29,6 +29,8 @@ public static class AreaScenes
         public bool captureObjective;
         // A boss lair: the last area of one level variant of its environment, with the boss its builder places.
         public System.Func<Siphonophore> boss;
+        // A hand-laid area (the tutorial): its builder places everything instead of the spawners and wild colonies.
+        public System.Action handLaid;
     }
 
     public static Texture2D[] lightingCookies;
@@ -41,14 +43,21 @@ public static class AreaScenes
     public static void Register()
     {
         EnvironmentAssets.Register();
+        TutorialAssets.Register();
         lightingCookies = new Texture2D[] { new Texture2D(64, 64), new Texture2D(64, 64) };
 
+        // First in every level of environment 0, the tutorial: played while GlobalSavedSettings.PlayTutorial is on,
+        // its TutorialManager skips it otherwise.
+        Area tutorial = CreateArea(0, 0, 0, "The Tutorial", new Color(0.2f, 0.5f, 0.65f), 1f, 1f, 1f, 1f, 1f,
+            EnemySettings.AggresivenessLevel.ReactToDamage);
+        tutorial.handLaid = TutorialAssets.BuildArea;
+        areas.Add(tutorial);
         // The shallows: few spikes, a few obstacles, many critters, wild colonies that only fight back. The
         // drop-off: spiky rocks, spinning spike balls and more obstacles to break, fewer critters, and wild
         // colonies that hunt other colonies once they have eaten their fill.
-        areas.Add(CreateArea(0, 0, 0, "The Shallows", new Color(0.15f, 0.45f, 0.6f), 0.55f, 0.6f, 0.7f, 0.65f, 0.4f,
+        areas.Add(CreateArea(0, 0, 1, "The Shallows", new Color(0.15f, 0.45f, 0.6f), 0.55f, 0.6f, 0.7f, 0.65f, 0.4f,
             EnemySettings.AggresivenessLevel.ReactToDamage));
-        areas.Add(CreateArea(0, 0, 1, "The Drop-off", new Color(0.08f, 0.25f, 0.45f), 0.5f, 0.45f, 0.55f, 0.4f, 0.45f,
+        areas.Add(CreateArea(0, 0, 2, "The Drop-off", new Color(0.08f, 0.25f, 0.45f), 0.5f, 0.45f, 0.55f, 0.4f, 0.45f,
             EnemySettings.AggresivenessLevel.FocusOnOtherFactionIfNearby));
         // The twilight deep: dark violet water, dense rock with many spikes, spike balls and obstacles, few
         // critters, and wild colonies that go for other colonies whenever they are near.
@@ -151,6 +160,11 @@ public static class AreaScenes
         water.color = area.waterTint;
         water.sortingOrder = -1000;
         background.AddComponent<Background>();
+        if (area.handLaid != null)
+        {
+            area.handLaid();
+            return;
+        }
 
         CreateSpawners(area);
         if (area.boss != null)

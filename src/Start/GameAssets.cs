@@ -43,6 +43,10 @@ public static class GameAssets
         // A zooid that eats swells by a quarter and shrinks back within a quarter second.
         parameters.foodConsumeScaleCurve = new AnimationCurve(new Keyframe(0f, 1.25f), new Keyframe(0.25f, 1f));
 
+        // A tutorial spot's text swells a little past full size as it fades in, then settles (TutorialSpot scales
+        // the spot, its trigger included, so the curve never shrinks it much).
+        parameters.tutorialTextScaling = new AnimationCurve(new Keyframe(0f, 0.9f), new Keyframe(0.7f, 1.05f), new Keyframe(1f, 1f));
+
         AudioClip invalidActionClip = new AudioClip();
         invalidActionClip.name = "Invalid Action";
         invalidActionClip.length = 0.25f;

@@ -19,6 +19,8 @@ public static class MainMenuScene
         new GameObject("EventSystem", typeof(EventSystem));
         new GameObject("SteamLoader", typeof(SteamLoader));
         new GameObject("CursorController", typeof(CursorController));
+        // P and Tab held reset the game for the next visitor; it outlives the menu (DontDestroyOnLoad).
+        new GameObject("PresentationPowerUser", typeof(PresentationPowerUser));
         HeadSelectionController headSelectionController = CreateHeadSelection();
         MainMenuUI mainMenuUI = CreateMenuCanvas(headSelectionController);
         CreateHeadSelectionCanvas(headSelectionController, mainMenuUI);
@@ -69,6 +71,7 @@ public static class MainMenuScene
         Wire.Set(optionsMenuUI, "uiElementPrefabs", MenuPrefabs.elementPrefabs);
         Wire.Set(optionsMenuUI, "targetTransform", menuItems.transform);
         Wire.Set(mainMenuUI, "optionsMenuUI", optionsMenuUI);
+        Wire.Set(optionsMenuUI, "showOnlyWithMenu", new GameObject[] { TutorialAssets.CreateTutorialToggle(menu.transform, new Vector2(960f, 250f)) });
 
         GameObject creditsObject = StartUI.CreateRect("Credits Menu", menu.transform, new Vector2(960f, 600f), new Vector2(400f, 600f));
         CreditsMenuUI creditsMenuUI = creditsObject.AddComponent<CreditsMenuUI>();

@@ -351,6 +351,7 @@ public static class MainScene
         CreateRewardUI(canvas);
         CreateGameOverScreen(canvas);
         CreateGameEndScreen(canvas);
+        TutorialAssets.CreateDialogUI(canvas);
 
         GameObject tooltipObject = StartUI.CreateRect("Tooltip", canvas, Vector2.zero, new Vector2(300f, 100f));
         CanvasGroup tooltipGroup = tooltipObject.AddComponent<CanvasGroup>();

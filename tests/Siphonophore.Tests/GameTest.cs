@@ -39,10 +39,11 @@ namespace SiphoTests
             PlayerLoop.Boot(typeof(MainMenuUI).Assembly);
         }
 
-        // A new run with the first breed's head, its area faded in.
-        protected static Siphonophore StartRun()
+        // A new run with the first breed's head, its area faded in; the tutorial off unless asked for.
+        protected static Siphonophore StartRun(bool playTutorial = false)
         {
             Boot();
+            GlobalSavedSettings.PlayTutorial = playTutorial;
             // No area is loaded at a new start (GameSceneManager is set up once, after the start content registers).
             SetStatic(typeof(GameSceneManager), "<IsAreaSceneLoaded>k__BackingField", false);
             Play("frames 3\nclick NEW GAME\nframes 2\ntap Return\nframes 240");

@@ -32,7 +32,7 @@ public class SkillUIElement : MonoBehaviour, IBeginDragHandler, IDragHandler, IE
 
     public void Initialize(int index, PlayerControls controls)
     {
-        skillText = GetComponentInChildren<Text>();
+        skillText = GetComponentInChildren<Text>(true);
 
         GameObject ghost = new GameObject("SkillUIGhost", typeof(RectTransform));
         ghost.SetActive(false);

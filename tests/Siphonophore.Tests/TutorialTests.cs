@@ -1,0 +1,91 @@
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace SiphoTests
+{
+    // The tutorial area of a first run, its dialogs and spots, its skip, and the presentation reset.
+    public class TutorialTests : GameTest
+    {
+        private static string MouseOver(Vector3 world)
+        {
+            Vector3 screen = Camera.main.WorldToScreenPoint(world);
+            return string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", screen.x, screen.y);
+        }
+
+        private static string Task() => Object.FindObjectsOfType<UnityEngine.UI.Text>().Single(t => t.name == "Current Task").text;
+
+        // Closes the open dialog with its title, leaving the next queued one (or none) on screen.
+        private static void Close(string title)
+        {
+            Assert.Contains(title, Look());
+            Play("click Close\nframes 2");
+            Assert.DoesNotContain(title, Look());
+        }
+
+        [Fact]
+        public void TutorialTeachesGrowthStepByStepAndTheDiveEndsItForGood()
+        {
+            Siphonophore player = StartRun(true);
+            GameUIManager ui = GameUIManager.Instance;
+            Assert.Equal(0, GameSceneManager.GetLoadedSceneIndices()[2]);
+            Assert.Contains("The Tutorial", Look());
+            Assert.False(ui.skillBar.activeSelf || ui.energyOrb.activeSelf);
+            Assert.False(GameSave.allowSaving);
+            AudioSource chime = Object.FindObjectOfType<TutorialManager>().GetComponent<AudioSource>();
+
+            // 1. Growth mode: two dialogs, the game paused while they are open; only Structure zooids are offered.
+            player.Nutrition = 13;
+            Play("tap Space\nframes 60");
+            Assert.Equal("Current task:\n<color=Orange>Grow a structure zooid</color>", Task());
+            Assert.Equal(new[] { "Structure" }, Object.FindObjectsOfType<UnityEngine.UI.GridLayoutGroup>()
+                .Select(g => g.transform.parent.name).Where(n => n != "Build Panel" && n != "HUD").Distinct());
+            Close("Growth Mode");
+            Close("Structure Zooids");
+
+            // 2. A stem grown: the chime, then the ungrow lesson.
+            Play("tap Alpha1\nframes 2\n" + MouseOver(player.Head.transform.position + new Vector3(1.1f, 0f, 0f)) + "\nframes 3\ntap Mouse0\nframes 3");
+            Assert.Equal(2, player.zooids.Count);
+            Assert.True(chime.isPlaying);
+            Play("frames 30");
+            Assert.Equal("Current task:\n<color=Orange>Ungrow a zooid by right-clicking</color>", Task());
+            Close("Ungrowing");
+
+            // 3. It ungrown: every kind of zooid now, and the combat lesson.
+            Play(MouseOver(player.zooids[1].transform.position) + "\nframes 2\ntap Mouse1\nframes 40");
+            Assert.Single(player.zooids);
+            Assert.Equal("Current task:\n<color=Orange>Grow a combat zooid</color>", Task());
+            Close("Combat Zooids");
+            Assert.Contains("Utility", Look());
+
+            // 4. A claw grown: the skill bar and the energy orb come back.
+            Play("tap Alpha3\nframes 2\n" + MouseOver(player.Head.transform.position + new Vector3(1.1f, 0f, 0f)) + "\nframes 3\ntap Mouse0\nframes 40");
+            Assert.Contains(player.zooids, z => z.zooidType == ZooidType.Combat);
+            Assert.True(ui.skillBar.activeSelf && ui.energyOrb.activeSelf);
+            Assert.Equal("Current task:\n<color=Orange>Leave growth mode and activate a skill</color>", Task());
+            Close("Using your zooids");
+            Close("Keys");
+
+            // 5. A skill used out of growth mode: the last dialog pauses the game until it is closed.
+            Play("tap Space\nframes 60\nmouse 960 900\nhold Mouse0\nframes 3\nrelease Mouse0\nframes 60");
+            Assert.Equal("Current task:\n<color=Orange>Reach the end of the level</color>", Task());
+            Assert.Equal(0f, Time.timeScale);
+            Close("Skill Slots");
+            Play("frames 40");
+            Assert.Equal(1f, Time.timeScale);
+
+            // The dive: the tutorial is off for good, saving is back on and the next area is saved.
+            player.TeleportTo(Object.FindObjectOfType<WhirlpoolTeleport>().transform.position);
+            Play("frames 2\nhold Return\nframes 20\nrelease Return\nframes 240");
+            Assert.Equal(1, GameSceneManager.GetLoadedSceneIndices()[2]);
+            Assert.Contains("The Shallows", Look());
+            Assert.True(GameSave.allowSaving);
+            Assert.True(File.Exists(Path.Combine(dataPath, "dat1.sav")));
+            Restart();
+            Assert.False(GlobalSavedSettings.PlayTutorial);
+        }
+    }
+}
