@@ -87,5 +87,70 @@ namespace SiphoTests
             Restart();
             Assert.False(GlobalSavedSettings.PlayTutorial);
         }
+        [Fact]
+        public void TurnedOffInTheOptionsTheTutorialAreaIsSkippedForItsNutrition()
+        {
+            Boot();
+            Play("frames 3\nclick OPTIONS\nframes 1");
+            Assert.Contains("[x] [Play Tutorial]", Look());
+            Play("click Play Tutorial\nframes 1");
+            Assert.Contains("[ ] [Play Tutorial]", Look());
+            SetStatic(typeof(GlobalSavedSettings), "settings", null);
+            Assert.False(GlobalSavedSettings.PlayTutorial);
+
+            Play("click Back\nframes 1");
+            Assert.DoesNotContain("Play Tutorial", Look());
+            SetStatic(typeof(GameSceneManager), "<IsAreaSceneLoaded>k__BackingField", false);
+            Play("click NEW GAME\nframes 2\ntap Return\nframes 240");
+            Assert.Equal(1, GameSceneManager.GetLoadedSceneIndices()[2]);
+            Assert.Contains("The Shallows", Look());
+            Assert.Equal(5, MainSiphonophore.Instance.Statistics.NutritionCollected);
+            Assert.Empty(Object.FindObjectsOfType<TutorialManager>());
+        }
+
+        // A spot's text shows while the player's centre is inside it; the highlight spots mark every piece of food
+        // or every obstacle meanwhile.
+        [Fact]
+        public void SpotsShowTheirTextAndHighlightsOnlyWhileThePlayerIsInside()
+        {
+            Siphonophore player = StartRun(true);
+            Assert.Contains("Swim with W A S D", Look());
+            int food = Object.FindObjectsOfType<Consumable>().Length;
+
+            player.TeleportTo(new Vector2(0f, 14f));
+            Play("frames 30");
+            Assert.DoesNotContain("Swim with W A S D", Look());
+            Assert.Contains("Swim into the highlighted food", Look());
+            Assert.Equal(food, Object.FindObjectsOfType<Transform>().Count(t => t.name == "Highlight(Clone)"));
+
+            player.TeleportTo(new Vector2(0f, 38f));
+            Play("frames 60");
+            Assert.DoesNotContain("Swim into the highlighted food", Look());
+            GameObject highlight = Object.FindObjectsOfType<Transform>().Single(t => t.name == "Highlight(Clone)").gameObject;
+            Assert.Equal((Vector2)Object.FindObjectOfType<DestructibleObstacle>().transform.position, (Vector2)highlight.transform.position);
+
+            player.TeleportTo(new Vector2(20f, 38f));
+            Play("frames 60");
+            Assert.DoesNotContain(Object.FindObjectsOfType<Transform>(), t => t.name == "Highlight(Clone)");
+            Assert.DoesNotContain("Ram the highlighted obstacle", Look());
+        }
+
+        [Fact]
+        public void HoldingPAndTabResetsTheGameForTheNextPlayer()
+        {
+            StartRun();
+            PlayerControls.ControlType = PlayerControls.MovementControlType.Tank;
+            Play("tap Space\nframes 40\ntap Space\nframes 40");
+            Assert.True(File.Exists(Path.Combine(dataPath, "dat1.sav")));
+
+            Play("hold P\ntap Tab\nframes 1\nrelease P\nframes 3");
+
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+            Assert.False(File.Exists(Path.Combine(dataPath, "dat1.sav")));
+            Assert.Equal(PlayerControls.MovementControlType.TwinStickAbsolute, PlayerControls.ControlType);
+            Assert.DoesNotContain("[CONTINUE]", Look());
+            Restart();
+            Assert.True(GlobalSavedSettings.PlayTutorial);
+        }
     }
 }
