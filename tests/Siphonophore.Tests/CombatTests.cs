@@ -99,7 +99,7 @@ namespace SiphoTests
             Assert.False(File.Exists(Path.Combine(dataPath, "dat1.sav")));
             string screen = Look();
             Assert.Contains("Your colony has died", screen);
-            Assert.Contains("Nutrition collected: 0 / Zooids killed: 0", screen);
+            Assert.Contains("Nutrition collected: 5 / Zooids killed: 0", screen);
 
             Play("click Retry\nframes 5");
             Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);

@@ -56,13 +56,13 @@ namespace SiphoTests
         {
             Siphonophore player = StartRun();
             Image bar = Object.FindObjectsOfType<Image>().Single(i => i.name == "Nutrition Bar");
-            Assert.Equal(0f, bar.fillAmount);
+            Assert.Equal(5f / player.MaxNutrition, bar.fillAmount, 3);
 
             GameParameters.Instance.foodPrefabTriple.Create(player.Head.transform.position + new Vector3(0.8f, 0f, 0f), Quaternion.identity);
             Play("frames 10");
 
-            Assert.Equal(3, player.Nutrition);
-            Assert.Equal(3f / player.MaxNutrition, bar.fillAmount, 3);
+            Assert.Equal(8, player.Nutrition);
+            Assert.Equal(8f / player.MaxNutrition, bar.fillAmount, 3);
         }
 
         [Fact]

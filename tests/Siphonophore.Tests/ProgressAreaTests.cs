@@ -12,6 +12,9 @@ namespace SiphoTests
     {
         private static WhirlpoolTeleport[] Whirlpools() => Object.FindObjectsOfType<WhirlpoolTeleport>();
 
+        // The loaded environment and area (the level variant is picked at random).
+        private static int[] EnvironmentAndArea() => GameSceneManager.GetLoadedSceneIndices().Where((index, i) => i != 1).ToArray();
+
         // A run whose area is at full progress: eating raises it with the progress cue, then nutrition to spare.
         private static Siphonophore FinishArea()
         {
@@ -67,7 +70,7 @@ namespace SiphoTests
 
             Play("hold Return\nframes 20\nrelease Return\nframes 240");
 
-            Assert.Equal(new[] { 0, 0, 1 }, GameSceneManager.GetLoadedSceneIndices());
+            Assert.Equal(new[] { 0, 2 }, EnvironmentAndArea());
             Assert.Contains("The Drop-off", Look());
             Assert.DoesNotContain("Hold Return to dive", Look());
             Assert.Equal("levelEnded", Analytics.sent.Single().name);
@@ -76,7 +79,7 @@ namespace SiphoTests
             Assert.InRange(ProgressManager.Instance.FullGameProgress, 0f, 0.5f);
             Assert.True(File.Exists(Path.Combine(dataPath, "dat1.sav")));
             GameSave save = JsonUtility.FromJson<GameSave>(GameFile.ReadFile("dat1.sav"));
-            Assert.Equal(new[] { 0, 0, 1 }, save.sceneIndices);
+            Assert.Equal(GameSceneManager.GetLoadedSceneIndices(), save.sceneIndices);
         }
 
         [Fact]
@@ -85,11 +88,15 @@ namespace SiphoTests
             StartRun();
             GameSceneManager.LoadNextAreaScene();
             Play("frames 240");
-            Assert.Equal(new[] { 0, 0, 1 }, GameSceneManager.GetLoadedSceneIndices());
+            Assert.Equal(new[] { 0, 2 }, EnvironmentAndArea());
 
+            // The level's boss lair, then the next environment.
             GameplaySceneLoader.Instance.GoToNextLevel();
             Play("frames 240");
-            Assert.Equal(new[] { 1, 0, 0 }, GameSceneManager.GetLoadedSceneIndices());
+            Assert.Equal(new[] { 0, 3 }, EnvironmentAndArea());
+            GameplaySceneLoader.Instance.GoToNextLevel();
+            Play("frames 240");
+            Assert.Equal(new[] { 1, 0 }, EnvironmentAndArea());
             Assert.Contains("The Twilight Deep", Look());
             Assert.Single(Object.FindObjectsOfType<ProgressManager>());
 
@@ -97,16 +104,18 @@ namespace SiphoTests
             List<string> inventory = MainSiphonophore.Instance.GetInventory().GetAvailableZooidIDs().ToList();
             GameplaySceneLoader.Instance.GoToNextLevel();
             Play("frames 240");
-            Assert.Equal(new[] { 1, 0, 1 }, GameSceneManager.GetLoadedSceneIndices());
+            Assert.Equal(new[] { 1, 1 }, EnvironmentAndArea());
             List<string> scrambled = MainSiphonophore.Instance.GetInventory().GetAvailableZooidIDs().ToList();
             Assert.Equal(inventory.Count, scrambled.Count);
             Assert.NotEqual(inventory.OrderBy(id => id), scrambled.OrderBy(id => id));
 
             GameplaySceneLoader.Instance.GoToNextLevel();
             Play("frames 240");
-            Assert.Equal(new[] { 0, 0, 0 }, GameSceneManager.GetLoadedSceneIndices());
+            GameplaySceneLoader.Instance.GoToNextLevel();
+            Play("frames 240");
+            Assert.Equal(new[] { 0, 1 }, EnvironmentAndArea());
             Assert.Contains("The Shallows", Look());
-            Assert.Contains("scenes: Main (active), Env0_Level0_Area0", Look());
+            Assert.Contains("scenes: Main (active), Env0_Level0_Area1", Look());
         }
     }
 }
