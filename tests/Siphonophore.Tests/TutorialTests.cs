@@ -117,7 +117,7 @@ namespace SiphoTests
             Assert.Contains("Swim with W A S D", Look());
             int food = Object.FindObjectsOfType<Consumable>().Length;
 
-            player.TeleportTo(new Vector2(0f, 14f));
+            player.TeleportTo(new Vector2(4f, 14f));
             Play("frames 30");
             Assert.DoesNotContain("Swim with W A S D", Look());
             Assert.Contains("Swim into the highlighted food", Look());
