@@ -12,6 +12,9 @@ namespace SiphoTests
     {
         private static WhirlpoolTeleport[] Whirlpools() => Object.FindObjectsOfType<WhirlpoolTeleport>();
 
+        // The loaded environment and area (the level variant is picked at random).
+        private static int[] EnvironmentAndArea() => GameSceneManager.GetLoadedSceneIndices().Where((index, i) => i != 1).ToArray();
+
         // A run whose area is at full progress: eating raises it with the progress cue, then nutrition to spare.
         private static Siphonophore FinishArea()
         {
@@ -67,7 +70,7 @@ namespace SiphoTests
 
             Play("hold Return\nframes 20\nrelease Return\nframes 240");
 
-            Assert.Equal(new[] { 0, 1 }, EnvironmentAndArea());
+            Assert.Equal(new[] { 0, 2 }, EnvironmentAndArea());
             Assert.Contains("The Drop-off", Look());
             Assert.DoesNotContain("Hold Return to dive", Look());
             Assert.Equal("levelEnded", Analytics.sent.Single().name);
@@ -85,12 +88,12 @@ namespace SiphoTests
             StartRun();
             GameSceneManager.LoadNextAreaScene();
             Play("frames 240");
-            Assert.Equal(new[] { 0, 1 }, EnvironmentAndArea());
+            Assert.Equal(new[] { 0, 2 }, EnvironmentAndArea());
 
-            // The level variant's boss lair, then the next environment.
+            // The level's boss lair, then the next environment.
             GameplaySceneLoader.Instance.GoToNextLevel();
             Play("frames 240");
-            Assert.Equal(new[] { 0, 2 }, EnvironmentAndArea());
+            Assert.Equal(new[] { 0, 3 }, EnvironmentAndArea());
             Assert.Single(Object.FindObjectsOfType<BossBattleManager>());
             GameplaySceneLoader.Instance.GoToNextLevel();
             Play("frames 240");
@@ -112,16 +115,9 @@ namespace SiphoTests
             Assert.Equal(new[] { 1, 2 }, EnvironmentAndArea());
             GameplaySceneLoader.Instance.GoToNextLevel();
             Play("frames 240");
-            Assert.Equal(new[] { 0, 0 }, EnvironmentAndArea());
+            Assert.Equal(new[] { 0, 1 }, EnvironmentAndArea());
             Assert.Contains("The Shallows", Look());
-            Assert.Contains("scenes: Main (active), Env0_Level0_Area0", Look());
-        }
-
-        // The level is a variant picked at random on entering an environment.
-        private static int[] EnvironmentAndArea()
-        {
-            int[] indices = GameSceneManager.GetLoadedSceneIndices();
-            return new[] { indices[0], indices[2] };
+            Assert.Contains("scenes: Main (active), Env0_Level0_Area1", Look());
         }
     }
 }
