@@ -52,9 +52,9 @@ public static class MinionBossAssets
         return Object.Instantiate(boneBoss, boneSpawn, Quaternion.Euler(0f, 0f, 90f));
     }
 
-    // A boss or minion of the wild colonies' faction, grown from one of its blueprints with exactly the zooids the
-    // blueprint names (prioritizeBlueprintedBreed: not its head's inventory) and, as a boss, without a Growth of
-    // its own making. EnemyBoss hands Growth the blueprint on Awake (Growth keeps none in a prefab).
+    // A boss or minion of the wild colonies' faction, grown whole as it appears from its blueprint with exactly the
+    // zooids the blueprint names (prioritizeBlueprintedBreed: not picks from its head's inventory), regrowing what
+    // it loses from the food it eats or not. EnemyBoss hands Growth the blueprint on Awake (a prefab keeps none).
     private static Siphonophore CreateColony(string name, SiphonophoreBlueprintAsset blueprint, bool regrow)
     {
         GameObject colony = new GameObject(name);
@@ -80,58 +80,51 @@ public static class MinionBossAssets
         Wire.Set(reward, "achievement", achievement);
     }
 
-    // A blueprint of (zooid id, x, y, angle, neighbour entries) facing +x; the first entry is the head.
-    private static SiphonophoreBlueprintAsset Blueprint(string name, params object[][] entries)
+    // A blueprint asset whose entries Add fills.
+    private static SiphonophoreBlueprintAsset NewBlueprint(string name)
     {
         SiphonophoreBlueprintAsset asset = ScriptableObject.CreateInstance<SiphonophoreBlueprintAsset>();
         asset.name = name;
-        List<BlueprintEntry> list = asset.blueprint.entries;
-        foreach (object[] e in entries)
-        {
-            string id = (string)e[0];
-            Zooid zooid = ZooidAssets.allZooids.Find(z => z.info.ID == id);
-            BlueprintEntry entry = new BlueprintEntry
-            {
-                id = id, type = zooid != null ? zooid.zooidType : ZooidType.Head, position = new Vector3((float)e[1], (float)e[2], 0f),
-                angle = (float)e[3], neighbors = new List<int>()
-            };
-            for (int i = 4; i < e.Length; i++)
-            {
-                entry.neighbors.Add((int)e[i]);
-                list[(int)e[i]].neighbors.Add(list.Count);
-            }
-            list.Add(entry);
-        }
         return asset;
     }
 
-    private static object[] E(string id, float x, float y, float angle, params int[] neighbors)
+    // An entry of a blueprint facing +x (the first is the head), joined to the entries it grows on.
+    private static void Add(SiphonophoreBlueprintAsset asset, string id, float x, float y, float angle, params int[] neighbors)
     {
-        List<object> entry = new List<object> { id, x, y, angle };
-        foreach (int n in neighbors) entry.Add(n);
-        return entry.ToArray();
+        List<BlueprintEntry> entries = asset.blueprint.entries;
+        BlueprintEntry entry = new BlueprintEntry
+        {
+            id = id, type = ZooidAssets.allZooids.Find(z => z.info.ID == id).zooidType, position = new Vector3(x, y, 0f), angle = angle,
+            neighbors = new List<int>(neighbors)
+        };
+        foreach (int neighbor in neighbors)
+        {
+            entries[neighbor].neighbors.Add(entries.Count);
+        }
+        entries.Add(entry);
     }
 
     // Frankenstein: a colony stitched from every breed round a shielded carapace head. A claw ahead lunges at
     // the target; a spitter on its left, a saw spike on its right and a mine pod behind fire by the target's
     // quadrant (front-right, back-right, back-left, front-left); two bells swim, a shell bract and a palpon
     // defend. While any other zooid lives the head cannot be hurt; when its weapons are gone its minions enrage.
+    // It regrows lost zooids from food it swims through.
     private static Siphonophore CreateFrankensteinBoss()
     {
-        SiphonophoreBlueprintAsset blueprint = Blueprint("Frankenstein",
-            E("bug_head", 0f, 0f, 0f),
-            E("sea_structure", -1.1f, 0f, 0f, 0),
-            E("bone_structure", 0f, 1.1f, 90f, 0),
-            E("bug_structure", 0f, -1.1f, -90f, 0),
-            E("alien_structure", -2.1f, 0f, 0f, 1),
-            E("sea_claw", 1.1f, 0f, 0f, 0),
-            E("alien_flak", 0f, 2.1f, 90f, 2),
-            E("bug_spike", 0f, -2.1f, -90f, 3),
-            E("bone_mine", -3.1f, 0f, 180f, 4),
-            E("sea_movement", -1.1f, 1f, 0f, 1),
-            E("sea_movement", -1.1f, -1f, 0f, 1),
-            E("sea_shell", -2.1f, 1f, 90f, 4),
-            E("sea_healer", -2.1f, -1f, -90f, 4));
+        SiphonophoreBlueprintAsset blueprint = NewBlueprint("Frankenstein");
+        Add(blueprint, "bug_head", 0f, 0f, 0f);
+        Add(blueprint, "sea_structure", -1.1f, 0f, 0f, 0);
+        Add(blueprint, "bone_structure", 0f, 1.1f, 90f, 0);
+        Add(blueprint, "bug_structure", 0f, -1.1f, -90f, 0);
+        Add(blueprint, "alien_structure", -2.1f, 0f, 0f, 1);
+        Add(blueprint, "sea_claw", 1.1f, 0f, 0f, 0);
+        Add(blueprint, "alien_flak", 0f, 2.1f, 90f, 2);
+        Add(blueprint, "bug_spike", 0f, -2.1f, -90f, 3);
+        Add(blueprint, "bone_mine", -3.1f, 0f, 180f, 4);
+        Add(blueprint, "sea_movement", -1.1f, 1f, 0f, 1);
+        Add(blueprint, "sea_movement", -1.1f, -1f, 0f, 1);
+        Add(blueprint, "sea_shell", -2.1f, 1f, 90f, 4);
+        Add(blueprint, "sea_healer", -2.1f, -1f, -90f, 4);
         Siphonophore boss = CreateColony("Frankenstein Boss", blueprint, true);
         AddReward(boss, LongtermProgress.AchievementID.ACH_FRANKENSTEIN_BOSS_KILLED);
         BossFrankenstein ai = boss.gameObject.AddComponent<BossFrankenstein>();
@@ -151,10 +144,10 @@ public static class MinionBossAssets
     // once enraged (the AudioSource is its roar) hunt for good.
     private static Siphonophore CreateFrankensteinMinion()
     {
-        SiphonophoreBlueprintAsset blueprint = Blueprint("Frankenstein Minion",
-            E("alien_head", 0f, 0f, 0f),
-            E("sea_claw", 1.1f, 0f, 0f, 0),
-            E("bug_structure", -1.1f, 0f, 0f, 0));
+        SiphonophoreBlueprintAsset blueprint = NewBlueprint("Frankenstein Minion");
+        Add(blueprint, "alien_head", 0f, 0f, 0f);
+        Add(blueprint, "sea_claw", 1.1f, 0f, 0f, 0);
+        Add(blueprint, "bug_structure", -1.1f, 0f, 0f, 0);
         Siphonophore minion = CreateColony("Frankenstein Minion", blueprint, true);
         minion.gameObject.AddComponent<AudioSource>();
         minion.gameObject.AddComponent<BossMinionFrankenstein>();
@@ -178,9 +171,9 @@ public static class MinionBossAssets
     // The Bone boss's minion: a skull and a claw that chase a colony near the yard's centre and snap at it.
     private static Siphonophore CreateBoneMinion()
     {
-        SiphonophoreBlueprintAsset blueprint = Blueprint("Bone Boss Minion",
-            E("bone_head", 0f, 0f, 0f),
-            E("sea_claw", 1.1f, 0f, 0f, 0));
+        SiphonophoreBlueprintAsset blueprint = NewBlueprint("Bone Boss Minion");
+        Add(blueprint, "bone_head", 0f, 0f, 0f);
+        Add(blueprint, "sea_claw", 1.1f, 0f, 0f, 0);
         Siphonophore minion = CreateColony("Bone Boss Minion", blueprint, true);
         minion.gameObject.AddComponent<BossMinionBone>().attackSkill = WeaponAssets.clawSkill;
         return minion;
@@ -188,25 +181,25 @@ public static class MinionBossAssets
 
     // The Bone boss: rigid and unmoving, a skull with a spine along its sides; facing back (south, where the player
     // comes from) two spitters and a volter before its head, behind it an ossuary and a palpon. In its first ten
-    // seconds two branches grow from the spine's ends (ProceduralGrowth, from its head's Bone inventory and the
-    // grave ossuary the AI adds) with the nutrition it starts with. Once hurt it heals and raises minions: every
+    // seconds two branches grow from the spine's ends with the nutrition it starts with (ProceduralGrowth: vertebrae,
+    // with marrow pods, ossuaries and the grave ossuary that the AI adds, and jaws, from its head's inventory). Once hurt it heals and raises minions: every
     // ossuary shares the Spawn Minion skill, so the one in its blueprint makes sure they come (the breed's minions
     // from it, the boss's own from the grave ossuaries). No regrowth: what the player breaks stays broken.
     private static Siphonophore CreateBoneBoss()
     {
-        SiphonophoreBlueprintAsset blueprint = Blueprint("Bone Boss",
-            E("bone_head", 0f, 0f, 0f),
-            E("bone_structure", 0f, 1.1f, 90f, 0),
-            E("bone_structure", 0f, 2.1f, 90f, 1),
-            E("bone_structure", 0f, 3.1f, 90f, 2),
-            E("bone_structure", 0f, -1.1f, -90f, 0),
-            E("bone_structure", 0f, -2.1f, -90f, 4),
-            E("bone_structure", 0f, -3.1f, -90f, 5),
-            E("alien_flak", -1f, 1.1f, 180f, 1),
-            E("alien_volter", -1.1f, 0f, 180f, 0),
-            E("alien_flak", -1f, -1.1f, 180f, 4),
-            E("bone_spawner", 1f, 1.1f, 0f, 1),
-            E("sea_healer", 1f, -1.1f, 0f, 4));
+        SiphonophoreBlueprintAsset blueprint = NewBlueprint("Bone Boss");
+        Add(blueprint, "bone_head", 0f, 0f, 0f);
+        Add(blueprint, "bone_structure", 0f, 1.1f, 90f, 0);
+        Add(blueprint, "bone_structure", 0f, 2.1f, 90f, 1);
+        Add(blueprint, "bone_structure", 0f, 3.1f, 90f, 2);
+        Add(blueprint, "bone_structure", 0f, -1.1f, -90f, 0);
+        Add(blueprint, "bone_structure", 0f, -2.1f, -90f, 4);
+        Add(blueprint, "bone_structure", 0f, -3.1f, -90f, 5);
+        Add(blueprint, "alien_flak", -1f, 1.1f, 180f, 1);
+        Add(blueprint, "alien_volter", -1.1f, 0f, 180f, 0);
+        Add(blueprint, "alien_flak", -1f, -1.1f, 180f, 4);
+        Add(blueprint, "bone_spawner", 1f, 1.1f, 0f, 1);
+        Add(blueprint, "sea_healer", 1f, -1.1f, 0f, 4);
         Siphonophore boss = CreateColony("Bone Boss", blueprint, false);
         Wire.Set(boss, "nutrition", 150);
         AddReward(boss, LongtermProgress.AchievementID.ACH_BONE_BOSS_KILLED);
