@@ -118,6 +118,10 @@ public static class MainMenuScene
         CreateCall(canvas, ">", new Vector2(1160f, 140f), new Vector2(80f, 60f), controller, "SelectNext");
         CreateCall(canvas, "Back", new Vector2(160f, 60f), new Vector2(180f, 50f), mainMenuUI, "GetBackFromNewGame");
 
+        // Top centre: E cycles the movement type (the Gameplay options' Movement Type); the hint names the current one.
+        StartUI.CreateText("Movement Type Hint", canvas, string.Empty, new Vector2(960f, 980f), new Vector2(700f, 120f))
+            .gameObject.AddComponent<OptionsMovementTypeUI>();
+
         canvasObject.SetActive(false);
     }
 

@@ -89,7 +89,7 @@ public static class MainScene
     // The HUD that CinematicManager shows and hides as a whole: nutrition bar, speed, skill bar, energy orb.
     private static void CreateHud()
     {
-        GameObject hudObject = StartUI.CreateCanvas("HUD");
+        GameObject hudObject = StartUI.CreateScaledCanvas("HUD");
         Transform hud = hudObject.transform;
 
         // Bottom left: "nutrition/capacity" over a bar that fills, brighter when full, red past full.
@@ -306,7 +306,7 @@ public static class MainScene
     // The pause menu (RESUME, OPTIONS, QUIT) and what must stay on screen while the HUD is hidden.
     private static void CreateMenuCanvas()
     {
-        GameObject canvasObject = StartUI.CreateCanvas("Menu Canvas");
+        GameObject canvasObject = StartUI.CreateScaledCanvas("Menu Canvas");
         Transform canvas = canvasObject.transform;
 
         // Active at load: its Awake registers the instance and hides it. Made before the menus, so that its

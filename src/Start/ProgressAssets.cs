@@ -92,7 +92,7 @@ public static class ProgressAssets
     // dive charges.
     public static WhirlpoolTeleportUI CreateDiveUI()
     {
-        GameObject canvas = StartUI.CreateCanvas("Dive Canvas");
+        GameObject canvas = StartUI.CreateScaledCanvas("Dive Canvas");
         GameObject prompt = StartUI.CreateRect("Dive Prompt", canvas.transform, new Vector2(960f, 300f), new Vector2(600f, 120f));
         StartUI.CreateText("Dive Text", prompt.transform, "Hold Return to dive", new Vector2(0f, 30f), new Vector2(600f, 50f));
         GameObject bar = StartUI.CreateRect("Dive Bar", prompt.transform, new Vector2(0f, -30f), new Vector2(400f, 24f));

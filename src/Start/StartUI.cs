@@ -68,4 +68,12 @@ public static class StartUI
         canvasObject.AddComponent<CanvasScaler>();
         return canvasObject;
     }
+
+    // A gameplay canvas: its ScaleControlUI keeps the CanvasScaler at the Graphics options' Gameplay UI Scale.
+    public static GameObject CreateScaledCanvas(string name)
+    {
+        GameObject canvasObject = CreateCanvas(name);
+        canvasObject.AddComponent<ScaleControlUI>();
+        return canvasObject;
+    }
 }

@@ -150,7 +150,12 @@ namespace UnityEngine
     {
         public static int width { get; internal set; } = 1920;
         public static int height { get; internal set; } = 1080;
-        public static bool fullScreen { get; set; } = true;
+        // The Unity player keeps the window mode in its PlayerPrefs and starts in it the next time.
+        public static bool fullScreen
+        {
+            get => PlayerPrefs.GetInt("Screenmanager Is Fullscreen mode", 1) != 0;
+            set => PlayerPrefs.SetInt("Screenmanager Is Fullscreen mode", value ? 1 : 0);
+        }
     }
 
     public enum CursorLockMode

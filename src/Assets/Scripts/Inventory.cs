@@ -40,6 +40,7 @@ public class Inventory : MonoBehaviour {
             for (int i = 0; i < zooidIDs.Length; i++) {
                 availableZooids.Add(ZooidRoster.GetZooidFromID(zooidIDs[i]));
             }
+            OnEnable();
         }
     }
 

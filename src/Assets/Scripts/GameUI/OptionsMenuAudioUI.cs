@@ -37,6 +37,7 @@ public class OptionsMenuAudioUI : MenuUI
         AudioMixerGroup group = audioMixer.FindMatchingGroups(mixerGroupName)[0];
 
         decibels = PlayerPrefs.GetFloat(parameter, decibels);
+        audioMixer.SetFloat(parameter, decibels);
 
         CreateSlider(label, "{0:P0}", 0f, 1f, VolumeDbToPercent(decibels), delegate (float x)
         {

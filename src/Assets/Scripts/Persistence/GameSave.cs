@@ -23,11 +23,18 @@ public class GameSave
 
     public static void TryLoadingSave()
     {
-        string rawFile = GameFile.ReadFile("dat1.sav");
-        if (rawFile == string.Empty)
-            return;
-        GameSave save = JsonUtility.FromJson<GameSave>(rawFile);
-        currentSave = save;
+        try
+        {
+            string rawFile = GameFile.ReadFile("dat1.sav");
+            if (rawFile == string.Empty)
+                return;
+            GameSave save = JsonUtility.FromJson<GameSave>(rawFile);
+            currentSave = save;
+        }
+        catch (System.Exception e)
+        {
+            Debug.LogWarning("Can't read the saved game: " + e.Message);
+        }
     }
 
     public static void DeleteSave()
