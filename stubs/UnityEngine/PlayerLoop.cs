@@ -170,7 +170,15 @@ namespace UnityEngine
         private static void RunOnGUI()
         {
             IMGUIInput.shownLabels.Clear();
-            Event.current = new Event { type = EventType.Repaint, mousePosition = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y) };
+            Vector2 guiMouse = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
+            // A mouse button pressed this frame is an event of its own, sent before the repaint.
+            for (int button = 0; button < 3; button++)
+            {
+                if (!Input.GetMouseButtonDown(button)) continue;
+                Event.current = new Event { type = EventType.MouseDown, button = button, mousePosition = guiMouse };
+                Send("OnGUI");
+            }
+            Event.current = new Event { type = EventType.Repaint, mousePosition = guiMouse };
             Send("OnGUI");
             IMGUIInput.clickedLabel = null;
         }
