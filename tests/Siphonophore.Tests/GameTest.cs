@@ -30,6 +30,9 @@ namespace SiphoTests
             SetStatic(typeof(LongtermProgress), "currentProgression", null);
             SetStatic(typeof(MenuUI), "menuStack", new Stack<MenuUI>());
             GameSave.currentSave = null;
+            GameSave.allowSaving = true;
+            SetStatic(typeof(PlayerControls), "lockers", new HashSet<UnityEngine.Object>());
+            SetStatic(typeof(PlayerControls), "invalidLockers", new HashSet<UnityEngine.Object>());
             SetStatic(typeof(BuildUIManager), "<ActiveUIElement>k__BackingField", null);
         }
 
