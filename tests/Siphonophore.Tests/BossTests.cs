@@ -39,9 +39,15 @@ namespace SiphoTests
         public void ThePlantFiresMinesFromItsSpawnTurnsItsSpikesOnAColonyThatComesCloseAndDies()
         {
             Siphonophore boss = Lair(0, 0, "ACH_BUG_BOSS_KILLED", out Siphonophore player);
-            Play("frames 600");
+            // Its mines last 10 s, and it lays the next once its energy allows: one is out within 15 s.
+            bool mined = false;
+            for (int i = 0; i < 90 && !mined; i++)
+            {
+                Play("frames 10");
+                mined = Object.FindObjectsOfType<Mine>().Any(m => m.gameObject.activeInHierarchy);
+            }
+            Assert.True(mined);
             Assert.True((boss.Position - BossAssets.plantSpawn).magnitude < 1.5f, "at " + boss.Position);
-            Assert.Contains(Object.FindObjectsOfType<Mine>(), m => m.gameObject.activeInHierarchy);
 
             player.TeleportTo(boss.Position + new Vector2(0f, -4.5f));
             bool struck = false;
