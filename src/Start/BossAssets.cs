@@ -135,15 +135,15 @@ public static class BossAssets
         return boss;
     }
 
-    private static SiphonophoreBlueprintAsset CreateBlueprint(string name)
+    public static SiphonophoreBlueprintAsset CreateBlueprint(string name)
     {
         SiphonophoreBlueprintAsset asset = ScriptableObject.CreateInstance<SiphonophoreBlueprintAsset>();
         asset.name = name;
         return asset;
     }
 
-    // Siphonophore first (the AIs read what its Awake and OnEnable set up); its death leaves a pickup of a zooid the player lacks, DNA of its breed while that is locked, and
-    // its achievement, if any.
+    // Siphonophore first (the AIs read what its Awake and OnEnable set up); its death leaves a pickup of a zooid
+    // the player lacks, DNA of its breed while that is locked, and its achievement, if any.
     private static Siphonophore CreateBoss(string name, SiphonophoreBlueprintAsset blueprint, float extraHealth, float extraEnergy,
         int dna, LongtermProgress.AchievementID? achievement)
     {

@@ -80,28 +80,11 @@ public static class MinionBossAssets
         Wire.Set(reward, "achievement", achievement);
     }
 
-    // A blueprint asset whose entries Add fills.
-    private static SiphonophoreBlueprintAsset NewBlueprint(string name)
-    {
-        SiphonophoreBlueprintAsset asset = ScriptableObject.CreateInstance<SiphonophoreBlueprintAsset>();
-        asset.name = name;
-        return asset;
-    }
-
     // An entry of a blueprint facing +x (the first is the head), joined to the entries it grows on.
     private static void Add(SiphonophoreBlueprintAsset asset, string id, float x, float y, float angle, params int[] neighbors)
     {
-        List<BlueprintEntry> entries = asset.blueprint.entries;
-        BlueprintEntry entry = new BlueprintEntry
-        {
-            id = id, type = ZooidAssets.allZooids.Find(z => z.info.ID == id).zooidType, position = new Vector3(x, y, 0f), angle = angle,
-            neighbors = new List<int>(neighbors)
-        };
-        foreach (int neighbor in neighbors)
-        {
-            entries[neighbor].neighbors.Add(entries.Count);
-        }
-        entries.Add(entry);
+        ZooidType type = ZooidAssets.allZooids.Find(z => z.info.ID == id).zooidType;
+        EnemyAssets.AddEntry(asset.blueprint.entries, id, type, new Vector2(x, y), angle, neighbors);
     }
 
     // Frankenstein: a colony stitched from every breed round a shielded carapace head. A claw ahead lunges at
@@ -111,7 +94,7 @@ public static class MinionBossAssets
     // It regrows lost zooids from food it swims through.
     private static Siphonophore CreateFrankensteinBoss()
     {
-        SiphonophoreBlueprintAsset blueprint = NewBlueprint("Frankenstein");
+        SiphonophoreBlueprintAsset blueprint = BossAssets.CreateBlueprint("Frankenstein");
         Add(blueprint, "bug_head", 0f, 0f, 0f);
         Add(blueprint, "sea_structure", -1.1f, 0f, 0f, 0);
         Add(blueprint, "bone_structure", 0f, 1.1f, 90f, 0);
@@ -144,7 +127,7 @@ public static class MinionBossAssets
     // once enraged (the AudioSource is its roar) hunt for good.
     private static Siphonophore CreateFrankensteinMinion()
     {
-        SiphonophoreBlueprintAsset blueprint = NewBlueprint("Frankenstein Minion");
+        SiphonophoreBlueprintAsset blueprint = BossAssets.CreateBlueprint("Frankenstein Minion");
         Add(blueprint, "alien_head", 0f, 0f, 0f);
         Add(blueprint, "sea_claw", 1.1f, 0f, 0f, 0);
         Add(blueprint, "bug_structure", -1.1f, 0f, 0f, 0);
@@ -171,7 +154,7 @@ public static class MinionBossAssets
     // The Bone boss's minion: a skull and a claw that chase a colony near the yard's centre and snap at it.
     private static Siphonophore CreateBoneMinion()
     {
-        SiphonophoreBlueprintAsset blueprint = NewBlueprint("Bone Boss Minion");
+        SiphonophoreBlueprintAsset blueprint = BossAssets.CreateBlueprint("Bone Boss Minion");
         Add(blueprint, "bone_head", 0f, 0f, 0f);
         Add(blueprint, "sea_claw", 1.1f, 0f, 0f, 0);
         Siphonophore minion = CreateColony("Bone Boss Minion", blueprint, true);
@@ -187,7 +170,7 @@ public static class MinionBossAssets
     // from it, the boss's own from the grave ossuaries). No regrowth: what the player breaks stays broken.
     private static Siphonophore CreateBoneBoss()
     {
-        SiphonophoreBlueprintAsset blueprint = NewBlueprint("Bone Boss");
+        SiphonophoreBlueprintAsset blueprint = BossAssets.CreateBlueprint("Bone Boss");
         Add(blueprint, "bone_head", 0f, 0f, 0f);
         Add(blueprint, "bone_structure", 0f, 1.1f, 90f, 0);
         Add(blueprint, "bone_structure", 0f, 2.1f, 90f, 1);
