@@ -91,7 +91,7 @@ namespace UnityEngine
             releaseAfterFrame.Clear();
         }
 
-        private static int resetFrame = -1;
+        internal static int resetFrame = -1;
         private static bool Live => resetFrame != Time.frameCount;
 
         public static bool GetKey(KeyCode key) => Live && held.Contains(key);
