@@ -65,6 +65,7 @@ namespace UnityEngine
             SceneManager.scenes.Clear();
             SceneManager.ResetActive();
             SceneLoading.Clear();
+            IMGUIInput.shown.Clear();
             started.Clear();
             fixedAccumulator = 0f;
             Time.timeValue = Time.unscaledTimeValue = Time.deltaTimeValue = Time.unscaledDeltaTimeValue = Time.realtimeValue = 0f;
@@ -78,6 +79,7 @@ namespace UnityEngine
             Input.pending.Clear();
             Input.releaseAfterFrame.Clear();
             Input.mouseScrollDeltaValue = Vector2.zero;
+            Input.resetFrame = -1;
             EventSystem.current = null;
             Pointer.Reset();
             Physics2D.Reset();
@@ -167,20 +169,31 @@ namespace UnityEngine
             Input.EndFrame();
         }
 
+        private static Vector2 lastGuiMouse;
+
         private static void RunOnGUI()
         {
-            IMGUIInput.shownLabels.Clear();
             Vector2 guiMouse = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
-            // A mouse button pressed this frame is an event of its own, sent before the repaint.
+            // A mouse button pressed or released this frame, or the mouse moved with the left button held, is an event of
+            // its own, sent before the repaint.
             for (int button = 0; button < 3; button++)
             {
-                if (!Input.GetMouseButtonDown(button)) continue;
-                Event.current = new Event { type = EventType.MouseDown, button = button, mousePosition = guiMouse };
-                Send("OnGUI");
+                if (Input.GetMouseButtonDown(button)) SendOnGUI(new Event { type = EventType.MouseDown, button = button, mousePosition = guiMouse });
+                else if (Input.GetMouseButtonUp(button)) SendOnGUI(new Event { type = EventType.MouseUp, button = button, mousePosition = guiMouse });
             }
-            Event.current = new Event { type = EventType.Repaint, mousePosition = guiMouse };
-            Send("OnGUI");
+            if (Input.GetMouseButton(0) && !Input.GetMouseButtonDown(0) && guiMouse != lastGuiMouse)
+                SendOnGUI(new Event { type = EventType.MouseDrag, mousePosition = guiMouse, delta = guiMouse - lastGuiMouse });
+            lastGuiMouse = guiMouse;
+            IMGUIInput.shown.Clear();
+            SendOnGUI(new Event { type = EventType.Repaint, mousePosition = guiMouse });
             IMGUIInput.clickedLabel = null;
+        }
+
+        private static void SendOnGUI(Event e)
+        {
+            Event.current = e;
+            IMGUILayout.Reset();
+            Send("OnGUI");
         }
 
         private static void AdvanceParticles(float deltaTime)

@@ -93,7 +93,7 @@ namespace UnityPlayer
                 if (!target.interactable) output.WriteLine("not interactable: " + text);
                 else UnityEngine.Pointer.QueueClick(target.gameObject);
             }
-            else if (IMGUIInput.shownLabels.Contains(text))
+            else if (IMGUIInput.shown.Any(shown => shown.text == text))
             {
                 IMGUIInput.clickedLabel = text;
             }
@@ -121,6 +121,10 @@ namespace UnityPlayer
             StringBuilder ui = new StringBuilder();
             foreach (GameObject root in roots) DescribeUI(root, ui);
             if (ui.Length > 0) sb.Append("ui:\n").Append(ui);
+            // The immediate-mode GUI last drawn, each control at its centre in the mouse's screen coordinates.
+            if (IMGUIInput.shown.Count > 0) sb.Append("imgui:\n");
+            foreach (IMGUIInput.Shown shown in IMGUIInput.shown)
+                sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "  {0} at ({1:F0}, {2:F0})", shown.text.Trim().Replace("\n", " / "), shown.screenRect.center.x, Screen.height - shown.screenRect.center.y));
             HashSet<GameObject> colonyParts = new HashSet<GameObject>();
             foreach (Siphonophore sipho in UnityEngine.Object.FindObjectsOfType<Siphonophore>())
             {
