@@ -15,7 +15,7 @@ namespace SiphoTests
     public class DevelopmentMenuTests : GameTest
     {
         [Fact]
-        public void F2OpensTheWindowOnlyWhenThePlayerIsStartedWithBikinibottom()
+        public void F2ShowsAndHidesTheWindowOnlyWhenThePlayerIsStartedWithBikinibottom()
         {
             foreach (string argument in new[] { "", "-bikinibottom" })
             {
@@ -29,12 +29,13 @@ namespace SiphoTests
                 start.Environment["UNITY_PERSISTENT_DATA_PATH"] = Directory.CreateDirectory(Path.Combine(dataPath, "run" + argument)).FullName;
                 using (Process process = Process.Start(start))
                 {
-                    process.StandardInput.Write("frames 5\nclick NEW GAME\nframes 2\ntap Return\nframes 240\ntap F2\nframes 2\nlook\n");
+                    process.StandardInput.Write("frames 5\nclick NEW GAME\nframes 2\ntap Return\nframes 240\ntap F2\nframes 2\nlook\ntap F2\nframes 2\nlook\n");
                     process.StandardInput.Close();
                     string output = process.StandardOutput.ReadToEnd();
                     process.WaitForExit();
                     Assert.Contains("siphonophore Player", output);
-                    Assert.Equal(argument.Length > 0, output.Contains("Development Menu at"));
+                    // Shown after the first F2, hidden after the second.
+                    Assert.Equal(argument.Length > 0 ? 1 : 0, Regex.Matches(output, "Development Menu at").Count);
                 }
             }
         }
