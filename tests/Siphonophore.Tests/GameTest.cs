@@ -42,10 +42,13 @@ namespace SiphoTests
             PlayerLoop.Boot(typeof(MainMenuUI).Assembly);
         }
 
-        // A new run with the first breed's head, its area faded in; the tutorial off unless asked for.
+        // A new run with the first breed's head, its area faded in; the tutorial off unless asked for. The random
+        // state is fixed, as UNITY_RANDOM_SEED fixes it for the player, so an area's critters and colonies are the same
+        // each time (a wandering critter at the spot where a test grows a zooid blocks it).
         protected static Siphonophore StartRun(bool playTutorial = false)
         {
             Boot();
+            UnityEngine.Random.InitState(2);
             GlobalSavedSettings.PlayTutorial = playTutorial;
             // No area is loaded at a new start (GameSceneManager is set up once, after the start content registers).
             SetStatic(typeof(GameSceneManager), "<IsAreaSceneLoaded>k__BackingField", false);
