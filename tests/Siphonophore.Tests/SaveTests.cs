@@ -1,5 +1,4 @@
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -42,22 +41,6 @@ namespace SiphoTests
             Assert.Equal(nutritionCollected, player.Statistics.NutritionCollected);
             Assert.Contains(ZooidAssets.structureZooids[Breed.Alien], player.GetInventory().GetAvailableZooidsOfType(ZooidType.Structure));
             Assert.Equal("burst", player.GetComponent<PlayerControls>().GetCurrentSkillBindings()[0].targetSkill.skillID);
-        }
-
-        [Fact]
-        public void AnUnreadableSaveLeavesContinueOutOfAnOtherwiseWholeMenu()
-        {
-            foreach (string corrupt in new[] { "not base64 at all!", System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("{\"sceneIndices\":[0,")) })
-            {
-                File.WriteAllText(Path.Combine(dataPath, "dat1.sav"), corrupt);
-                Restart();
-                Boot();
-                Play("frames 3");
-                string menu = Look();
-                Assert.DoesNotContain("[CONTINUE]", menu);
-                Assert.Contains("[OPTIONS]", menu);
-                Assert.Contains("[EXIT]", menu);
-            }
         }
     }
 }

@@ -23,18 +23,11 @@ public class GameSave
 
     public static void TryLoadingSave()
     {
-        try
-        {
-            string rawFile = GameFile.ReadFile("dat1.sav");
-            if (rawFile == string.Empty)
-                return;
-            GameSave save = JsonUtility.FromJson<GameSave>(rawFile);
-            currentSave = save;
-        }
-        catch (System.Exception e)
-        {
-            Debug.LogWarning("Can't read the saved game: " + e.Message);
-        }
+        string rawFile = GameFile.ReadFile("dat1.sav");
+        if (rawFile == string.Empty)
+            return;
+        GameSave save = JsonUtility.FromJson<GameSave>(rawFile);
+        currentSave = save;
     }
 
     public static void DeleteSave()
