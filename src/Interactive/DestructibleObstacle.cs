@@ -48,6 +48,9 @@ public class DestructibleObstacle : MonoBehaviour, IDamageable, ISinkable {
     }
 
     public void Damage(int amount, Siphonophore damageSource = null) {
+        if (health <= 0) {
+            return;
+        }
         health -= amount;
         UpdateDissolve();
         SimpleEffect effect = damagedEffect;
@@ -78,7 +81,7 @@ public class DestructibleObstacle : MonoBehaviour, IDamageable, ISinkable {
             return;
         }
         //if there is a rigidbody, use its mass. Otherwise assume it's equal to 1
-        float mass = collision.otherRigidbody != null ? collision.otherRigidbody.mass : 1;
+        float mass = collision.rigidbody != null ? collision.rigidbody.mass : 1;
         float impactKineticPower = collision.relativeVelocity.magnitude * mass; 
         if (impactKineticPower > 3) {
             Damage(1);

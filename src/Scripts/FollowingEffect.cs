@@ -29,7 +29,7 @@ public class FollowingEffect : Poolable
         instance.transform.rotation = Math2D.AngleToRotation(Random.value * 360f);
         instance.target = target;
         instance.remove = autoRemove;
-        particleSystem.Play(true);
+        instance.particleSystem.Play(true);
         return instance;
     }
 

@@ -254,6 +254,7 @@ public class BossAlien : MonoBehaviour {
                 if (info.zooid != null && info.zooid.Alive && currentZooids > 3) {
                     info.zooid.Ungrow();
                     info.zooid = null;
+                    currentZooids -= 1;
                     changed = true;
                 }
             }

@@ -69,6 +69,19 @@ namespace SiphoTests
             Kill(boss, player, "ACH_BUG_BOSS_KILLED", true);
         }
 
+        // A colony ahead of its spikes is struck anywhere within their range of 8, though too far to attack.
+        [Fact]
+        public void ThePlantStrikesAColonyItsSpikesPointAtWithinTheirRange()
+        {
+            Siphonophore boss = Lair(0, 0, null, out Siphonophore player);
+            Play("frames 60");
+            Assert.False(Cooling(boss, WeaponAssets.chainsawSkill));
+            Zooid spike = boss.zooidsByType[ZooidType.Combat].First(z => z.info.ID == "bug_spike");
+            player.TeleportTo(spike.rig.position + Math2D.AngleToVector(spike.rig.rotation) * 6f);
+            Play("frames 5");
+            Assert.True(Cooling(boss, WeaponAssets.chainsawSkill));
+        }
+
         [Fact]
         public void TheUnderwaterBossOpensWithAPushAndClawsThenLungesAtAColonyAndDies()
         {
@@ -94,7 +107,8 @@ namespace SiphoTests
         }
     
 
-        // Its weapons face its foe: those turned away are ungrown, one facing a foe that moves is regrown.
+        // Its weapons face its foe: those turned away are ungrown while it has more than three, one facing a foe
+        // that moves is regrown.
         private static bool Facing(Siphonophore boss, Siphonophore player, Zooid weapon) =>
             Mathf.Abs(Mathf.DeltaAngle(Math2D.Angle((Vector2)weapon.transform.position - boss.Position), Math2D.Angle(player.Position - boss.Position))) < 45f;
 
@@ -105,10 +119,12 @@ namespace SiphoTests
             Play("frames 120");
             Assert.True((boss.Position - BossAssets.alienSpawn).magnitude < 1.5f, "at " + boss.Position);
             Zooid[] weapons = boss.zooidsByType[ZooidType.Combat].ToArray();
-            Assert.InRange(weapons.Length, 0, 2);
-            Assert.All(weapons, w => Assert.True(Facing(boss, player, w)));
+            Assert.Equal(3, weapons.Length);
+            Assert.Contains(weapons, w => !Facing(boss, player, w));
 
-            player.TeleportTo(boss.Position + new Vector2(8f, 0f));
+            // Its front spitter, ungrown while the foe was behind it, grows back (given its cost) with the foe ahead.
+            boss.AddNutrition(10, true);
+            player.TeleportTo(boss.Position + Math2D.AngleToVector(boss.Rotation) * 8f);
             bool regrown = false;
             for (int i = 0; i < 40 && !regrown; i++)
             {

@@ -49,6 +49,23 @@ namespace SiphoTests
             Assert.Equal(Breed.Alien, Live<ProgressConsumable>().Single().targetBreed);
         }
 
+        // An area's spawner keeps wild colonies round the player, grown freely where it has no blueprints.
+        [Fact]
+        public void TheSpawnerKeepsWildColoniesRoundThePlayerEvenWithoutBlueprints()
+        {
+            StartRun();
+            Assert.NotEmpty(Live<Enemy>());
+            // Disabled, it takes its colonies with it.
+            UnityEngine.Object.FindObjectOfType<EnemySpawner>().enabled = false;
+            Play("frames 1");
+            Assert.Empty(Live<Enemy>());
+            EnemySpawner spawner = EnemyAssets.CreateEnemySpawner(EnemySettings.AggresivenessLevel.IgnoreDamage);
+            Wire.Set(spawner, "blueprints", new List<SiphonophoreBlueprintAsset>());
+            Play("frames 60");
+            Assert.NotEmpty(Live<Enemy>());
+            Assert.All(Live<Enemy>(), e => Assert.True(e.Siphonophore.Faction == EnemyAssets.enemyFaction && e.Siphonophore.growth.allowProceduralGrowth));
+        }
+
         private static List<T> Live<T>() where T : Component => UnityEngine.Object.FindObjectsOfType<T>().Where(c => c.gameObject.activeInHierarchy).ToList();
 
         private static int FoodAround(Vector2 place) => Live<Consumable>().Count(c => c.NutritionValue > 0 && ((Vector2)c.transform.position - place).magnitude < 5f);

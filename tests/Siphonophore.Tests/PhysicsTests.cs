@@ -70,6 +70,13 @@ namespace SiphoTests
             Assert.Equal(before + food.NutritionValue, colony.Nutrition);
             Assert.False(food.gameObject.activeSelf);
             Assert.Same(food, GameParameters.Instance.foodPrefabSingle.Create(new Vector3(9f, 9f, 0f), Quaternion.identity));
+
+            // Food without a destroy effect is eaten all the same.
+            Wire.Set(food, "destroyEffect", null);
+            food.GetComponent<Rigidbody2D>().position = new Vector2(0.7f, 0f);
+            Play("frames 3");
+            Assert.Equal(before + 2 * food.NutritionValue, colony.Nutrition);
+            Assert.False(food.gameObject.activeSelf);
         }
 
         [Fact]

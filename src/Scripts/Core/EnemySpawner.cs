@@ -248,7 +248,7 @@ public class EnemySpawner : MonoBehaviour
             enemy.enemySettings = enemySettings;
 
             int nutritionScale = bonusNutrition;
-            if (scaleBlueprintWithPlayersWealth)
+            if (scaleBlueprintWithPlayersWealth && targetBlueprint != null)
             {
                 nutritionScale += targetBlueprint.blueprint.Value;
             }
@@ -286,7 +286,7 @@ public class EnemySpawner : MonoBehaviour
         {
             float targetNutritionRelativeToPlayer = blueprintValueRange.Lerp(0.5f);
             SiphonophoreBlueprintAsset bestChoice = blueprints[0];
-            float bestChoiceRelativeNutriton = 0;
+            float bestChoiceRelativeNutriton = (float)bestChoice.blueprint.Value / MainSiphonophore.Instance.Statistics.MaxWealth;
             float leastDiffToTargetRelativeNutrition = Mathf.Abs(bestChoiceRelativeNutriton - targetNutritionRelativeToPlayer);
             int playerNutrition = MainSiphonophore.Instance.Statistics.MaxWealth;
             int retryCount = Mathf.CeilToInt(Mathf.Sqrt(blueprints.Count) * 2);

@@ -168,7 +168,7 @@ public class BossPlant : MonoBehaviour
                 float angleTowardsTargetZooid = Math2D.Angle(directionTowardsTargetZooid);
                 bool isTargetZooidInFront = Mathf.Abs(Mathf.DeltaAngle(combatZooid.rig.rotation + 180f, angleTowardsTargetZooid)) < 20f;
 
-                if (directionTowardsTargetZooid.sqrMagnitude < weaponRange && isTargetZooidInFront)
+                if (directionTowardsTargetZooid.sqrMagnitude < weaponRange * weaponRange && isTargetZooidInFront)
                     return true;
             }
         }

@@ -80,7 +80,7 @@ public class BossMinionBone : MonoBehaviour
                 var target = hostiles[j];
                 var deltaPosition = zooid.rig.position - target.rig.position;
                 var zooidAngle = Math2D.Angle(deltaPosition);
-                if (deltaPosition.sqrMagnitude < weaponRange)
+                if (deltaPosition.sqrMagnitude < weaponRange * weaponRange)
                 {
                     return true;
                 }

@@ -45,7 +45,10 @@ public class Consumable : Poolable
         consumer.AddEnergy(energyValue);
         float angle = Math2D.AngleBetweenPoints(transform.position, consumer.transform.position);
 
-        destroyEffect.Create(transform.position, angle, transform.lossyScale.magnitude);
+        if (destroyEffect != null)
+        {
+            destroyEffect.Create(transform.position, angle, transform.lossyScale.magnitude);
+        }
         Deinstantiate();
     }
 

@@ -68,6 +68,7 @@ public class Enemy : MonoBehaviour, IDevelopmentMenuProvider {
 	}
 
 	void OnDisable() {
+		StopAllCoroutines();
 		Siphonophore.onNutritionChanged -= UpdateTarget;
 		skillManager.onSkillChange -= UpdateAvailableSkills;
 	}

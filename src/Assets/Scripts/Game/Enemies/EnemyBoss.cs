@@ -6,8 +6,11 @@ public class EnemyBoss : MonoBehaviour {
 	
 	void Awake() {
 		SiphonophoreBlueprintAsset blueprintAsset = blueprintAssets[UnityEngine.Random.Range(0, blueprintAssets.Length)];
-		GetComponent<Siphonophore>().onZooidAdded += ReduceFoodDrop;
 		GetComponent<Growth>().Blueprint = blueprintAsset.blueprint.Clone();
+	}
+
+	void OnEnable() {
+		GetComponent<Siphonophore>().onZooidAdded += ReduceFoodDrop;
 	}
 
 	void ReduceFoodDrop(Zooid z) {
