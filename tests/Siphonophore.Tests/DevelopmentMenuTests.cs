@@ -55,6 +55,16 @@ namespace SiphoTests
         }
 
         [Fact]
+        public void XHidesTheWindowAndTheNextF2ShowsItAgain()
+        {
+            OpenDevelopmentMenu();
+            Play("click X\nframes 2");
+            Assert.DoesNotContain("Development Menu at", Look());
+            Play("tap F2\nframes 2");
+            Assert.Contains("Development Menu at", Look());
+        }
+
+        [Fact]
         public void GeneralDamagesAndKillsWhatIsUnderTheClickUntilARightClickClearsTheAction()
         {
             Siphonophore player = OpenDevelopmentMenu();

@@ -75,5 +75,22 @@ namespace SiphoTests
             Play("tap Escape\nframes 2\ntap Escape\nframes 2\ntap Escape\nframes 2");
             Assert.True(PlayerControls.ControlsEnabled);
         }
+
+        [Fact]
+        public void FollowMouseKeepsTheCameraOnTheColonyWhileTheMouseIsCentred()
+        {
+            Siphonophore player = StartRun();
+            try
+            {
+                Play("tap Escape\nframes 40\nclick OPTIONS\nclick Gameplay\nclick Camera Offset Method\ntap Escape\nframes 2\ntap Escape\nframes 2\ntap Escape\nframes 2");
+                Assert.Equal(CameraFollow.Settings.ViewOffsetMethodType.Follow_Mouse, CameraFollow.Settings.ViewOffsetMethod);
+                Play("mouse 960 540\nframes 180");
+                Assert.InRange(Camera.main.transform.position.x - player.CenterOfMass.x, -1f, 1f);
+            }
+            finally
+            {
+                CameraFollow.Settings.ViewOffsetMethod = CameraFollow.Settings.ViewOffsetMethodType.Follow_Velocity;
+            }
+        }
     }
 }

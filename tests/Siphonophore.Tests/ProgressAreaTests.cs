@@ -83,6 +83,36 @@ namespace SiphoTests
         }
 
         [Fact]
+        public void AnAreaFinishedByKillsLeavesNoNutritionOrWealthOwedToTheNext()
+        {
+            Siphonophore player = StartRun();
+            player.Statistics.KilledSiphos += 5;
+            Play("frames 5");
+            Assert.True(ProgressManager.Instance.ProgressComplete);
+
+            GameSceneManager.LoadNextAreaScene();
+            Assert.Equal(player.Statistics.NutritionCollected, ProgressManager.PreviousProgress.NutritionCollected);
+            Assert.Equal(player.Statistics.Wealth, ProgressManager.PreviousProgress.Wealth);
+        }
+
+        [Fact]
+        public void TwoCinematicsBegunInOneFrameHideTheHudAndLockTheControlsUntilBothEnd()
+        {
+            StartRun();
+            GameUIManager ui = GameUIManager.Instance;
+            GameObject first = new GameObject("First"), second = new GameObject("Second");
+            CinematicManager.EnterCinematicMode(first);
+            CinematicManager.EnterCinematicMode(second);
+            Play("frames 2");
+            Assert.False(PlayerControls.ControlsEnabled || ui.gameObject.activeSelf);
+
+            CinematicManager.AllowLeaveCinematicMode(first);
+            CinematicManager.AllowLeaveCinematicMode(second);
+            Play("frames 2");
+            Assert.True(PlayerControls.ControlsEnabled && ui.gameObject.activeSelf);
+        }
+
+        [Fact]
         public void AfterTheLastAreaOfAnEnvironmentComesTheNextAndAfterTheLastEnvironmentTheFirst()
         {
             StartRun();

@@ -25,8 +25,13 @@ namespace SiphoTests
             // Picked up outside build mode, after the build panel was built once.
             Siphonophore player = StartRun();
             Play("tap Space\nframes 40\ntap Space\nframes 40");
+            System.Func<int> costHandlers = () => ((System.Delegate)typeof(Siphonophore).GetField("onNutritionChanged",
+                System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(player)).GetInvocationList().Length;
+            int handlers = costHandlers();
             Feed(player, EnemyAssets.zooidPickup).Initialize(Prefab("bug_spike"));
             Play("frames 10");
+            // The build panel rebuilt for it, its cost handlers not added again.
+            Assert.Equal(handlers, costHandlers());
 
             Assert.Contains("bug_spike", player.GetInventory().GetAvailableZooidIDs());
             Assert.Contains("Zooid Added! / <color=Orange>Saw Spike</color>", Look());

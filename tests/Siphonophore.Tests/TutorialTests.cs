@@ -108,6 +108,21 @@ namespace SiphoTests
             Assert.Empty(Object.FindObjectsOfType<TutorialManager>());
         }
 
+        [Fact]
+        public void ASkippedTutorialWaitsForThePlayerBeforeItsNutritionAndTheNextArea()
+        {
+            Siphonophore player = StartRun();
+            int level = GameSceneManager.GetLoadedSceneIndices()[1];
+            GameSceneManager.UnloadLoadedAreaScene();
+            player.GetComponent<MainSiphonophore>().enabled = false;
+            GameSceneManager.LoadArea(0, level, 0);
+            Play("frames 30");
+            player.GetComponent<MainSiphonophore>().enabled = true;
+            Play("frames 240");
+            Assert.Equal(1, GameSceneManager.GetLoadedSceneIndices()[2]);
+            Assert.Equal(10, player.Statistics.NutritionCollected);
+        }
+
         // A spot's text shows while the player's centre is inside it; the highlight spots mark every piece of food
         // or every obstacle meanwhile.
         [Fact]

@@ -83,7 +83,7 @@ public class NutritionUI : MonoBehaviour, ITooltipProvider {
     string tooltip = "Your current nutrition." +
       "\n\n" +
       "Click here or press <color=orange>space bar</color> to grow new zooids.";
-    if(target.Nutrition > target.MaxNutrition) {
+    if(target && target.Nutrition > target.MaxNutrition) {
       tooltip += "\n\n" +
       "<color=#ff0000ff>You're exceeding the nutrition capacity. You will gradually lose nutrition! </color>";
     }

@@ -130,7 +130,7 @@ namespace DevelopmentMenu
 
             if (GUILayout.Button("X", GUILayout.MaxWidth(20)))
             {
-                showMenu = false;
+                enabled = false;
             }
             GUILayout.EndHorizontal();
             for (int i = 0; i < menuEntries.Count; i++)

@@ -193,7 +193,7 @@ public class CameraFollow : MonoBehaviour
                 {
                     // Apply the mouse movement and move the center of the screen there.
                     Vector2 screenCenter = Input.mousePosition;
-                    Vector2 mousePositionOnScreen = screenCenter / Mathf.Min(Screen.width, Screen.height);
+                    Vector2 mousePositionOnScreen = (screenCenter - new Vector2(Screen.width, Screen.height) / 2f) / Mathf.Min(Screen.width, Screen.height) + Vector2.one / 2f;
                     Vector2 mousePosTorecenteredCoords = mousePositionOnScreen * 2 - Vector2.one;
                     Vector2 fovTargetViewOffset = mousePosTorecenteredCoords * 1.5f * Settings.ViewOffsetSensitivity;
 

@@ -122,14 +122,14 @@ public class ProgressManager : MonoBehaviour {
         // For the stats that can only be passively done again, merge them by disallowing 
         // them to increase more than they have to in this level
         if(progressPerNutrition > 0){
-            stats.NutritionCollected -= 
+            stats.NutritionCollected -= Mathf.Max(0,
                 (stats.NutritionCollected - PreviousProgress.NutritionCollected)
-                - (int)(gameplayProgressUntilNextLevel/progressPerNutrition);
+                - (int)(gameplayProgressUntilNextLevel/progressPerNutrition));
         }
         if(progressPerWealthGained > 0){
-            stats.Wealth -= 
+            stats.Wealth -= Mathf.Max(0,
                 (stats.Wealth - PreviousProgress.Wealth)
-                - (int)(gameplayProgressUntilNextLevel/progressPerWealthGained);
+                - (int)(gameplayProgressUntilNextLevel/progressPerWealthGained));
         }
         PreviousProgress = stats;
     }

@@ -66,7 +66,7 @@ public class CinematicManager : MonoBehaviour
     private void LateUpdate()
     {
         int currentLockerCount = lockers.Count;
-        bool updated = previousLockerCount != currentLockerCount && (currentLockerCount == 0 || currentLockerCount == 1);
+        bool updated = previousLockerCount != currentLockerCount && (currentLockerCount == 0 || previousLockerCount == 0);
 
         if (updated)
         {

@@ -155,7 +155,7 @@ public class BuildElementUI : MonoBehaviour, ITooltipProvider, IBeginDragHandler
                 // finish the growth sequence automatically.
                 // This is the max amount of responsiveness.
                 if (!CanGrow())
-                    EndBuilding();
+                    BuildUIManager.ChangeActiveUIElement(null);
             }
             if (Input.GetMouseButtonDown(1) || Input.GetKeyDown(KeyCode.Escape)) {
                 Input.ResetInputAxes();

@@ -113,10 +113,12 @@ public class BuildUIManager : MonoBehaviour {
 
 
 
-        sipho.onStructureChanged += () => { needButtonUpdate = true; };
-        // Update the cost texts
-        sipho.onStructureChanged += UpdateCosts;
-        sipho.onNutritionChanged += UpdateCosts;
+        if (!initialized) {
+            sipho.onStructureChanged += () => { needButtonUpdate = true; };
+            // Update the cost texts
+            sipho.onStructureChanged += UpdateCosts;
+            sipho.onNutritionChanged += UpdateCosts;
+        }
         // But we still need to call it manually:
         UpdateCosts();
     }

@@ -46,7 +46,11 @@ public class TutorialManager : MonoBehaviour
         Siphonophore siphonophore = MainSiphonophore.Instance;
         if (!GlobalSavedSettings.PlayTutorial)
         {
-            siphonophore.AddNutrition(tutorialSkipNutrition, true);
+            while (MainSiphonophore.Instance == null)
+            {
+                yield return null;
+            }
+            MainSiphonophore.Instance.AddNutrition(tutorialSkipNutrition, true);
             GameSceneManager.LoadNextAreaScene();
             yield break;
         }
