@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class StringBeautifier {
     public static string SpaceCapitalLetters(string text) {
-        for (int i = text.Length - 1; i > 1; i--) {
+        for (int i = text.Length - 1; i > 0; i--) {
             if (char.IsUpper(text[i])) {
                 text = text.Insert(i, " ");
             }

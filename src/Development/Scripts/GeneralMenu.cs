@@ -69,7 +69,7 @@ namespace DevelopmentMenu
                 DoToggle("Unlimited Player Nutrition", ref player.debugUnlimitedNutrition);
                 GUILayout.Label(string.Format("Player wealth: {0}, Max: {1}", player.Statistics.Wealth, player.Statistics.MaxWealth));
             }
-            DoButtonAction("Reset Main Sipho position", () => MainSiphonophore.Instance.TeleportTo(Vector2.zero));
+            DoButtonAction("Reset Main Sipho position", () => { if (MainSiphonophore.Instance) MainSiphonophore.Instance.TeleportTo(Vector2.zero); });
 
             float zoomMulti = CameraFollow.Instance.ZoomAmountMultiplier;
             DoSlider("Camera Zoom", ref zoomMulti, 0.1f, 10f);

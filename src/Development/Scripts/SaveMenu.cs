@@ -32,11 +32,10 @@ namespace DevelopmentMenu
 
             if(GameSave.currentSave != null) 
             {
-                GameSceneManager.UnloadLoadedAreaScene();
-
                 int[] indices = GameSave.currentSave.sceneIndices;
                 if(indices[0] >= 0 && indices[1] >= 0 && indices[2] >= 0)
                 {
+                    GameSceneManager.UnloadLoadedAreaScene();
                     GameSceneManager.LoadGameplay(indices[0], indices[1], indices[2]);
                 }
             }

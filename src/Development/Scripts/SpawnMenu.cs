@@ -19,15 +19,19 @@ namespace DevelopmentMenu
                         if (poolable)
                         {
                             for (int i = 0; i < count; i++)
+                            {
                                 spawned = poolable.GetInstanceFromPool(position).gameObject;
+                                spawned.transform.localScale *= size;
+                            }
                         }
                         else
                         {
                             for (int i = 0; i < count; i++)
+                            {
                                 spawned = Object.Instantiate(spawnablePrefab, position, Quaternion.identity);
+                                spawned.transform.localScale *= size;
+                            }
                         }
-
-                        spawned.transform.localScale *= size;
                     }));
             }
         }

@@ -87,6 +87,7 @@ public class UIElementContainer {
 			valueText.text = string.Format(valueFormat, x);
 		});
 		slider.value = initialValue;
+		valueText.text = string.Format(valueFormat, slider.value);
 
 		slider.onValueChanged.AddListener(onSliderChangeAction);
 

@@ -148,7 +148,7 @@ public class LongtermProgress
 
         if (currentInfo.progress != actualChange)
         {
-            OnProgressChanged?.Invoke(targetBreed, currentInfo.progress, amount);
+            OnProgressChanged?.Invoke(targetBreed, currentInfo.progress, actualChange - currentInfo.progress);
             if (actualChange >= required)
                 GiveBreedUnlockAchievement(targetBreed);
         }

@@ -166,7 +166,10 @@ public class SkillUIElement : MonoBehaviour, IBeginDragHandler, IDragHandler, IE
     public void OnEndDrag(PointerEventData eventData)
     {
         if (targetSkill == null || !BuildUITransition.InBuildMode)
+        {
+            dragGhost.gameObject.SetActive(false);
             return;
+        }
 
         List<GameObject> hoveredObjects = eventData.hovered;
 

@@ -251,7 +251,7 @@ public class HeadSelectionController : MonoBehaviour
             transitionEffect.transitionAmount = transitionProgress * transitionProgress;
             cameraFollow.ZoomAmountMultiplier = originalZoomAmountMultiplier * (1 - transitionProgress * transitionProgress * transitionProgress * transitionProgress);
             cameraFollow.FocusSiphonophore(sipho);
-            headZooidRig.rotation += UnityEngine.Random.Range(-1, 1) * transitionProgress * 5;
+            headZooidRig.rotation += UnityEngine.Random.Range(-1f, 1f) * transitionProgress * 5;
             yield return null;
         }
         while (transitionProgress <= 1f);

@@ -91,7 +91,6 @@ public static class GameSceneManager
                             currentLevelIndex = levelIndex;
                             currentAreaSceneIndex = areaIndex;
                             IsAreaSceneLoaded = true;
-                            break;
                         }
                     }
                 }
