@@ -186,12 +186,11 @@ public static class AreaScenes
 
     // Rocks first: the spawners under them wait until the rocks of the chunks to load are placed. When the world
     // first fills, SpawnerManager runs them last to first, so the spikes and obstacles round the start come
-    // before the critters and food, which skip what they overlap on the default layer (rocks, critters, spike
-    // balls); food may land on a spike or obstacle and is pushed off it. Chunks of 20 units (density × 20 whole,
-    // so every grid shares them) load within 30 of the player's chunk (3 by 3 chunks round it) and unload past
-    // that, one chunk a physics step. Nothing solid within 8 of the start, where the player appears. At full
-    // progress the food, the critters and the obstacles (full of food) stop, so that the area can be emptied;
-    // the scenery goes on.
+    // before the critters and food that skip what they overlap (later, as the player moves, food may land on a
+    // spike or obstacle and is pushed off it). Chunks of 20 units (density × 20 whole, so every grid shares them)
+    // load within 30 of the player's chunk (3 by 3 chunks round it) and unload past that, one chunk a physics
+    // step. Nothing solid within 8 of the start, where the player appears. At full progress the food, the
+    // critters and the obstacles (full of food) stop, so that the area can be emptied; the scenery goes on.
     private static void CreateSpawners(Area area)
     {
         GameObject managerObject = new GameObject("Spawners");
@@ -205,7 +204,7 @@ public static class AreaScenes
         Wire.Set(rocks, "objectScale", new FloatMinMax(0.8f, 2.5f));
         Wire.Set(rocks, "minimumDistance", Mathf.Max(arena, 8f));
 
-        // Food on most cells of about 3 units, mostly single pieces; none on a rock or critter.
+        // Food on most cells of about 3 units, mostly single pieces; none on what is already there.
         GridSpawner food = CreateGridSpawner("Food", rocks.transform,
             new GameObject[] { ZooidAssets.foodSingle.gameObject, ZooidAssets.foodSingle.gameObject, ZooidAssets.foodTriple.gameObject },
             new FloatMinMax(0.35f, 1f), 0.3f, 0.2f);
@@ -261,7 +260,7 @@ public static class AreaScenes
         Wire.Set(spawner, "parentSpawnerOptions", System.Enum.Parse(options, option));
     }
 
-    // Skips a cell whose object would overlap a collider on the default layer already there, at the object's full size.
+    // Skips a cell whose object would overlap a collider already there, at the object's full size.
     private static void SkipOverlaps(GridSpawner spawner)
     {
         Wire.Set(spawner, "skipSpawnIfOverlapping", true);

@@ -43,7 +43,7 @@ public static class ProgressAssets
 
     // SpawnerManager instantiates it at full progress: a cell of 5 units where the noise is high gets a
     // whirlpool, in chunks of 20 within 30 of the player, loaded as the player swims on (it never stops). None
-    // overlaps a rock, critter or spike ball (the default layer); one may open under the player.
+    // overlaps a rock, food or a colony (the player included), so none opens right under the player.
     private static GridSpawner CreateDenseWhirlpoolSpawner()
     {
         GameObject spawnerObject = new GameObject("Dense Whirlpool Spawner");

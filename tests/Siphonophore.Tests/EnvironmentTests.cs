@@ -37,17 +37,6 @@ namespace SiphoTests
             Assert.InRange(dropped, 2, 4);
         }
 
-        // A spawner skips a cell only for what lies there on the layers it checks.
-        [Fact]
-        public void OverlapCheckCountsOnlyTheLayersAsked()
-        {
-            Boot();
-            Spawn<Consumable>(ZooidAssets.foodSingle.gameObject, Vector2.zero);
-            SpawnableObject rock = new SpawnableObject(EnvironmentAssets.rock);
-            Assert.False(rock.Overlaps(Vector2.zero, 0f, 1f, GameLayers.DefaultLayerMask));
-            Assert.True(rock.Overlaps(Vector2.zero, 0f, 1f, GameLayers.FoodLayerMask));
-        }
-
         [Fact]
         public void CritterSwimsIntoASpikeDiesAndStopsSwimming()
         {

@@ -38,7 +38,7 @@ public struct SpawnableObject {
     }
 
     public bool Overlaps(Vector2 position, float angle, float scale, LayerMask layerMask) {
-        return Physics2D.OverlapCircle(position, radius * scale, layerMask) != null;
+        return Physics2D.OverlapCircle(position, radius * scale) != null;
     }
 
 }
