@@ -76,7 +76,7 @@ namespace SiphoTests
             head.Damage(5);
             int nutrition = player.Nutrition;
 
-            Play("hold Q\nframes 2\nrelease Q\nframes 240");
+            Play("hold Q\nframes 2\nrelease Q\nframes 420");
 
             Assert.Equal(head.MaxHealth - 1, head.Health);
             Assert.Equal(nutrition - 1, player.Nutrition);

@@ -152,7 +152,7 @@ public class Zooid : MonoBehaviour, IDamageable, IDevelopmentMenuProvider, ISink
 
     void Regenerate() {
         if (Health < MaxHealth) {
-            var healthtoMaxHealthRatio = Mathf.Lerp(healthRegenerationInterval, 1f, Health / MaxHealth);
+            var healthtoMaxHealthRatio = Mathf.Lerp(healthRegenerationInterval, 1f, Health / (float)MaxHealth);
             var healths = (Time.time - healthRegenerationStartTime) * stats.regenerationSpeed.Value * healthtoMaxHealthRatio ;
             if (healths >= 1) {
                 if (Siphonophore.Regenerate()) {
@@ -175,7 +175,7 @@ public class Zooid : MonoBehaviour, IDamageable, IDevelopmentMenuProvider, ISink
         if (Time.time - lastDecayTime > DecayInterval) {
             Health--;
             lastDecayTime = Time.time;
-            rig.mass = rigidbodyMass * Mathf.Lerp(0.5f, 1f, Health / MaxHealth);
+            rig.mass = rigidbodyMass * Mathf.Lerp(0.5f, 1f, Health / (float)MaxHealth);
             if (Health < 1) {
                 Decompose();
             }

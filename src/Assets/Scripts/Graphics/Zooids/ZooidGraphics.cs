@@ -303,7 +303,7 @@ public class ZooidGraphics : MonoBehaviour {
 	private bool UpdateHealed () {
 		float time = (Time.time - healedTime) / healedAnimationDuration;
 
-		if (time <= 1f) {
+		if (time >= 0f && time <= 1f) {
 			targetColor = Color.Lerp(GameParameters.Instance.ZooidHealedColor, targetColor, time);
 			targetColorBrightness = Mathf.Lerp(2f, 1f, time);
 			return true;

@@ -22,6 +22,7 @@ public class Eater : ZooidComponent
     {
         if (!Zooid.Alive) return;
         if (Zooid.Stunned) return;
+        if (!pullFood) return;
 
         float multiplier = Zooid.stats.foodPull.Value;
 

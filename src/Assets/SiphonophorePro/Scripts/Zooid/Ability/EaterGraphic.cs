@@ -55,7 +55,7 @@ public class EaterGraphic : MonoBehaviour
             }
         }
 
-        targetRotation = Math2D.AngleBetweenPoints(position, closest ? closest.position : transform.parent.right);
+        targetRotation = Math2D.AngleBetweenPoints(position, closest ? closest.position : position + transform.parent.right);
         currentRotation = Mathf.SmoothDampAngle(currentRotation, targetRotation, ref rotationChangeVelocity, 1f);
         transform.rotation = Math2D.AngleToRotation(currentRotation);
     }
