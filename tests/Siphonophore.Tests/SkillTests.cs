@@ -80,6 +80,14 @@ namespace SiphoTests
 
             Assert.Equal(head.MaxHealth - 1, head.Health);
             Assert.Equal(nutrition - 1, player.Nutrition);
+
+            // Both shells are back in their pool, one broken and one worn out; reused round the other zooid, each
+            // guards only its new one.
+            Zooid bract = head.neighbors.Single(n => n.GetComponent<ShellGrower>());
+            Assert.False(bract.protectedByShell);
+            bract.GetComponent<ShellGrower>().ActivateSkill();
+            bract.Damage(1);
+            Assert.True(head.protectedByShell);
         }
 
         [Fact]

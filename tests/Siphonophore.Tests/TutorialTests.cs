@@ -69,8 +69,9 @@ namespace SiphoTests
             Close("Using your zooids");
             Close("Keys");
 
-            // 5. A skill used out of growth mode: the last dialog pauses the game until it is closed.
-            Play("tap Space\nframes 60\nmouse 960 900\nhold Mouse0\nframes 3\nrelease Mouse0\nframes 60");
+            // 5. A skill used out of growth mode (once there is energy for it): the last dialog pauses the game until
+            // it is closed.
+            Play("tap Space\nframes 150\nmouse 960 900\nhold Mouse0\nframes 3\nrelease Mouse0\nframes 60");
             Assert.Equal("Current task:\n<color=Orange>Reach the end of the level</color>", Task());
             Assert.Equal(0f, Time.timeScale);
             Close("Skill Slots");

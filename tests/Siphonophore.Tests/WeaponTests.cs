@@ -92,6 +92,27 @@ namespace SiphoTests
         }
 
         [Fact]
+        public void GrappleBitesNothingOffItsLayersAndAfterAMissIsDrawnBackAtFullForce()
+        {
+            Boot();
+            Siphonophore attacker = Armed(ZooidInfo.ZooidBreed.Bug, "bug_hook");
+            RelativeJoint2D cord = attacker.zooids[1].GetComponentInChildren<RelativeJoint2D>();
+            float force = cord.maxForce;
+            // A body on the muck clouds' layer in the hook's way: the hook pushes it along.
+            GameObject cloud = new GameObject("Cloud");
+            cloud.layer = GameLayers.CloudLayer;
+            cloud.transform.position = new Vector3(3.2f, 0f, 0f);
+            cloud.AddComponent<Rigidbody2D>();
+            cloud.AddComponent<CircleCollider2D>().radius = 0.5f;
+
+            Fire(attacker, WeaponAssets.hookSkill);
+            Play("frames 20");
+            Assert.Null(cord.GetComponent<FixedJoint2D>().connectedBody);
+            Play("frames 25");
+            Assert.Equal(force, cord.maxForce);
+        }
+
+        [Fact]
         public void LeechDrainsWhatItTouchesToHealItsColony()
         {
             Boot();

@@ -44,6 +44,7 @@ public class Shell : Poolable
     public void Die()
     {
         onDeath?.Invoke();
+        onDeath = null;
         destroyEffect.GetInstanceFromPool(transform.position);
         Deinstantiate();
     }

@@ -60,6 +60,7 @@ public class GrapplingHook : ZooidComponent, ISkillProvider
         hookJoint.enabled = false;
 
         contactFilter.layerMask = 167425;
+        contactFilter.useLayerMask = true;
     }
 
     protected override void OnEnable()
@@ -195,7 +196,7 @@ public class GrapplingHook : ZooidComponent, ISkillProvider
             if (Vector2.Distance(skillJoint.attachedRigidbody.position, Zooid.rig.position) < 0.5f)
                 break;
 
-            if (hookJoint.attachedRigidbody != null)
+            if (hookJoint.connectedBody != null)
             {
                 skillJoint.maxForce = originalJointForce * (1 - progress);
                 skillJoint.maxTorque = originalJointTorque * (1 - progress);

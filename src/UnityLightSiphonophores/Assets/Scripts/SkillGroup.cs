@@ -47,7 +47,7 @@ public class SkillGroup
         return skillProviderToZooid.Count == 0;
     }
 
-    public void ActivateSkill()
+    public bool ActivateSkill()
     {
         if (Skill && (!IsOnCooldown() && HasResourcesToUseSkill()))
         {
@@ -60,7 +60,9 @@ public class SkillGroup
                 }
 
             timeRemaining = Skill.coolDown;
+            return true;
         }
+        return false;
     }
 
     public void TickSkillCooldown(float multiplier)

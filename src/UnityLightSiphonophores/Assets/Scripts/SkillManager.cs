@@ -86,9 +86,9 @@ public class SkillManager : MonoBehaviour
 
         if (group != null)
         {
-            group.ActivateSkill();
+            bool activated = group.ActivateSkill();
 
-            if (onSkillActivated != null)
+            if (activated && onSkillActivated != null)
                 onSkillActivated(skill);
         }
     }
