@@ -259,7 +259,7 @@ public class Growth : MonoBehaviour {
         }
       }
     }
-    if(zooidToGrowIndex == -1)
+    if(zooidToGrowIndex == -1 || grownBlueprintZooids[zooidToGrowIndex] == null)
       return false;
     
     return true;
@@ -335,7 +335,7 @@ public class Growth : MonoBehaviour {
   /// Update blueprint from existing zooids
   /// </summary>
   public void UpdateBlueprint() {
-    blueprint.UpdateBlueprint(Sipho);
+    blueprint?.UpdateBlueprint(Sipho);
     EnsureBlueprintZooidCoherence();
   }
 

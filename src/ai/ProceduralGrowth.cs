@@ -60,6 +60,7 @@ internal class ProceduralGrowthBranch
 			lastZooid = grownZooids[--zooidIndex];
 			if (lastZooid == null || !lastZooid.Alive) {
 				grownZooids.RemoveAt(zooidIndex);
+				lastZooid = null;
 				continue;
 			}
 		}
@@ -85,20 +86,20 @@ internal class ProceduralGrowthBranch
 		// grow combat zooids
 		if ((zooidIndex + 2) % 3 == 0) {
 			Zooid combatZooidPrefab = GetZooidPrefab(ZooidType.Combat);
-			Vector2 combatPosition = prevPos + Math2D.AngleToVector(deltaDirection - 90) * step;
+			Vector2 combatPosition = prevPos + Math2D.AngleToVector(direction + deltaDirection - 90) * step;
 			DebugUtils.DrawCircle(combatPosition, 1, Color.red, 0.2f);
 			growth.GrowPrefab(combatZooidPrefab, combatPosition);
 		}
 		if ((zooidIndex + 3) % 5 == 0) {
 			Zooid combatZooidPrefab = GetZooidPrefab(ZooidType.Combat);
-			Vector2 combatPosition = prevPos + Math2D.AngleToVector(deltaDirection + 90) * step;
+			Vector2 combatPosition = prevPos + Math2D.AngleToVector(direction + deltaDirection + 90) * step;
 			DebugUtils.DrawCircle(combatPosition, 1, Color.red, 0.2f);
 			growth.GrowPrefab(combatZooidPrefab, combatPosition);
 		}
 
 		if ((zooidIndex + 1) % 4 == 0) {
 			Zooid supportZooidPrefab = GetZooidPrefab(ZooidType.Utility);
-			Vector2 neuronPosition = prevPos + Math2D.AngleToVector(deltaDirection - 90) * step;
+			Vector2 neuronPosition = prevPos + Math2D.AngleToVector(direction + deltaDirection - 90) * step;
 			DebugUtils.DrawCircle(neuronPosition, 1, Color.red, 0.2f);
 			growth.GrowPrefab(supportZooidPrefab, neuronPosition);
 		}

@@ -53,8 +53,13 @@ namespace SiphoTests
             Assert.Equal(ZooidAssets.structureZooids[Breed.Sea].info, stem.info);
             Assert.Contains(player.Head, stem.neighbors);
             Assert.Equal("4", cost.text);
+            // Disabled and enabled again, the colony still counts one stem.
+            player.enabled = false;
+            player.enabled = true;
+            Assert.Equal(4, player.GetZooidFullCost(ZooidAssets.structureZooids[Breed.Sea]));
 
-            // A second stem leaves 2: the movement zooid (5) is refused, nothing grows and nothing is paid.
+            // A second stem leaves 2: the movement zooid (5) is refused, nothing grows and nothing is paid. The
+            // blueprint is worth what the two stems cost.
             Grow(player, "Alpha1", new Vector2(2.2f, 0f));
             Assert.Equal(2, player.Nutrition);
             BuildElementUI movement = Element(ZooidAssets.movementZooids[Breed.Sea]);
@@ -64,6 +69,13 @@ namespace SiphoTests
             Play(MouseOver(player.Head.transform.position + new Vector3(0f, 1.1f, 0f)) + "\nframes 3\ntap Mouse0\nframes 3");
             Assert.Equal(3, player.zooids.Count);
             Assert.Equal(2, player.Nutrition);
+            Assert.Equal(7, player.growth.Blueprint.Value);
+
+            // Without a blueprint asset the colony grows on, keeping no blueprint.
+            player.growth.BlueprintAsset = null;
+            player.Nutrition = 9;
+            Assert.NotNull(player.growth.GrowPrefab(ZooidAssets.structureZooids[Breed.Sea], player.Head.transform.position + new Vector3(0f, -1.1f, 0f)));
+            Assert.Null(player.growth.Blueprint);
 
             Play("tap Space\nframes 40");
             Assert.False(BuildUITransition.InBuildMode);

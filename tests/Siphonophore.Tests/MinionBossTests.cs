@@ -88,6 +88,10 @@ namespace SiphoTests
             Siphonophore player = EnterLair(1, 720);
             Siphonophore boss = Boss();
             Assert.True(boss.ZooidCount > 16, "zooids " + boss.ZooidCount);
+            // Past each end of the spine a branch grows, its first side zooid on its right-hand side.
+            Vector2[] sides = boss.zooids.Where(z => z.zooidType != ZooidType.Structure).Select(z => (Vector2)boss.transform.InverseTransformPoint(z.transform.position)).ToArray();
+            Assert.True(sides.First(p => p.y > 3.5f).x > 0f);
+            Assert.True(sides.First(p => p.y < -3.5f).x < 0f);
             Assert.InRange((boss.Position - new Vector2(0f, 17f)).magnitude, 0f, 1f);
 
             player.TeleportTo(boss.Position + new Vector2(0f, -2.6f));

@@ -55,7 +55,9 @@ public class SiphonophoreBlueprint
 		entries.Clear();
 
 		List<Zooid> zooids = siphonophore.zooids;
-		cachedValue = 0;
+		cachedValue = -1;
+		cachedRadius = -1f;
+		countsPerBreed = null;
 		if (zooids.Count == 0)
 		{
 			return;
@@ -88,7 +90,9 @@ public class SiphonophoreBlueprint
 
 		entries.Add(entry);
 
-		cachedValue += zooid.info.Cost;
+		cachedValue = -1;
+		cachedRadius = -1f;
+		countsPerBreed = null;
 	}
 
 	private void UpdateStatistics()
@@ -136,7 +140,7 @@ public class SiphonophoreBlueprint
 		{
 			var zooid = ZooidRoster.GetZooidFromID(entry.id);
 			newRadiusSqr = Mathf.Max(newRadiusSqr,
-				(entry.position).sqrMagnitude + zooid.CircleCollider.radius);
+				Mathf.Pow(entry.position.magnitude + zooid.CircleCollider.radius, 2));
 		}
 
 		return Mathf.Sqrt(newRadiusSqr);

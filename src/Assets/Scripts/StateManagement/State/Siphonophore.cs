@@ -412,6 +412,7 @@ public class Siphonophore : MonoBehaviour
 		{
 			zooidsByType[type] = new List<Zooid>();
 		}
+		zooidsByZooid.Clear();
 
 		foreach (var zooid in zooids)
 		{
