@@ -76,10 +76,18 @@ namespace SiphoTests
             head.Damage(5);
             int nutrition = player.Nutrition;
 
-            Play("hold Q\nframes 2\nrelease Q\nframes 240");
+            Play("hold Q\nframes 2\nrelease Q\nframes 420");
 
             Assert.Equal(head.MaxHealth - 1, head.Health);
             Assert.Equal(nutrition - 1, player.Nutrition);
+
+            // Both shells are back in their pool, one broken and one worn out; reused round the other zooid, each
+            // guards only its new one.
+            Zooid bract = head.neighbors.Single(n => n.GetComponent<ShellGrower>());
+            Assert.False(bract.protectedByShell);
+            bract.GetComponent<ShellGrower>().ActivateSkill();
+            bract.Damage(1);
+            Assert.True(head.protectedByShell);
         }
 
         [Fact]
