@@ -319,7 +319,7 @@ public class BossFrankenstein : MonoBehaviour
 
     bool ObstacleIsInFront()
     {
-        return Physics2D.CircleCast(Siphonophore.Position, Siphonophore.RadiusAroundCenterOfMass, Math2D.AngleToVector(Siphonophore.Rotation), 4f, 131073);
+        return Physics2D.CircleCast(Siphonophore.Position, Siphonophore.RadiusAroundCenterOfMass, Math2D.AngleToVector(Siphonophore.Rotation), 4f, GameLayers.EnvironmentLayerMask);
     }
 
     float DistanceToPosition(Vector2 position)

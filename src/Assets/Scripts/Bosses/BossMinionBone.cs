@@ -97,7 +97,7 @@ public class BossMinionBone : MonoBehaviour
     bool PathBlocked(Vector2 targetPosition)
     {
         var directionToTarget = targetPosition - Siphonophore.Position;
-        var hit = Physics2D.CircleCast(Siphonophore.Position, Siphonophore.RadiusAroundCenterOfMass * .8f, directionToTarget.normalized, directionToTarget.magnitude * .8f, 1);
+        var hit = Physics2D.CircleCast(Siphonophore.Position, Siphonophore.RadiusAroundCenterOfMass * .8f, directionToTarget.normalized, directionToTarget.magnitude * .8f, GameLayers.DefaultLayerMask);
         return hit;
     }
 

@@ -23,7 +23,7 @@ public class GridSpawner : MonoBehaviour {
 	[SerializeField, HideInInspector] private SpawnableObject[] spawnTargets;
 	[SerializeField] private bool useParentSeed;
 	[SerializeField] private ParentSpawnerOptions parentSpawnerOptions;
-	[SerializeField] private LayerMask parentLayerMask = 1;
+	[SerializeField] private LayerMask parentLayerMask = GameLayers.DefaultLayerMask;
 
 	private GridSpawner parentSpawner;
 
@@ -231,7 +231,7 @@ public class GridSpawner : MonoBehaviour {
 							continue;
 						}
 					} else if (skipSpawnIfOverlapping) {
-						if (spawnableObject.Overlaps(spawnPosition, angle, scale * overlapCheckScaleMultiplier, 1)) {
+						if (spawnableObject.Overlaps(spawnPosition, angle, scale * overlapCheckScaleMultiplier, GameLayers.DefaultLayerMask)) {
 							continue;
 						}
 					}

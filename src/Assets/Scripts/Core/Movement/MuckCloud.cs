@@ -85,7 +85,7 @@ public class MuckCloud : Cloud {
             }
             var velocity = body.velocity;
             var velocityMag = velocity.magnitude;
-            if(collider2D.gameObject.layer != 12 && velocityMag < 0.5f) {
+            if(collider2D.gameObject.layer != GameLayers.CloudLayer && velocityMag < 0.5f) {
                 continue;
             }
             var positionDiff = body.position - this.rig.position;
@@ -94,7 +94,7 @@ public class MuckCloud : Cloud {
             var dragAmount = this.dragPerDistanceRatio.Evaluate(closenessRatio) * this.dragPerAgeRatio.Evaluate(normalizedAge);
 
             Vector2 forceToApply = Vector2.zero;
-            if(collider2D.gameObject.layer == 12) {
+            if(collider2D.gameObject.layer == GameLayers.CloudLayer) {
                 forceToApply = positionDiff.normalized * (1f - closenessRatio) * 10;
             } else {
                 Vector2 velocityDirection = velocity / velocityMag;

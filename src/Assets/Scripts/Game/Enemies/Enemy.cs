@@ -174,9 +174,9 @@ public class Enemy : MonoBehaviour, IDevelopmentMenuProvider {
 			return obstacleAvoidPosition;
 		}
 
-		int layerMask = 131073;
+		int layerMask = GameLayers.EnvironmentLayerMask;
 		if (!isPoisoned) {
-			layerMask |= 4096;
+			layerMask |= GameLayers.CloudLayerMask;
 		}
 
 		float raycastRadius = zooidRadius * .75f;
@@ -213,7 +213,7 @@ public class Enemy : MonoBehaviour, IDevelopmentMenuProvider {
 		Vector2 position = Siphonophore.Position;
 
 		// Search for food
-		int result = Physics2D.OverlapCircleNonAlloc(position, enemySettings.foodCheckRange + Siphonophore.RadiusAroundCenterOfMass, overlapResults, 2048);
+		int result = Physics2D.OverlapCircleNonAlloc(position, enemySettings.foodCheckRange + Siphonophore.RadiusAroundCenterOfMass, overlapResults, GameLayers.FoodLayerMask);
 		if (result > 0) {
 			int randomFood = UnityEngine.Random.Range(0, Mathf.Clamp(result, 0, overlapResults.Length));
 			targetFood = overlapResults[randomFood].transform;

@@ -229,7 +229,7 @@ public class BuildElementUI : MonoBehaviour, ITooltipProvider, IBeginDragHandler
         while (neighborZooids.Count == 0 && overlapAttempts++ < 15) {
             var overlapRadius = startingOverlapRadius * overlapAttempts * 0.15f; // (don't need to grow this far out past 15)
 
-            int overlaps = Physics2D.OverlapCircleNonAlloc(growthPosition, overlapRadius, overlapColliders, 1 << 15);
+            int overlaps = Physics2D.OverlapCircleNonAlloc(growthPosition, overlapRadius, overlapColliders, GameLayers.ZooidLayerMask);
             for (int i = 0; i < overlaps; i++) {
                 Collider2D other = overlapColliders[i];
                 Zooid zooid;

@@ -231,7 +231,7 @@ public class BuildUIManager : MonoBehaviour {
     private void UpdateSelectFromGrownZooidInput() {
         if (InputManager.GetKeyDown(GameKey.GrowthPickZooidToGrow)) {
             var pos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-            Collider2D collider = Physics2D.OverlapPoint(pos, 1 << 15);
+            Collider2D collider = Physics2D.OverlapPoint(pos, GameLayers.ZooidLayerMask);
             Zooid zooid = collider == null ? null : collider.GetComponent<Zooid>();
             if (zooid) {
                 foreach (var ele in buildElementUIs) {
