@@ -26,14 +26,14 @@ public class BackgroundUI : MonoBehaviour
         transform.position = position;
         transform.rotation = main.transform.rotation;
 
-        bool y = BuildUITransition.transitionState > 0;
+        bool shouldRender = BuildUITransition.transitionState > 0;
 
-        if (hadToRender != y)
+        if (hadToRender != shouldRender)
         {
             foreach (var renderer in renderers)
-                renderer.enabled = y;
+                renderer.enabled = shouldRender;
 
-            hadToRender = y;
+            hadToRender = shouldRender;
         }
     }
 }

@@ -64,9 +64,9 @@ public class EnvironmentSettings : MonoBehaviour
     {
         if (cookies.Length > 0)
         {
-            float cookieAnimationThreshold = Time.time;
-            float cookieAnimationTime = cookieAnimationThreshold * cookieAnimationSpeed;
-            int cookieAnimationFrame = (int)(cookieAnimationThreshold * cookieAnimationSpeed);
+            float time = Time.time;
+            float cookieAnimationTime = time * cookieAnimationSpeed;
+            int cookieAnimationFrame = (int)(time * cookieAnimationSpeed);
             float cookieAnimationFade = cookieAnimationTime - cookieAnimationFrame;
 
             if (cookieAnimationFrame != lastCookieFrame)

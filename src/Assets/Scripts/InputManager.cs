@@ -17,21 +17,21 @@ public class InputManager {
     }
 
     public static KeyCode[] GetDefaultBindings() {
-        KeyCode[] start = new KeyCode[Enum.GetNames(typeof(GameKey)).Length];
-        start[0] = KeyCode.W;
-        start[1] = KeyCode.S;
-        start[2] = KeyCode.A;
-        start[3] = KeyCode.D;
-        start[4] = KeyCode.Space;
-        start[5] = KeyCode.LeftShift;
-        start[8] = KeyCode.Alpha1;
-        start[6] = KeyCode.Alpha2;
-        start[9] = KeyCode.Alpha3;
-        start[7] = KeyCode.Alpha4;
-        start[10] = KeyCode.Q;
-        start[11] = KeyCode.LeftShift;
-        start[12] = KeyCode.Return;
-        return start;
+        KeyCode[] bindings = new KeyCode[Enum.GetNames(typeof(GameKey)).Length];
+        bindings[(int)GameKey.Up] = KeyCode.W;
+        bindings[(int)GameKey.Down] = KeyCode.S;
+        bindings[(int)GameKey.Left] = KeyCode.A;
+        bindings[(int)GameKey.Right] = KeyCode.D;
+        bindings[(int)GameKey.GrowthToggle] = KeyCode.Space;
+        bindings[(int)GameKey.Strafe] = KeyCode.LeftShift;
+        bindings[(int)GameKey.GrowthStructureZooids] = KeyCode.Alpha1;
+        bindings[(int)GameKey.GrowthMovementZooids] = KeyCode.Alpha2;
+        bindings[(int)GameKey.GrowthCombatZooids] = KeyCode.Alpha3;
+        bindings[(int)GameKey.GrowthUtilityZooids] = KeyCode.Alpha4;
+        bindings[(int)GameKey.GrowthPickZooidToGrow] = KeyCode.Q;
+        bindings[(int)GameKey.GrowthUngrow] = KeyCode.LeftShift;
+        bindings[(int)GameKey.Confirm] = KeyCode.Return;
+        return bindings;
     }
 
     public static GameKey[][] GetGameKeyGroups() {

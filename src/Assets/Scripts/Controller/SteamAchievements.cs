@@ -99,8 +99,7 @@ public class SteamAchievements : MonoBehaviour {
 
     IEnumerator DoWhenLoaded(System.Action action){
         yield return new WaitUntil(()=>{
-            bool t = true;
-            return steamStatsConnected == t;
+            return steamStatsConnected;
         });
         action();
     }

@@ -14,8 +14,8 @@ namespace DevelopmentMenu
         int selectedMenu = -1;
         List<DevelopmentMenuEntry> menuEntries = new List<DevelopmentMenuEntry>();
 
-        const string playerPrefsMousePositionXKey = "DevelopmentMenu_PosX";
-        const string playerPrefsMousePositionYKey = "DevelopmentMenu_PosY";
+        const string playerPrefsMenuPositionXKey = "DevelopmentMenu_PosX";
+        const string playerPrefsMenuPositionYKey = "DevelopmentMenu_PosY";
 
         MouseAction mouseAction;
 
@@ -36,8 +36,8 @@ namespace DevelopmentMenu
             AddMenu(new HeadSelectionMenu());
             AddMenu(new SaveMenu());
 
-            menuPosition.x = PlayerPrefs.GetFloat(playerPrefsMousePositionXKey, 10f);
-            menuPosition.y = PlayerPrefs.GetFloat(playerPrefsMousePositionYKey, 10f);
+            menuPosition.x = PlayerPrefs.GetFloat(playerPrefsMenuPositionXKey, 10f);
+            menuPosition.y = PlayerPrefs.GetFloat(playerPrefsMenuPositionYKey, 10f);
         }
 
         private void OnEnable()
@@ -185,8 +185,8 @@ namespace DevelopmentMenu
             // Ensure we're on screen.
             menuPosition.y = Mathf.Clamp(menuPosition.y, 0, Screen.height - borderSize);
             menuPosition.x = Mathf.Clamp(menuPosition.x, -labelRect.width + borderSize, Screen.width - borderSize);
-            PlayerPrefs.SetFloat(playerPrefsMousePositionXKey, menuPosition.x);
-            PlayerPrefs.SetFloat(playerPrefsMousePositionYKey, menuPosition.y);
+            PlayerPrefs.SetFloat(playerPrefsMenuPositionXKey, menuPosition.x);
+            PlayerPrefs.SetFloat(playerPrefsMenuPositionYKey, menuPosition.y);
             PlayerPrefs.Save();
         }
 

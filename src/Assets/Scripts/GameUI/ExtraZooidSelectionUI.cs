@@ -40,9 +40,9 @@ public class ExtraZooidSelectionUI : MonoBehaviour
 
         Toggle toggleTemplate = GetComponentInChildren<Toggle>();
 
-        foreach (string ZooidID in availableZooidIDs)
+        foreach (string zooidID in availableZooidIDs)
         {
-            Zooid zooid = ZooidRoster.GetZooidFromID(ZooidID);
+            Zooid zooid = ZooidRoster.GetZooidFromID(zooidID);
             zooids.Add(zooid);
 
             Toggle newToggle = Instantiate(toggleTemplate, toggleTemplate.transform.parent);
@@ -141,8 +141,8 @@ public class ExtraZooidSelectionUI : MonoBehaviour
             previouslySelectedBreed = currentlySelectedBreed;
             if (availableZooidsAmount > 0 && selectedZooid == null)
             {
-                int randomRandom = Random.Range(0, zooids.Count);
-                toggles[randomRandom].isOn = true;
+                int randomIndex = Random.Range(0, zooids.Count);
+                toggles[randomIndex].isOn = true;
             }
         }
 

@@ -59,10 +59,10 @@ public class GameOverUI : MonoBehaviour
             + (statistics.KilledZooids * 10)
             + (statistics.NutritionCollected * 2);
 
-        string[] stat0 = new string[] { "Sea", "Evolved", "Hairy", "Electric", "Slippery","Tough","Happy", "Vengeful", "Agile", "Slimy", "Accurate", "Turbo", "Excellent", "Unique", "Wonderful", "Aggressive", "Strong", "Fast", "Hugry", "Yummy", "Delicious", "Cunning", "Expert" };
-        string[] stat1 = new string[] { "Wobbler", "Shark", "Catfish", "Plankton", "Fry", "Lion", "Eel", "Crustacean", "Cow", "Goldfish", "Tank", "Puffer", "Squid", "Crab", "Lobster", "Snail", "Sponge","Bob","Jimmy", "Munchkin", "Whale", "Grunt", "Toad", "Clownfish", "Angelfish", "Guppy" };
+        string[] gradeAdjectives = new string[] { "Sea", "Evolved", "Hairy", "Electric", "Slippery","Tough","Happy", "Vengeful", "Agile", "Slimy", "Accurate", "Turbo", "Excellent", "Unique", "Wonderful", "Aggressive", "Strong", "Fast", "Hugry", "Yummy", "Delicious", "Cunning", "Expert" };
+        string[] gradeNouns = new string[] { "Wobbler", "Shark", "Catfish", "Plankton", "Fry", "Lion", "Eel", "Crustacean", "Cow", "Goldfish", "Tank", "Puffer", "Squid", "Crab", "Lobster", "Snail", "Sponge","Bob","Jimmy", "Munchkin", "Whale", "Grunt", "Toad", "Clownfish", "Angelfish", "Guppy" };
 
-        string grade = stat0[Random.Range(0, stat0.Length)] + " " + stat1[Random.Range(0, stat1.Length)];
+        string grade = gradeAdjectives[Random.Range(0, gradeAdjectives.Length)] + " " + gradeNouns[Random.Range(0, gradeNouns.Length)];
         return string.Format("Nutrition collected: {0}\n" +
                              "Zooids killed: {1}\n" +
                              "Lifetime: {2}\n" +

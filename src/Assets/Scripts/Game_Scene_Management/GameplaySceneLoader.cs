@@ -132,7 +132,7 @@ public class GameplaySceneLoader : MonoBehaviour
         TransitionProgress += Time.deltaTime * dir / transitionDuration;
     }
 
-    private void LevelWasLoaded(int first, int second, int third)
+    private void LevelWasLoaded(int environmentIndex, int levelIndex, int areaIndex)
     {
         TransitionProgress = 1f;
         InLevelTransition = true;

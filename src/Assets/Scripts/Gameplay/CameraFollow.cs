@@ -169,8 +169,8 @@ public class CameraFollow : MonoBehaviour
 
         //Applies smoothing to the view and makes the real camera take it in
         lastView.size = Vector2.SmoothDamp(lastView.size, targetRect.size, ref rectSizeVelocity, viewChangeTime * viewChangeTimeMultiplier, Mathf.Infinity, Time.unscaledDeltaTime);
-        float viewChangeTime2 = viewChangeTime * viewChangeTimeMultiplier * (Settings.ViewOffsetMethod == Settings.ViewOffsetMethodType.Follow_Mouse ? .5f : 1f);
-        lastView.position = Vector2.SmoothDamp(lastView.position, targetRect.position, ref rectPosVelocity, viewChangeTime2, Mathf.Infinity, Time.unscaledDeltaTime);
+        float viewPositionChangeTime = viewChangeTime * viewChangeTimeMultiplier * (Settings.ViewOffsetMethod == Settings.ViewOffsetMethodType.Follow_Mouse ? .5f : 1f);
+        lastView.position = Vector2.SmoothDamp(lastView.position, targetRect.position, ref rectPosVelocity, viewPositionChangeTime, Mathf.Infinity, Time.unscaledDeltaTime);
         UpdateViewPosition(lastView);
         UpdateViewSize(lastView);
         DoScreenShake();
@@ -192,8 +192,8 @@ public class CameraFollow : MonoBehaviour
             case Settings.ViewOffsetMethodType.Follow_Mouse:
                 {
                     // Apply the mouse movement and move the center of the screen there.
-                    Vector2 screenCenter = Input.mousePosition;
-                    Vector2 mousePositionOnScreen = (screenCenter - new Vector2(Screen.width, Screen.height) / 2f) / Mathf.Min(Screen.width, Screen.height) + Vector2.one / 2f;
+                    Vector2 mousePosition = Input.mousePosition;
+                    Vector2 mousePositionOnScreen = (mousePosition - new Vector2(Screen.width, Screen.height) / 2f) / Mathf.Min(Screen.width, Screen.height) + Vector2.one / 2f;
                     Vector2 mousePosTorecenteredCoords = mousePositionOnScreen * 2 - Vector2.one;
                     Vector2 fovTargetViewOffset = mousePosTorecenteredCoords * 1.5f * Settings.ViewOffsetSensitivity;
 

@@ -129,7 +129,7 @@ public class Mover : ZooidComponent, IDevelopmentMenuProvider, ISkillProvider {
                 MoveRigidbody(zooid.rig, direction, angle, turnWeight, forceAmount / this.siphonophore.zooids.Count, 1);
             }
         } else {
-            bool usesMassBias = ((Vector2)this.siphonophore.CenterOfMass - this.rig.position).sqrMagnitude < this.Zooid.CircleCollider.radius * this.Zooid.CircleCollider.radius &&
+            bool usesMassBias = (this.siphonophore.CenterOfMass - this.rig.position).sqrMagnitude < this.Zooid.CircleCollider.radius * this.Zooid.CircleCollider.radius &&
                 this.Zooid.zooidType == ZooidType.Head;
 
             const float primaryForceRatio = 0.9f;
@@ -147,7 +147,7 @@ public class Mover : ZooidComponent, IDevelopmentMenuProvider, ISkillProvider {
     }
 
     private void MoveRigidbody(Rigidbody2D rigidbody, Vector2 direction, float angle, float turnWeight, float forceAmount, float omnidirectionality) {
-        var isNearlyCentered = ((Vector2)this.siphonophore.CenterOfMass - rigidbody.position).sqrMagnitude < Mathf.Epsilon + 0.01f;
+        var isNearlyCentered = (this.siphonophore.CenterOfMass - rigidbody.position).sqrMagnitude < Mathf.Epsilon + 0.01f;
         Vector2 turnDirection = isNearlyCentered ? Vector2.zero : TurnDirection(angle, rigidbody.position);
 
         Vector2 totalDirection = Vector2.Lerp(direction.normalized, turnDirection, turnWeight);
@@ -278,8 +278,8 @@ public class Mover : ZooidComponent, IDevelopmentMenuProvider, ISkillProvider {
     }
 
     private Vector2 TurnDirection(float angle, Vector2 pivot) {
-        Vector2 directionToCenterOfLife = (((Vector2)this.siphonophore.CenterOfMass - pivot)).normalized;
-        Vector2 tangent = new Vector2(directionToCenterOfLife.y, -directionToCenterOfLife.x) * Mathf.Sign(angle);
+        Vector2 directionToCenterOfMass = (this.siphonophore.CenterOfMass - pivot).normalized;
+        Vector2 tangent = new Vector2(directionToCenterOfMass.y, -directionToCenterOfMass.x) * Mathf.Sign(angle);
         return tangent;
     }
 

@@ -123,7 +123,7 @@ public class Enemy : MonoBehaviour, IDevelopmentMenuProvider {
 		// Search for food
 		if (targetFood && targetFood.gameObject.activeInHierarchy && Time.time - targetFoodLastTimeOfChange < targetFoodTimeLimit) {
 			target = targetFood;
-			targetPosition = (Vector2) targetFood.position;
+			targetPosition = targetFood.position;
 			currentAction = ActionState.Feeding;
 			actionZooid = GetActionZooid(targetPosition, ZooidType.Utility);
 			if (actionZooid == null) {
@@ -381,7 +381,7 @@ public class Enemy : MonoBehaviour, IDevelopmentMenuProvider {
 		} else {
 			actionZooidPosition = actionZooid.transform.position;
 		}
-		float distanceFromTarget = ((Vector2)actionZooidPosition - (Vector2) targetPosition).magnitude;
+		float distanceFromTarget = (actionZooidPosition - targetPosition).magnitude;
 		distanceFromTarget -= Siphonophore.RadiusAroundCenterOfMass;
 		if (targetSiphonophore) {
 			// Remove more distance if there's a siphonophore target
@@ -428,7 +428,7 @@ public class Enemy : MonoBehaviour, IDevelopmentMenuProvider {
 		if(target == null || currentAction == ActionState.Wandering) {
 			targetPosition = Siphonophore.Position + GetWanderDirection() * Siphonophore.RadiusAroundCenterOfMass * 3;
 		} else if(currentAction == ActionState.Fleeing) {
-			targetPosition =  2 * (Vector2) Siphonophore.Position - (Vector2) target.transform.position;
+			targetPosition =  2 * Siphonophore.Position - (Vector2) target.transform.position;
 		} else if(currentAction == ActionState.Attacking) {
 			targetPosition = target.transform.position;
 

@@ -342,16 +342,16 @@ public class PlayerControls : MonoBehaviour
             skillBindings.Add(new SkillKeyBinding(null, possibleSkillKeyCodes[skillBindings.Count % possibleSkillKeyCodes.Length]));
 
         // add any skills not in binding list
-        foreach (var skillType in skills)
+        foreach (var skill in skills)
         {
-            bool anyMatching = skillBindings.Any(x => x.targetSkill == skillType);
+            bool anyMatching = skillBindings.Any(x => x.targetSkill == skill);
             if (anyMatching)
                 continue;
             for (int i = 0; i < skillBindings.Count; i++)
             {
                 if (skillBindings[i].targetSkill == null)
                 {
-                    skillBindings[i].targetSkill = skillType;
+                    skillBindings[i].targetSkill = skill;
                     break;
                 }
             }

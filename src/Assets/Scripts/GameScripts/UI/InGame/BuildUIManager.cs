@@ -248,11 +248,10 @@ public class BuildUIManager : MonoBehaviour {
 
         var zooidTypeAsString = zooidType.ToString();
 
-        var thisSidebarLayout = sidebarLayout;
-        var existingZooidTypeLayout = thisSidebarLayout.Find(zooidTypeAsString);
+        var existingZooidTypeLayout = sidebarLayout.Find(zooidTypeAsString);
         if (existingZooidTypeLayout == null) {
             existingZooidTypeLayout = Instantiate(buildElementCollection).transform;
-            existingZooidTypeLayout.SetParent(thisSidebarLayout, false);
+            existingZooidTypeLayout.SetParent(sidebarLayout, false);
             existingZooidTypeLayout.GetComponentInChildren<Text>().text = zooidTypeAsString;
             existingZooidTypeLayout.name = zooidTypeAsString;
             existingZooidTypeLayout.GetComponentInChildren<SimpleTooltip>().text = GetZooidUIGroupDescription(zooidType);
