@@ -71,7 +71,7 @@ public class GrowthUtils {
   }
 
   public static Collider2D IsPositionBlocked(Vector2 position, float prefabColliderRadius) {
-    return Physics2D.OverlapCircle(position, prefabColliderRadius * 0.75f, 165377);
+    return Physics2D.OverlapCircle(position, prefabColliderRadius * 0.75f, GameLayers.GrowthBlockerLayerMask);
   }
 
   public static bool CanConnectTo(Zooid zooid) {
@@ -166,7 +166,7 @@ public class GrowthUtils {
     if(Physics2D.OverlapCircle(position, r * 0.75f, 132609)) {
       return true;
     }
-    int hits = Physics2D.OverlapCircleNonAlloc(position, r, overlapResults, 32768);
+    int hits = Physics2D.OverlapCircleNonAlloc(position, r, overlapResults, GameLayers.ZooidLayerMask);
     for(int i = 0; i < hits; ++i) {
       Zooid otherZooid = overlapResults[i].GetComponent<Zooid>();
       if(otherZooid == null)

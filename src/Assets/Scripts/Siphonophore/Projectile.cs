@@ -116,7 +116,7 @@ public class Projectile : Poolable, IDamageable
         if (Physics2D.GetIgnoreLayerCollision(gameObject.layer, collision.gameObject.layer))
             return;
 
-        if (collision.gameObject.layer == 2)
+        if (collision.gameObject.layer == GameLayers.IgnoreRaycastLayer)
             return;
 
         bool hitSomethingImportant = false;
@@ -143,7 +143,7 @@ public class Projectile : Poolable, IDamageable
             Damage(1, owner);
         }
 
-        if (collision.gameObject.layer == 11)
+        if (collision.gameObject.layer == GameLayers.FoodLayer)
             // arms, ignore
             return;
 

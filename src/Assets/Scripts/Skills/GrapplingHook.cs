@@ -59,7 +59,7 @@ public class GrapplingHook : ZooidComponent, ISkillProvider
         hookJoint.autoConfigureConnectedAnchor = true;
         hookJoint.enabled = false;
 
-        contactFilter.layerMask = 167425;
+        contactFilter.layerMask = GameLayers.SolidsLayerMask;
         contactFilter.useLayerMask = true;
     }
 
@@ -116,7 +116,7 @@ public class GrapplingHook : ZooidComponent, ISkillProvider
         if (damageable == null)
         {
             // Ignore armor effects
-            if (coll.collider.gameObject.layer == 11)
+            if (coll.collider.gameObject.layer == GameLayers.FoodLayer)
                 return;
 
             chipEffectPrefab.Create(coll.point, 1);

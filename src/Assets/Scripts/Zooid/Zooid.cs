@@ -137,8 +137,7 @@ public class Zooid : MonoBehaviour, IDamageable, IDevelopmentMenuProvider, ISink
         if (!Alive || Stunned) {
             return;
         }
-        const int food = 11;
-        if (other.layer != food) {
+        if (other.layer != GameLayers.FoodLayer) {
             return;
         }
         var consumable = other.GetComponent<Consumable>();

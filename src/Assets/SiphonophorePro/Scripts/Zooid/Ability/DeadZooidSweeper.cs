@@ -24,7 +24,7 @@ public class DeadZooidSweeper : MonoBehaviour
         sweepDone = timer == 1;
 
         float radius = range * timer;
-        int count = Physics2D.OverlapCircleNonAlloc(transform.position, radius, colliders, 32768);
+        int count = Physics2D.OverlapCircleNonAlloc(transform.position, radius, colliders, GameLayers.ZooidLayerMask);
 
         for (int i = 0; i < count; i++)
         {

@@ -28,7 +28,7 @@ public class Eater : ZooidComponent
 
         float radius = magnetRadius * multiplier;
         Vector2 origin = Zooid.rig.position;
-        int count = Physics2D.OverlapCircleNonAlloc(origin, radius, colliderOverlapArray, 2048);
+        int count = Physics2D.OverlapCircleNonAlloc(origin, radius, colliderOverlapArray, GameLayers.FoodLayerMask);
         
         bool foundFood = false;
         Vector2 compensationForce = Vector2.zero;

@@ -27,7 +27,7 @@ public class ClawWeapon : ZooidComponent, ISkillProvider
     public void DealDamage()
     {
         if (!Zooid.Alive) return;
-        int nInOverlapArea = Physics2D.OverlapCircleNonAlloc((Vector2)attackPoint.position, attackRadius, overlapResults, 167425);
+        int nInOverlapArea = Physics2D.OverlapCircleNonAlloc((Vector2)attackPoint.position, attackRadius, overlapResults, GameLayers.SolidsLayerMask);
         for (int i = 0; i < nInOverlapArea; i++)
         {
             IDamageable damageable = overlapResults[i].gameObject.GetComponent<IDamageable>();
