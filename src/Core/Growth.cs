@@ -173,14 +173,14 @@ public class Growth : MonoBehaviour {
     }
 
     List<Zooid> neighbors = GrowthUtils.GetConnectableZooidsNearPosition(
-      Sipho, zooidPrefab, (Vector2)position, 0.25f
+      Sipho, zooidPrefab, position, 0.25f
     );
 
     if(growingFromBlueprint) {
       float zooidRadius = GrowthUtils.CircleColliderRadius(zooidPrefab.CircleCollider);
       if(GrowthUtils.IsPositionBlocked(position, zooidRadius))
         return null;
-      if(!GrowthUtils.HasConnectableZooidsNearPosition(Sipho, zooidPrefab, (Vector2)position, 0.25f))
+      if(!GrowthUtils.HasConnectableZooidsNearPosition(Sipho, zooidPrefab, position, 0.25f))
         return null;
     } else {
       // Snap to neighbours
@@ -211,10 +211,10 @@ public class Growth : MonoBehaviour {
     for(int i = 0; i < System.Enum.GetValues(typeof(ZooidType)).Length; ++i) {
       if(Inventory.GetAvailableZooidsOfType((ZooidType)i).Count == 0)
         continue;
-      int zType = Sipho.zooidsByType[(ZooidType)i].Count;
+      int typeCount = Sipho.zooidsByType[(ZooidType)i].Count;
       int totalCount = Sipho.zooids.Count;
-      float ratio = (float)zType / totalCount;
-      if(i == (int)ZooidType.Structure && zType > 5) {
+      float ratio = (float)typeCount / totalCount;
+      if(i == (int)ZooidType.Structure && typeCount > 5) {
         ratio *= 2f;
       }
       float difference = zooidTypeWeights[i] - ratio;

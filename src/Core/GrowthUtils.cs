@@ -16,8 +16,8 @@ public class GrowthUtils {
       if(!CanConnectTo(otherZooid) || otherZooid == zooid)
         continue;
       Vector2 normalizedPos = Collider2DClosestPointSnapped(otherZooid, position, otherZooid.CircleCollider);
-      float splRadius = CircleColliderRadius(otherZooid.CircleCollider);
-      Vector2 snappedPoint = (Vector2)otherZooid.transform.position + normalizedPos * (radius + splRadius + 0.001f);
+      float otherRadius = CircleColliderRadius(otherZooid.CircleCollider);
+      Vector2 snappedPoint = (Vector2)otherZooid.transform.position + normalizedPos * (radius + otherRadius + 0.001f);
       snapPositions.Add(snappedPoint);
       DebugUtils.DrawCross(snappedPoint, 0.1f);
     }
@@ -52,22 +52,22 @@ public class GrowthUtils {
     Vector2 average = Vector2.zero;
     Vector2 snapPosition = combinedNeighbours[0].transform.position;
     float minDistSqr = float.MaxValue;
-    foreach(Zooid splZooid in combinedNeighbours) {
-      if(zooid.neighbors != null && zooid.neighbors.Contains(splZooid))
+    foreach(Zooid neighbor in combinedNeighbours) {
+      if(zooid.neighbors != null && zooid.neighbors.Contains(neighbor))
         continue;
-      average += (Vector2)splZooid.transform.position;
-      Vector2 pos = splZooid.transform.position;
+      average += (Vector2)neighbor.transform.position;
+      Vector2 pos = neighbor.transform.position;
       float dist = (position - pos).sqrMagnitude;
       if(dist < minDistSqr) {
         snapPosition = pos;
         minDistSqr = dist;
       }
-      neighborZooids.Add(splZooid);
+      neighborZooids.Add(neighbor);
     }
-    Vector2 arrowPos = average = average / neighborZooids.Count;
+    average = average / neighborZooids.Count;
 
-    float len = 180 - Math2D.Angle(snapPosition - position);
-    rotation = -AngleSnap(zooid, len, len, rotationBias);
+    float snapAngle = 180 - Math2D.Angle(snapPosition - position);
+    rotation = -AngleSnap(zooid, snapAngle, snapAngle, rotationBias);
   }
 
   public static Collider2D IsPositionBlocked(Vector2 position, float prefabColliderRadius) {
@@ -182,9 +182,9 @@ public class GrowthUtils {
         continue;
       if(ignoredZooids != null && ignoredZooids.Contains(otherZooid))
         continue;
-      float splR = CircleColliderRadius(otherZooid.CircleCollider);
+      float otherRadius = CircleColliderRadius(otherZooid.CircleCollider);
       float gap = (otherZooid.rig.position - position).magnitude;
-      if(gap - splR - r < 0)
+      if(gap - otherRadius - r < 0)
         return true;
     }
     return false;

@@ -80,9 +80,9 @@ public class Projectile : Poolable, IDamageable
     private void FixedUpdate()
     {
         Vector2 localVelocity = rig.velocity;
-        float sqrLocalSpeed = localVelocity.magnitude;
-        float speedDiff = speed - sqrLocalSpeed;
-        Vector2 localForward = localVelocity / sqrLocalSpeed;
+        float localSpeed = localVelocity.magnitude;
+        float speedDiff = speed - localSpeed;
+        Vector2 localForward = localVelocity / localSpeed;
 
         // adding force at distanced points makes a natural following turning motion
         Vector2 steeringPoint = rig.GetRelativeVector(speedDiff > 0 ? Vector2.right : Vector2.left) * 10 + rig.position;

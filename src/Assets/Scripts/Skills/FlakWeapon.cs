@@ -68,7 +68,7 @@ public class FlakWeapon : ZooidComponent, ISkillProvider
 
     void CreateProjectile(Projectile prefab, float angle, Vector2 bonusVelocity, int damage)
     {
-        var instance = prefab.Create(transform.position, angle, bonusVelocity, siphonophore, damage);
+        prefab.Create(transform.position, angle, bonusVelocity, siphonophore, damage);
     }
 
     public void ActivateSkill()

@@ -151,9 +151,9 @@ public class Zooid : MonoBehaviour, IDamageable, IDevelopmentMenuProvider, ISink
 
     void Regenerate() {
         if (Health < MaxHealth) {
-            var healthtoMaxHealthRatio = Mathf.Lerp(healthRegenerationInterval, 1f, Health / (float)MaxHealth);
-            var healths = (Time.time - healthRegenerationStartTime) * stats.regenerationSpeed.Value * healthtoMaxHealthRatio ;
-            if (healths >= 1) {
+            var regenerationSpeedup = Mathf.Lerp(healthRegenerationInterval, 1f, Health / (float)MaxHealth);
+            var regeneratedHealth = (Time.time - healthRegenerationStartTime) * stats.regenerationSpeed.Value * regenerationSpeedup ;
+            if (regeneratedHealth >= 1) {
                 if (Siphonophore.Regenerate()) {
                     healthRegenerationStartTime = Time.time;
                     Health++;

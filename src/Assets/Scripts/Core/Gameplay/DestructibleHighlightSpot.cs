@@ -13,9 +13,9 @@ public class DestructibleHighlightSpot : TutorialSpot
         
         foreach (DestructibleObstacle obstacle in destructibleObstacles)
         {
-            GameObject instantiatedObstacle = Instantiate(highlight, obstacle.transform.position, Quaternion.identity);
+            GameObject instantiatedHighlight = Instantiate(highlight, obstacle.transform.position, Quaternion.identity);
             
-            activeHighlights.Add(instantiatedObstacle);
+            activeHighlights.Add(instantiatedHighlight);
         }
     }
     protected override void OnDeactivated()

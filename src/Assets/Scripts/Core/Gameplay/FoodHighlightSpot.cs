@@ -14,9 +14,9 @@ public class FoodHighlightSpot : TutorialSpot
         
         foreach (Consumable consumable in consumables)
         {
-            GameObject instantiatedConsumable = Instantiate(highlight, consumable.transform.position, Quaternion.identity);
+            GameObject instantiatedHighlight = Instantiate(highlight, consumable.transform.position, Quaternion.identity);
             
-            activeHighlights.Add(instantiatedConsumable);
+            activeHighlights.Add(instantiatedHighlight);
         }
     }
     protected override void OnDeactivated()

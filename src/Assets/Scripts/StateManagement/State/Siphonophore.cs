@@ -418,13 +418,13 @@ public class Siphonophore : MonoBehaviour
 		{
 			zooidsByType[zooid.zooidType].Add(zooid);
 
-			var zooIdInfo = zooid.info;
+			var zooidInfo = zooid.info;
 
 			if (!zooidsByZooid.ContainsKey(zooid.info))
 			{
-				zooidsByZooid[zooIdInfo] = new List<Zooid>();
+				zooidsByZooid[zooidInfo] = new List<Zooid>();
 			}
-			zooidsByZooid[zooIdInfo].Add(zooid);
+			zooidsByZooid[zooidInfo].Add(zooid);
 		}
 		birthTime = Time.time;
 	}
@@ -688,10 +688,10 @@ public class Siphonophore : MonoBehaviour
 
 		if (GameParameters.Instance.zooidCostIncreaseForEachZooidSeparately)
 		{
-			List<Zooid> vacInStack;
-			if (zooidsByZooid.TryGetValue(zooid.info, out vacInStack))
+			List<Zooid> sameZooids;
+			if (zooidsByZooid.TryGetValue(zooid.info, out sameZooids))
 			{
-				currentZooidCount += vacInStack.Count;
+				currentZooidCount += sameZooids.Count;
 			}
 		}
 		else
@@ -799,12 +799,12 @@ public class Siphonophore : MonoBehaviour
 		zooid.Index = zooids.Count - 1;
 		zooidsByType[zooid.zooidType].Add(zooid);
 
-		var zooIdInfo = zooid.info;
+		var zooidInfo = zooid.info;
 		if (!zooidsByZooid.ContainsKey(zooid.info))
 		{
-			zooidsByZooid[zooIdInfo] = new List<Zooid>();
+			zooidsByZooid[zooidInfo] = new List<Zooid>();
 		}
-		zooidsByZooid[zooIdInfo].Add(zooid);
+		zooidsByZooid[zooidInfo].Add(zooid);
 
 		zooid.stats += stats.zooidStats;
 
@@ -835,11 +835,11 @@ public class Siphonophore : MonoBehaviour
 		var zooidType = zooid.zooidType;
 		zooidsByType[zooidType].Remove(zooid);
 
-		var zooIdInfo = zooid.info;
-		zooidsByZooid[zooIdInfo].Remove(zooid);
-		if (zooidsByZooid[zooIdInfo].Count == 0)
+		var zooidInfo = zooid.info;
+		zooidsByZooid[zooidInfo].Remove(zooid);
+		if (zooidsByZooid[zooidInfo].Count == 0)
 		{
-			zooidsByZooid.Remove(zooIdInfo);
+			zooidsByZooid.Remove(zooidInfo);
 		}
 
 		connections.RemoveNode(zooid);

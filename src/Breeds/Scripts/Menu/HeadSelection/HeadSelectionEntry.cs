@@ -41,8 +41,8 @@ public class HeadSelectionEntry : MonoBehaviour
         siphonophore = Instantiate(siphonophorePrefab, transform.position, Quaternion.identity, transform);
 
         // Add the selected zooid to the siphonophore.
-        ZooidInfo.ZooidBreed type = headPrefab.info.Breed;
-        siphonophore.zooidsDarkened = !LongtermProgress.IsUnlocked(type);
+        ZooidInfo.ZooidBreed breed = headPrefab.info.Breed;
+        siphonophore.zooidsDarkened = !LongtermProgress.IsUnlocked(breed);
         siphonophore.AddZooid(headPrefab, null, siphonophore.Position, rotation: 0, targetLocalPosition: Vector2.zero);
 
         // Parameters.
