@@ -80,9 +80,9 @@ public class Projectile : Poolable, IDamageable
     private void FixedUpdate()
     {
         Vector2 localVelocity = rig.velocity;
-        float sqrLocalSpeed = localVelocity.magnitude;
-        float speedDiff = speed - sqrLocalSpeed;
-        Vector2 localForward = localVelocity / sqrLocalSpeed;
+        float localSpeed = localVelocity.magnitude;
+        float speedDiff = speed - localSpeed;
+        Vector2 localForward = localVelocity / localSpeed;
 
         // adding force at distanced points makes a natural following turning motion
         Vector2 steeringPoint = rig.GetRelativeVector(speedDiff > 0 ? Vector2.right : Vector2.left) * 10 + rig.position;
@@ -116,7 +116,7 @@ public class Projectile : Poolable, IDamageable
         if (Physics2D.GetIgnoreLayerCollision(gameObject.layer, collision.gameObject.layer))
             return;
 
-        if (collision.gameObject.layer == 2)
+        if (collision.gameObject.layer == GameLayers.IgnoreRaycastLayer)
             return;
 
         bool hitSomethingImportant = false;
@@ -143,7 +143,7 @@ public class Projectile : Poolable, IDamageable
             Damage(1, owner);
         }
 
-        if (collision.gameObject.layer == 11)
+        if (collision.gameObject.layer == GameLayers.FoodLayer)
             // arms, ignore
             return;
 

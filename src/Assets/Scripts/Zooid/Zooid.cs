@@ -137,8 +137,7 @@ public class Zooid : MonoBehaviour, IDamageable, IDevelopmentMenuProvider, ISink
         if (!Alive || Stunned) {
             return;
         }
-        const int food = 11;
-        if (other.layer != food) {
+        if (other.layer != GameLayers.FoodLayer) {
             return;
         }
         var consumable = other.GetComponent<Consumable>();
@@ -152,9 +151,9 @@ public class Zooid : MonoBehaviour, IDamageable, IDevelopmentMenuProvider, ISink
 
     void Regenerate() {
         if (Health < MaxHealth) {
-            var healthtoMaxHealthRatio = Mathf.Lerp(healthRegenerationInterval, 1f, Health / (float)MaxHealth);
-            var healths = (Time.time - healthRegenerationStartTime) * stats.regenerationSpeed.Value * healthtoMaxHealthRatio ;
-            if (healths >= 1) {
+            var regenerationSpeedup = Mathf.Lerp(healthRegenerationInterval, 1f, Health / (float)MaxHealth);
+            var regeneratedHealth = (Time.time - healthRegenerationStartTime) * stats.regenerationSpeed.Value * regenerationSpeedup ;
+            if (regeneratedHealth >= 1) {
                 if (Siphonophore.Regenerate()) {
                     healthRegenerationStartTime = Time.time;
                     Health++;

@@ -1,21 +1,22 @@
 using System.Collections.Generic;
 using UnityEngine;
     
-public class DestructibleHighlightSpot : TutorialSpot
+public class FoodHighlightSpot : TutorialSpot
 {
     public GameObject highlight;
     private List<GameObject> activeHighlights;
+    
     protected override void OnActivated()
     {
         base.OnActivated();
         activeHighlights = new List<GameObject>();
-        DestructibleObstacle[] destructibleObstacles = FindObjectsOfType<DestructibleObstacle>();
+        Consumable[] consumables = FindObjectsOfType<Consumable>();
         
-        foreach (DestructibleObstacle obstacle in destructibleObstacles)
+        foreach (Consumable consumable in consumables)
         {
-            GameObject instantiatedObstacle = Instantiate(highlight, obstacle.transform.position, Quaternion.identity);
+            GameObject instantiatedHighlight = Instantiate(highlight, consumable.transform.position, Quaternion.identity);
             
-            activeHighlights.Add(instantiatedObstacle);
+            activeHighlights.Add(instantiatedHighlight);
         }
     }
     protected override void OnDeactivated()

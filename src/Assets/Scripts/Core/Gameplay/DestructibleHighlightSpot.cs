@@ -1,22 +1,21 @@
 using System.Collections.Generic;
 using UnityEngine;
     
-public class FoodHighlightSpot : TutorialSpot
+public class DestructibleHighlightSpot : TutorialSpot
 {
     public GameObject highlight;
     private List<GameObject> activeHighlights;
-    
     protected override void OnActivated()
     {
         base.OnActivated();
         activeHighlights = new List<GameObject>();
-        Consumable[] consumables = FindObjectsOfType<Consumable>();
+        DestructibleObstacle[] destructibleObstacles = FindObjectsOfType<DestructibleObstacle>();
         
-        foreach (Consumable consumable in consumables)
+        foreach (DestructibleObstacle obstacle in destructibleObstacles)
         {
-            GameObject instantiatedConsumable = Instantiate(highlight, consumable.transform.position, Quaternion.identity);
+            GameObject instantiatedHighlight = Instantiate(highlight, obstacle.transform.position, Quaternion.identity);
             
-            activeHighlights.Add(instantiatedConsumable);
+            activeHighlights.Add(instantiatedHighlight);
         }
     }
     protected override void OnDeactivated()
