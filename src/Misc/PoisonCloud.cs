@@ -98,7 +98,7 @@ public class PoisonCloud : Cloud {
 
         var delta = endPosition - startPosition;
 
-        int count = Physics2D.CircleCastNonAlloc(startPosition, this.radius, delta, this.overlapResults, delta.magnitude, 32768);
+        int count = Physics2D.CircleCastNonAlloc(startPosition, this.radius, delta, this.overlapResults, delta.magnitude, GameLayers.ZooidLayerMask);
         for(int i = 0; i < count; i++) {
             var raycastHit = this.overlapResults[i];
             Zooid zooid = raycastHit.collider.GetComponent<Zooid>();

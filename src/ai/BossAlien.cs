@@ -159,7 +159,7 @@ public class BossAlien : MonoBehaviour {
                     Siphonophore.Position, 
                     Siphonophore.RadiusAroundCenterOfMass,
                     Math2D.AngleToVector(Siphonophore.Rotation),
-                    4f, 131073
+                    4f, GameLayers.EnvironmentLayerMask
                );
     }
 

@@ -24,7 +24,7 @@ public class SpawnerWeapon : ZooidComponent, ISkillProvider
     {
         Vector3 pos = transform.position + transform.right;
 
-        if (Physics2D.OverlapCircle(pos, 0.5f, 1))
+        if (Physics2D.OverlapCircle(pos, 0.5f, GameLayers.DefaultLayerMask))
             return;
 
         var go = Instantiate(siphonophorePrefab, pos, transform.rotation);

@@ -81,7 +81,7 @@ public class SpikeWeapon : ZooidComponent, ISkillProvider
 
         var hit = coll.collider.gameObject;
 
-        if (hit.layer == 11)
+        if (hit.layer == GameLayers.FoodLayer)
             Zooid.TryToEatFood(hit);
 
         float relativeVelocity = coll.relativeVelocity.magnitude;
@@ -94,7 +94,7 @@ public class SpikeWeapon : ZooidComponent, ISkillProvider
 
         if (target == null)
         {
-            if (hit.layer == 11)
+            if (hit.layer == GameLayers.FoodLayer)
                 return;
 
             if (lastChiptime + damageInterval / relativeVelocity < Time.time || abilityOn)

@@ -15,7 +15,7 @@ public class Volter : ZooidComponent, ISkillProvider
     public void ActivateSkill()
     {
         int overlapCount = Physics2D.OverlapCircleNonAlloc(transform.position, radius, overlapColliders,
-            1 << 15);
+            GameLayers.ZooidLayerMask);
 
         int cellsCount = 0;
         int remaining = overlapCount;

@@ -188,9 +188,9 @@ public class EnemySpawner : MonoBehaviour
 
     private bool PositionFree(Vector2 position, float radius, bool ignoreOtherSiphos = false)
     {
-        bool positionFree = !Physics2D.OverlapCircle(position, radius + 1, 1);
+        bool positionFree = !Physics2D.OverlapCircle(position, radius + 1, GameLayers.DefaultLayerMask);
         if (!ignoreOtherSiphos) {
-            positionFree = positionFree && !Physics2D.OverlapCircle(position, radius + spawnDistanceFromOtherSiphos, 1 << 15);
+            positionFree = positionFree && !Physics2D.OverlapCircle(position, radius + spawnDistanceFromOtherSiphos, GameLayers.ZooidLayerMask);
         }
         return positionFree;
     }

@@ -25,7 +25,7 @@ public class EnvironmentSpike : MonoBehaviour {
         else
         {
             //layer 11 - no visible particles
-            if (coll.gameObject.layer != 11)
+            if (coll.gameObject.layer != GameLayers.FoodLayer)
             {
                 coll.GetContacts(contacts);
                 chipEffectPrefab.Create(contacts[0].point, 1);

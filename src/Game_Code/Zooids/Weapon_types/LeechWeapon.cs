@@ -73,7 +73,7 @@ public class LeechWeapon : ZooidComponent, ISkillProvider
 		leechSegmentWidthCurve.keys = leechSegmentWidthCurveKeys;
 		leechRenderer.widthCurve = leechSegmentWidthCurve;
 		randomTimeOffset = Random.value * 20;
-		victimFilter.SetLayerMask((LayerMask)167425);
+		victimFilter.SetLayerMask((LayerMask)GameLayers.SolidsLayerMask);
 		victimFilter.useTriggers = true;
 	}
 
@@ -233,7 +233,7 @@ public class LeechWeapon : ZooidComponent, ISkillProvider
 				minSqrDistance = sqrDistance;
 				newVictim = contactVictim;
 				col = collider;
-				victimInsignificant = collider.gameObject.layer == 9;
+				victimInsignificant = collider.gameObject.layer == GameLayers.ProjectileLayer;
 			}
 		}
 
