@@ -11,11 +11,11 @@ internal class ProceduralGrowth
 	{
 		this.sipho = sipho;
 
-		Func<int, float> directionFunction1 = (int x) => Mathf.Sin(x * 0.8f + Mathf.PI) * 30 - 45 * ((x + 6) / 15);
-		Func<int, float> directionFunction2 = (int x) => Mathf.Sin(x * 0.8f) * 30 + 45 * ((x + 6) / 15);
+		Func<int, float> upperDirectionFunction = (int x) => Mathf.Sin(x * 0.8f + Mathf.PI) * 30 - 45 * ((x + 6) / 15);
+		Func<int, float> lowerDirectionFunction = (int x) => Mathf.Sin(x * 0.8f) * 30 + 45 * ((x + 6) / 15);
 
-		branches.Add(new ProceduralGrowthBranch(sipho, Vector2.up * 4, 90, directionFunction1, 80));
-		branches.Add(new ProceduralGrowthBranch(sipho, Vector2.down * 4, -90, directionFunction2, 80));
+		branches.Add(new ProceduralGrowthBranch(sipho, Vector2.up * 4, 90, upperDirectionFunction, 80));
+		branches.Add(new ProceduralGrowthBranch(sipho, Vector2.down * 4, -90, lowerDirectionFunction, 80));
 
 		sipho.zooids.Capacity += 300;
 		sipho.growth.Blueprint.entries.Capacity += 300;

@@ -127,11 +127,11 @@ public class SkillManager : MonoBehaviour
 
     public void GetSkillsOfType(List<SkillGroup> skills, Skill.SkillType targetType)
     {
-        foreach (var skill in allSkills)
+        foreach (var group in allSkills)
         {
-            if (skill.Skill.IsSkillOfType(targetType))
+            if (group.Skill.IsSkillOfType(targetType))
             {
-                skills.Add(skill);
+                skills.Add(group);
             }
         }
     }

@@ -112,9 +112,7 @@ public class SkillUIElement : MonoBehaviour, IBeginDragHandler, IDragHandler, IE
             skillImage.color = Color.white;
         }
 
-        string keyBehaviour = StringBeautifier.BeautifyKeyCode(targetKey, false);
-
-        skillText.text = keyBehaviour;
+        skillText.text = StringBeautifier.BeautifyKeyCode(targetKey, false);
     }
 
     public void OnPointerEnter(PointerEventData eventData)

@@ -27,10 +27,10 @@ public class SpawnerWeapon : ZooidComponent, ISkillProvider
         if (Physics2D.OverlapCircle(pos, 0.5f, GameLayers.DefaultLayerMask))
             return;
 
-        var go = Instantiate(siphonophorePrefab, pos, transform.rotation);
-        go.Faction = siphonophore.Faction;
+        var spawnedSiphonophore = Instantiate(siphonophorePrefab, pos, transform.rotation);
+        spawnedSiphonophore.Faction = siphonophore.Faction;
         if (minionMaster != null)
-            minionMaster.AddMinion(go);
+            minionMaster.AddMinion(spawnedSiphonophore);
 
         Zooid.Graphics.AnimateScale(skilUseScaleCurve, 0f);
 

@@ -69,7 +69,7 @@ public class SpikeWeapon : ZooidComponent, ISkillProvider
 
     void UpdateConnectionBackground()
     {
-        backgroundConnector.UpdatePositions(); ;
+        backgroundConnector.UpdatePositions();
     }
     #endregion
 

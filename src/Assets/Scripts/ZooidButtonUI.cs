@@ -51,16 +51,16 @@ public class ZooidButtonUI : Poolable, IPointerClickHandler, IBeginDragHandler, 
 		Vector3 position = this.cam.WorldToScreenPoint(this.zooid.transform.position);
 		position.z = 0f;
 		base.transform.position = position;
-		this.rectTransform.sizeDelta = Vector2.one * (float)Camera.main.pixelHeight;
+		this.rectTransform.sizeDelta = Vector2.one * Camera.main.pixelHeight;
 		base.transform.localScale = this.zooidSize * UIHelper.GetWorldSpaceScale(this.manager.Canvas) * 2f;
-		float num = 0f;
+		float targetVisibility = 0f;
 		if (!this.manager.Building)
 		{
-			Vector2 b = this.cam.ScreenToWorldPoint(Input.mousePosition);
-			float magnitude = ((Vector2)this.zooid.transform.position - b).magnitude;
-			num = ((magnitude < this.highlightDistance) ? 1f : 0.9f);
+			Vector2 mouseWorldPosition = this.cam.ScreenToWorldPoint(Input.mousePosition);
+			float magnitude = ((Vector2)this.zooid.transform.position - mouseWorldPosition).magnitude;
+			targetVisibility = ((magnitude < this.highlightDistance) ? 1f : 0.9f);
 		}
-		this.visible = Mathf.SmoothDamp(this.visible, num, ref this.colorChangeVelocity, 0.1f, float.PositiveInfinity, Time.unscaledDeltaTime);
+		this.visible = Mathf.SmoothDamp(this.visible, targetVisibility, ref this.colorChangeVelocity, 0.1f, float.PositiveInfinity, Time.unscaledDeltaTime);
 		if (this.dragging)
 		{
 			if (Input.GetKeyDown(KeyCode.R))
@@ -68,9 +68,9 @@ public class ZooidButtonUI : Poolable, IPointerClickHandler, IBeginDragHandler, 
 				this.rotationBias++;
 				this.PerformDrag(this.snappedDragPosition);
 			}
-			float num2 = this.animatedRotation;
+			float previousAnimatedRotation = this.animatedRotation;
 			this.animatedRotation = Mathf.SmoothDampAngle(this.animatedRotation, this.targetRotation, ref this.rotationVelocity, 0.1f, float.PositiveInfinity, Time.unscaledDeltaTime);
-			if (!Mathf.Approximately(this.animatedRotation, num2))
+			if (!Mathf.Approximately(this.animatedRotation, previousAnimatedRotation))
 			{
 				this.PerformDrag(this.snappedDragPosition);
 			}
@@ -86,9 +86,9 @@ public class ZooidButtonUI : Poolable, IPointerClickHandler, IBeginDragHandler, 
 				{
 					while (enumerator.MoveNext())
 					{
-						Zooid zooid = enumerator.Current;
-						zooid.Graphics.HighlightWithColor(Color.red, true);
-						this.highlitZooids.Add(zooid);
+						Zooid childZooid = enumerator.Current;
+						childZooid.Graphics.HighlightWithColor(Color.red, true);
+						this.highlitZooids.Add(childZooid);
 					}
 				}
 				this.zooid.Graphics.HighlightWithColor(Color.red, true);
@@ -100,9 +100,9 @@ public class ZooidButtonUI : Poolable, IPointerClickHandler, IBeginDragHandler, 
 			{
 				while (enumerator.MoveNext())
 				{
-					Zooid zooid2 = enumerator.Current;
-					zooid2.Graphics.Highlight(false);
-					this.highlitZooids.Add(zooid2);
+					Zooid childZooid = enumerator.Current;
+					childZooid.Graphics.Highlight(false);
+					this.highlitZooids.Add(childZooid);
 				}
 			}
 			this.zooid.Graphics.Highlight(true);
@@ -195,12 +195,12 @@ public class ZooidButtonUI : Poolable, IPointerClickHandler, IBeginDragHandler, 
 		this.originalConnections.Clear();
 		for (int i = this.zooid.neighbors.Count - 1; i >= 0; i--)
 		{
-			Zooid zooid = this.zooid.neighbors[i];
-			if (!this.childZooids.Contains(zooid))
+			Zooid neighbor = this.zooid.neighbors[i];
+			if (!this.childZooids.Contains(neighbor))
 			{
-				connections.RemoveConnection(this.zooid, zooid);
-				this.originalConnections.Add(zooid);
-				zooid.Graphics.UpdateConnectionBackgrounds();
+				connections.RemoveConnection(this.zooid, neighbor);
+				this.originalConnections.Add(neighbor);
+				neighbor.Graphics.UpdateConnectionBackgrounds();
 			}
 		}
 		this.highlight = true;
@@ -244,8 +244,7 @@ public class ZooidButtonUI : Poolable, IPointerClickHandler, IBeginDragHandler, 
 		{
 			return;
 		}
-		bool flag = this.CompleteDrag(this.snappedDragPosition);
-		if (!flag)
+		if (!this.CompleteDrag(this.snappedDragPosition))
 		{
 			this.RestoreDrag();
 		}
@@ -262,54 +261,54 @@ public class ZooidButtonUI : Poolable, IPointerClickHandler, IBeginDragHandler, 
 		this.DragTo(position);
 		this.Rotate(this.targetRotation);
 		List<Zooid> connectableZooidsNearPosition = GrowthUtils.GetConnectableZooidsNearPosition(this.siphonophore, this.zooid, position, 0.25f);
-		foreach (Zooid zooid in this.childZooids)
+		foreach (Zooid childZooid in this.childZooids)
 		{
-			connectableZooidsNearPosition.Remove(zooid);
+			connectableZooidsNearPosition.Remove(childZooid);
 		}
 		if (connectableZooidsNearPosition.Count <= 0)
 		{
 			return false;
 		}
-		List<Zooid> list = new List<Zooid>();
-		foreach (Zooid zooid2 in this.childZooids)
+		List<Zooid> neighboringChildZooids = new List<Zooid>();
+		foreach (Zooid childZooid in this.childZooids)
 		{
-			if (this.zooid.neighbors.Contains(zooid2))
+			if (this.zooid.neighbors.Contains(childZooid))
 			{
-				list.Add(zooid2);
+				neighboringChildZooids.Add(childZooid);
 			}
 		}
 		GrowthUtils.UpdateSnap(ref position, ref this.targetRotation, connectableZooidsNearPosition, this.zooid, this.siphonophore, this.rotationBias, null);
-		bool flag = false;
-		foreach (Zooid zooid3 in this.childZooids)
+		bool blocked = false;
+		foreach (Zooid childZooid in this.childZooids)
 		{
-			flag = GrowthUtils.IsBlocked(this.siphonophore, zooid3, zooid3.transform.position, this.childZooids);
-			if (flag)
+			blocked = GrowthUtils.IsBlocked(this.siphonophore, childZooid, childZooid.transform.position, this.childZooids);
+			if (blocked)
 			{
 				break;
 			}
 		}
-		if (connectableZooidsNearPosition.Count == 0 || flag)
+		if (connectableZooidsNearPosition.Count == 0 || blocked)
 		{
 			this.RestoreDrag();
 			return true;
 		}
-		foreach (Zooid item in list)
+		foreach (Zooid neighboringChildZooid in neighboringChildZooids)
 		{
-			if (!connectableZooidsNearPosition.Contains(item))
+			if (!connectableZooidsNearPosition.Contains(neighboringChildZooid))
 			{
-				connectableZooidsNearPosition.Add(item);
+				connectableZooidsNearPosition.Add(neighboringChildZooid);
 			}
 		}
 		this.siphonophore.ResetDeformable();
 		this.siphonophore.zooids.Remove(this.zooid);
-		foreach (Zooid item2 in this.childZooids)
+		foreach (Zooid childZooid in this.childZooids)
 		{
-			this.siphonophore.zooids.Remove(item2);
+			this.siphonophore.zooids.Remove(childZooid);
 		}
 		this.siphonophore.zooids.Add(this.zooid);
-		foreach (Zooid item3 in this.childZooids)
+		foreach (Zooid childZooid in this.childZooids)
 		{
-			this.siphonophore.zooids.Add(item3);
+			this.siphonophore.zooids.Add(childZooid);
 		}
 		Graph connections = this.siphonophore.connections;
 		connections.RemoveNode(this.zooid);
@@ -369,14 +368,14 @@ public class ZooidButtonUI : Poolable, IPointerClickHandler, IBeginDragHandler, 
 	private static void FindNeighbors(Vector2 growthPosition, Zooid zooid, float startingOverlapRadius, List<Zooid> neighborZooids, List<Zooid> except)
 	{
 		neighborZooids.Clear();
-		int num = 0;
-		while (neighborZooids.Count == 0 && num++ < 15)
+		int attempt = 0;
+		while (neighborZooids.Count == 0 && attempt++ < 15)
 		{
-			float radius = startingOverlapRadius * (float)num / 15f;
+			float radius = startingOverlapRadius * attempt / 15f;
 			neighborZooids.AddRange(GrowthUtils.GetConnectableZooidsNearPosition(zooid.Siphonophore, zooid, growthPosition, radius));
-			foreach (Zooid item in except)
+			foreach (Zooid excludedZooid in except)
 			{
-				neighborZooids.Remove(item);
+				neighborZooids.Remove(excludedZooid);
 			}
 		}
 	}
@@ -384,44 +383,43 @@ public class ZooidButtonUI : Poolable, IPointerClickHandler, IBeginDragHandler, 
 	private void PerformDrag(Vector2 position)
 	{
 		this.UnhighlightZooids();
-		List<Zooid> list = new List<Zooid>();
-		ZooidButtonUI.FindNeighbors(position, this.zooid, 0.5f, list, this.childZooids);
+		List<Zooid> neighbors = new List<Zooid>();
+		ZooidButtonUI.FindNeighbors(position, this.zooid, 0.5f, neighbors, this.childZooids);
 		float snappedRotation = this.targetRotation;
-		GrowthUtils.UpdateSnap(ref position, ref snappedRotation, list, this.zooid, this.siphonophore, this.rotationBias, this.childZooids);
-		foreach (Zooid zooid in this.childZooids)
+		GrowthUtils.UpdateSnap(ref position, ref snappedRotation, neighbors, this.zooid, this.siphonophore, this.rotationBias, this.childZooids);
+		foreach (Zooid childZooid in this.childZooids)
 		{
-			bool flag = GrowthUtils.IsBlocked(this.siphonophore, zooid, zooid.transform.position, this.childZooids);
-			if (flag)
+			if (GrowthUtils.IsBlocked(this.siphonophore, childZooid, childZooid.transform.position, this.childZooids))
 			{
-				zooid.Graphics.HighlightWithColor(Color.red, false);
-				this.highlitZooids.Add(zooid);
+				childZooid.Graphics.HighlightWithColor(Color.red, false);
+				this.highlitZooids.Add(childZooid);
 			}
 		}
 		this.DragTo(position);
 		this.snappedDragPosition = position;
 		this.targetRotation = snappedRotation;
-		if (list.Count > 0)
+		if (neighbors.Count > 0)
 		{
 			this.targetRotation = snappedRotation;
-			foreach (Zooid zooid2 in list)
+			foreach (Zooid neighbor in neighbors)
 			{
-				zooid2.Graphics.Highlight(false);
-				this.highlitZooids.Add(zooid2);
+				neighbor.Graphics.Highlight(false);
+				this.highlitZooids.Add(neighbor);
 			}
 			this.zooid.Graphics.Highlight(false);
 			this.highlitZooids.Add(this.zooid);
 			return;
 		}
-		foreach (Zooid zooid3 in this.siphonophore.zooids)
+		foreach (Zooid otherZooid in this.siphonophore.zooids)
 		{
-			if (GrowthUtils.CanConnectTo(zooid3))
+			if (GrowthUtils.CanConnectTo(otherZooid))
 			{
-				if (!(zooid3 == this.zooid))
+				if (!(otherZooid == this.zooid))
 				{
-					if (!this.childZooids.Contains(zooid3))
+					if (!this.childZooids.Contains(otherZooid))
 					{
-						zooid3.Graphics.Highlight(true);
-						this.highlitZooids.Add(zooid3);
+						otherZooid.Graphics.Highlight(true);
+						this.highlitZooids.Add(otherZooid);
 					}
 				}
 			}
@@ -451,10 +449,10 @@ public class ZooidButtonUI : Poolable, IPointerClickHandler, IBeginDragHandler, 
 
 	private void DragTo(Vector3 position)
 	{
-		Vector3 position2 = this.zooid.transform.position;
-		Vector3 vector = position;
-		vector.z = position2.z;
-		Vector3 translation = vector - position2;
+		Vector3 zooidPosition = this.zooid.transform.position;
+		Vector3 targetPosition = position;
+		targetPosition.z = zooidPosition.z;
+		Vector3 translation = targetPosition - zooidPosition;
 		foreach (Zooid zooid in this.childZooids)
 		{
 			zooid.transform.position += translation;
@@ -470,8 +468,8 @@ public class ZooidButtonUI : Poolable, IPointerClickHandler, IBeginDragHandler, 
 		this.zooid.transform.rotation = Math2D.AngleToRotation(angle);
 		foreach (Zooid zooid in this.childZooids)
 		{
-			float angle2 = Mathf.DeltaAngle(zooidRotation, angle);
-			zooid.transform.RotateAround(position, Vector3.forward, angle2);
+			float rotationDelta = Mathf.DeltaAngle(zooidRotation, angle);
+			zooid.transform.RotateAround(position, Vector3.forward, rotationDelta);
 		}
 		Physics2D.SyncTransforms();
 	}
@@ -487,10 +485,10 @@ public class ZooidButtonUI : Poolable, IPointerClickHandler, IBeginDragHandler, 
 
 	public string GetTooltipText()
 	{
-		int num = this.zooid.UngrowthNutrition;
+		int ungrowthNutrition = this.zooid.UngrowthNutrition;
 		foreach (Zooid zooid in this.childZooids)
 		{
-			num += zooid.UngrowthNutrition;
+			ungrowthNutrition += zooid.UngrowthNutrition;
 		}
 		string text = ZooidDescriptionFormatter.GetStatusDescription(this.zooid);
 		if (!this.ZooidIsHead)
@@ -499,7 +497,7 @@ public class ZooidButtonUI : Poolable, IPointerClickHandler, IBeginDragHandler, 
 			{
 				text,
 				"\n<color=orange>Drag</color> to Reposition\n\n<color=orange>Shift + LMB</color> or <color=orange>RMB</color> to <color=red>Ungrow</color> for <color=#ADFF2F>",
-				num.ToString(),
+				ungrowthNutrition.ToString(),
 				" Nutrition</color>"
 			});
 		}
@@ -508,9 +506,9 @@ public class ZooidButtonUI : Poolable, IPointerClickHandler, IBeginDragHandler, 
 
 	public Vector2 GetTooltipPosition()
 	{
-		Vector2 a = (Vector2)this.rectTransform.position + Vector2.one * this.zooid.CircleCollider.radius;
-		Vector2 b = Vector2.one * float.MaxValue;
-		return this.dragging ? b : a;
+		Vector2 besideZooid = (Vector2)this.rectTransform.position + Vector2.one * this.zooid.CircleCollider.radius;
+		Vector2 offscreen = Vector2.one * float.MaxValue;
+		return this.dragging ? offscreen : besideZooid;
 	}
 
 	private RectTransform rectTransform;

@@ -15,17 +15,17 @@ public class ZooidOverlayController : MonoBehaviour
 
 	private void RegenerateOverlays()
 	{
-		foreach (ZooidUIOverlay zooidUIOverlay in this.overlays)
+		foreach (ZooidUIOverlay overlay in this.overlays)
 		{
-			zooidUIOverlay.Remove();
+			overlay.Remove();
 		}
 		this.overlays.Clear();
 		foreach (Zooid zooid in MainSiphonophore.Instance.zooids)
 		{
-			ZooidUIOverlay zooidUIOverlay2 = this.overlayPrefab.Create(Camera.main.WorldToScreenPoint(zooid.transform.position), zooid);
-			zooidUIOverlay2.transform.SetParent(base.transform, false);
-			zooidUIOverlay2.UpdateZooidOverlay();
-			this.overlays.Add(zooidUIOverlay2);
+			ZooidUIOverlay overlay = this.overlayPrefab.Create(Camera.main.WorldToScreenPoint(zooid.transform.position), zooid);
+			overlay.transform.SetParent(base.transform, false);
+			overlay.UpdateZooidOverlay();
+			this.overlays.Add(overlay);
 		}
 	}
 

@@ -16,13 +16,13 @@ public class ZooidRegrowUIController : MonoBehaviour
 
 	private void LateUpdate()
 	{
-		bool flag = BuildUITransition.transitionState > 0f;
-		if (!flag && !this.previouslyVisible)
+		bool visible = BuildUITransition.transitionState > 0f;
+		if (!visible && !this.previouslyVisible)
 		{
-			this.previouslyVisible = flag;
+			this.previouslyVisible = visible;
 			return;
 		}
-		this.previouslyVisible = flag;
+		this.previouslyVisible = visible;
 		if (MainSiphonophore.Instance != null)
 		{
 			for (int i = 0; i < this.growthInfo.Count; i++)
@@ -58,12 +58,12 @@ public class ZooidRegrowUIController : MonoBehaviour
 
 	private void UpdateGrowthGhost(ZooidRegrowUIElement target, Growth.ZooidGrowthInfo info)
 	{
-		Siphonophore instance = MainSiphonophore.Instance;
+		Siphonophore mainSiphonophore = MainSiphonophore.Instance;
 		float transition = BuildUITransition.transitionState;
-		target.transform.position = Camera.main.WorldToScreenPoint(instance.transform.TransformPoint(info.pos));
-		target.transform.rotation = Math2D.AngleToRotation(instance.Rotation + info.rotation);
+		target.transform.position = Camera.main.WorldToScreenPoint(mainSiphonophore.transform.TransformPoint(info.pos));
+		target.transform.rotation = Math2D.AngleToRotation(mainSiphonophore.Rotation + info.rotation);
 		target.rect.localScale = UIHelper.GetWorldSpaceScale(this.canvas);
-		target.rect.sizeDelta = Vector2.one * (float)Camera.main.pixelHeight;
+		target.rect.sizeDelta = Vector2.one * Camera.main.pixelHeight;
 		Color color = target.image.color;
 		color.a = transition / 2f;
 		target.image.color = color;

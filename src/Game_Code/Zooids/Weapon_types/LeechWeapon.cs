@@ -5,7 +5,7 @@ public class LeechWeapon : ZooidComponent, ISkillProvider
 	IDamageable victim;
 	[SerializeField]
 	Collider2D contactCollider;
-	readonly Collider2D[] contactColliders = new Collider2D[4];
+	readonly Collider2D[] contactColliders = new Collider2D[contactColliderCount];
 	private const int leechSegmentCount = 7;
 	private const int leechSegmentWithCurveKeyCount = 5;
 	private const int contactColliderCount = 4;
