@@ -2,10 +2,6 @@ using UnityEngine;
 
 public class Healer : ZooidComponent, ISkillProvider
 {
-	public Healer()
-	{
-	}
-
 	public void ActivateSkill()
 	{
 		this.siphonophore.AddRegenerationPoints(this.healAmount);

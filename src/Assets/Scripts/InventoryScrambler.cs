@@ -2,10 +2,6 @@ using UnityEngine;
 
 public class InventoryScrambler : MonoBehaviour
 {
-	public InventoryScrambler()
-	{
-	}
-
 	private void Start()
 	{
 		this.siphonophore = base.GetComponent<Siphonophore>();

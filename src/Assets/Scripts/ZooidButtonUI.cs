@@ -5,10 +5,6 @@ using UnityEngine.EventSystems;
 
 public class ZooidButtonUI : Poolable, IPointerClickHandler, IBeginDragHandler, IEndDragHandler, IDragHandler, IScrollHandler, IPointerEnterHandler, IPointerExitHandler, ITooltipProvider, IActivatableUIElement
 {
-	public ZooidButtonUI()
-	{
-	}
-
 	private bool ZooidIsHead
 	{
 		get
@@ -82,28 +78,20 @@ public class ZooidButtonUI : Poolable, IPointerClickHandler, IBeginDragHandler, 
 			if (this.UngrowKeyHeld)
 			{
 				this.UnhighlightZooids();
-				using (List<Zooid>.Enumerator enumerator = this.childZooids.GetEnumerator())
+				foreach (Zooid childZooid in this.childZooids)
 				{
-					while (enumerator.MoveNext())
-					{
-						Zooid childZooid = enumerator.Current;
-						childZooid.Graphics.HighlightWithColor(Color.red, true);
-						this.highlitZooids.Add(childZooid);
-					}
+					childZooid.Graphics.HighlightWithColor(Color.red, true);
+					this.highlitZooids.Add(childZooid);
 				}
 				this.zooid.Graphics.HighlightWithColor(Color.red, true);
 				this.highlitZooids.Add(this.zooid);
 				return;
 			}
 			this.UnhighlightZooids();
-			using (List<Zooid>.Enumerator enumerator = this.childZooids.GetEnumerator())
+			foreach (Zooid childZooid in this.childZooids)
 			{
-				while (enumerator.MoveNext())
-				{
-					Zooid childZooid = enumerator.Current;
-					childZooid.Graphics.Highlight(false);
-					this.highlitZooids.Add(childZooid);
-				}
+				childZooid.Graphics.Highlight(false);
+				this.highlitZooids.Add(childZooid);
 			}
 			this.zooid.Graphics.Highlight(true);
 			this.highlitZooids.Add(this.zooid);

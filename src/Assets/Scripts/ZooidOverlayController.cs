@@ -3,10 +3,6 @@ using UnityEngine;
 
 public class ZooidOverlayController : MonoBehaviour
 {
-	public ZooidOverlayController()
-	{
-	}
-
 	private void Start()
 	{
 		MainSiphonophore.Instance.onStructureChanged += this.RegenerateOverlays;

@@ -3,10 +3,6 @@ using UnityEngine;
 
 public class ZooidRegrowUIController : MonoBehaviour
 {
-	public ZooidRegrowUIController()
-	{
-	}
-
 	private void Start()
 	{
 		this.canvas = base.GetComponentInParent<Canvas>();

@@ -3,10 +3,6 @@ using UnityEngine.UI;
 
 public class ZooidRegrowUIElement : Poolable, ITooltipProvider
 {
-	public ZooidRegrowUIElement()
-	{
-	}
-
 	private void Awake()
 	{
 		this.image = base.GetComponent<Image>();

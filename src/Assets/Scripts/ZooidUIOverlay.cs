@@ -3,10 +3,6 @@ using UnityEngine.UI;
 
 public class ZooidUIOverlay : Poolable, ITooltipProvider
 {
-	public ZooidUIOverlay()
-	{
-	}
-
 	private void Awake()
 	{
 		this.image = base.GetComponent<Image>();
