@@ -73,7 +73,7 @@ public class LeechWeapon : ZooidComponent, ISkillProvider
 		leechSegmentWidthCurve.keys = leechSegmentWidthCurveKeys;
 		leechRenderer.widthCurve = leechSegmentWidthCurve;
 		randomTimeOffset = Random.value * 20;
-		victimFilter.SetLayerMask((LayerMask)GameLayers.SolidsLayerMask);
+		victimFilter.SetLayerMask(GameLayers.SolidsLayerMask);
 		victimFilter.useTriggers = true;
 	}
 
